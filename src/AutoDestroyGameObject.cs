@@ -1,0 +1,36 @@
+using System.Collections;
+using System.Collections.Generic;
+using MovementEffects;
+using UnityEngine;
+
+/// <summary>
+/// Either hides the object after delayTime (for pooled objects, re-armed on every enable) or
+/// destroys it outright.
+/// </summary>
+public class AutoDestroyGameObject : MonoBehaviour
+{
+    public float delayTime;
+    /// <summary>
+    /// When true the object is only deactivated, so pooling can reuse it.
+    /// </summary>
+    public bool onlyDisable = true;
+
+    private void OnEnable()
+    {
+        if (onlyDisable)
+        {
+            Timing.RunCoroutine(StartDisable());
+        }
+        else
+        {
+            Destroy(gameObject, delayTime);
+        }
+    }
+
+    private IEnumerator<float> StartDisable()
+    {
+        yield return Timing.WaitForSeconds(delayTime);
+        
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+public class HappyNewYearUI : SeniaUIBase
+{
+    /// <summary>
+    /// Obscured so the stored amount is masked in memory; not read in this class.
+    /// </summary>
+    ObscuredUInt happyNewYearViolet = 3000;
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+}

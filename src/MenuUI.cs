@@ -1,0 +1,131 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MenuUI : MonoBehaviour
+{
+    private GameObject uiCharacter;
+    private GameObject uiSkillEnhance;
+    private GameObject uiEquip;
+    private GameObject uiStory;
+    private GameObject uiShop;
+    private GameObject uiSetting;
+
+    // Use this for initialization
+    void Start()
+    {
+        Debug.Log("!$! MenuUI Start ================================================================\t\t\t");
+    }
+
+    /// <summary>
+    /// Closes every tracked sub-screen with a fade; the references themselves are not cleared here.
+    /// </summary>
+    void CloseAllSubMenuUI()
+    {
+        Debug.Log("!$! MenuUI CloseAllSubMenuUI =======================");
+        UIManager.instance.CloseUI(uiCharacter, null, UIManager.TransferEffect.FADE);
+        UIManager.instance.CloseUI(uiSkillEnhance, null, UIManager.TransferEffect.FADE);
+        UIManager.instance.CloseUI(uiEquip, null, UIManager.TransferEffect.FADE);
+        UIManager.instance.CloseUI(uiStory, null, UIManager.TransferEffect.FADE);
+        UIManager.instance.CloseUI(uiShop, null, UIManager.TransferEffect.FADE);
+        UIManager.instance.CloseUI(uiSetting, null, UIManager.TransferEffect.FADE);
+    }
+
+    /// <summary>
+    /// Toggles the skill enhance screen: opens it when none is tracked, otherwise closes the
+    /// current UI and forgets it.
+    /// </summary>
+    public void OnClickCharacter()
+    {
+        Debug.Log("!$! MenuUI OnClickCharacter =====================");
+        // 先關再開
+        if (uiSkillEnhance == null)
+        {
+            // Other sub-screens are closed first so only one is open at a time.
+            CloseAllSubMenuUI();
+            // 開啟UI
+            UIManager.instance.OpenUI<Transform>("UI/ui_skill_enhance", ui =>
+            {
+                // The reference is set only when the load callback runs, so a second tap before
+                // then opens another copy.
+                uiSkillEnhance = ui.gameObject;
+            }, UIManager.TransferEffect.FADE, false);
+        }
+        else
+        {
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiSkillEnhance = null;
+        }
+    }
+
+    /// <summary>
+    /// Shares uiSkillEnhance with OnClickCharacter, so either button closes the screen the other
+    /// opened.
+    /// </summary>
+    public void OnClickSkill()
+    {
+        if (uiSkillEnhance == null)
+        {
+            CloseAllSubMenuUI();
+        }
+        else
+        {
+            // CloseCurrentUI closes whatever UI is current, which is assumed to be the tracked
+            // sub-screen.
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiSkillEnhance = null;
+        }
+    }
+
+    public void OnClickEquip()
+    {
+        // 先關再開
+        if (uiEquip == null)
+        {
+            CloseAllSubMenuUI();
+        }
+        else
+        {
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiEquip = null;
+        }
+    }
+
+    public void OnClickStory()
+    {
+        // 先關再開
+        if (uiStory == null)
+        {
+            CloseAllSubMenuUI();
+            // The story screen reference is recorded in the callback so the next tap closes it
+            // instead.
+            UIManager.instance.OpenUI<SelectStoryMenuUI>("UI/ui_menu_select_story", comp =>
+            {
+                uiStory = comp.gameObject;
+            }, UIManager.TransferEffect.FADE, false);
+        }
+        else
+        {
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiStory = null;
+        }
+    }
+
+    public void OnClickShop()
+    {
+        Debug.Log("!$! MenuUI OnClickShop =========================");
+        // 先關再開
+        if (uiShop == null)
+        {
+            CloseAllSubMenuUI();
+        }
+        else
+        {
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiShop = null;
+        }
+    }
+
+    public void OnClickSetting()
+    {
+    }
+}

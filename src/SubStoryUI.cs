@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+using MovementEffects;
+
+public class SubStoryUI : SeniaUIBase {
+}
