@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The public handlers are empty, so wiring buttons here has no effect.
 /// </summary>
-public class AdsUI : SeniaUIBase
+public class AdsUI : ZalvanoUIBase
 {
     private const string SOUNDFX_BTN_SOUND_GET_SP_OK     = "lvup_general";
     

@@ -121,17 +121,17 @@ public class BagUI : ZalvanoUIBase
     private IEnumerator<float> StartSetupWeaponItem()
     {
         SetInteractable(false);
-        maxBagUIItemSlot = ZalvanoDefineScriptableObject.instance.bagSpaceMAX;
+        maxBagUIItemSlot = SeniaDefineScriptableObject.instance.bagSpaceMAX;
 
-        int bagSpace = ZalvanoPlayerData.instance.bagSpace;
+        int bagSpace = SeniaPlayerData.instance.bagSpace;
 
         Dictionary<int, WeaponData> weaponTable = TableManager.instance.GetLoadedTable<WeaponTable>("weapon").dicTableData;
         Dictionary<int, WeaponStatData> weaponStatTable = TableManager.instance.GetLoadedTable<WeaponStatTable>("weapon_stat").dicTableData;
         
         // This copies the list, so the removals below leave the player's own equipment list
         // untouched.
-        List<ZalvanoEquipData> equipDataList = new List<ZalvanoEquipData>(ZalvanoPlayerData.instance.ListEquipData);
-        List<ZalvanoEquipData> equiped = ZalvanoPlayerData.instance.GetCurrentCharacterData().GetAllSetEquipDataList();
+        List<SeniaEquipData> equipDataList = new List<SeniaEquipData>(SeniaPlayerData.instance.ListEquipData);
+        List<SeniaEquipData> equiped = SeniaPlayerData.instance.GetCurrentCharacterData().GetAllSetEquipDataList();
 
         int i;
         
@@ -140,7 +140,7 @@ public class BagUI : ZalvanoUIBase
         for (i = 0; i < equiped.Count; i++)
         {
             long uid = equiped[i].uid;
-            ZalvanoEquipData zalvanoEquipData = equipDataList.Find(x => x.uid == uid);
+            SeniaEquipData zalvanoEquipData = equipDataList.Find(x => x.uid == uid);
             if (zalvanoEquipData != null)
             {
                 equipDataList.Remove(zalvanoEquipData);
@@ -243,7 +243,7 @@ public class BagUI : ZalvanoUIBase
         SetInteractable(false);
         
         Dictionary<int, ItemData> itemTable = TableManager.instance.GetLoadedTable<ItemTable>(ItemTable.TABLE_NAME).GetDicData();
-        Dictionary<int, int> itemAmountList = ZalvanoPlayerData.instance.ListItemData;
+        Dictionary<int, int> itemAmountList = SeniaPlayerData.instance.ListItemData;
 
         foreach (KeyValuePair<int, int> item in itemAmountList)
         {
@@ -378,7 +378,7 @@ public class BagUI : ZalvanoUIBase
         {
             // Once bagSpace has reached bagSpaceMAX, only a notice is shown, with no confirm
             // callback.
-            if (ZalvanoPlayerData.instance.bagSpace >= ZalvanoDefineScriptableObject.instance.bagSpaceMAX)
+            if (SeniaPlayerData.instance.bagSpace >= SeniaDefineScriptableObject.instance.bagSpaceMAX)
             {
                 ui.Setup(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MAX, true), null, null, null);
             }
@@ -387,7 +387,7 @@ public class BagUI : ZalvanoUIBase
                 // The premium currency window is shown while the prompt is open. Both the confirm
                 // and cancel paths send false to hide it again.
                 EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, true);
-                ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG3, true), ZalvanoDefineScriptableObject.instance.bagSpaceCost.y), null, AddSpaceBtnOkCb, () =>
+                ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG3, true), SeniaDefineScriptableObject.instance.bagSpaceCost.y), null, AddSpaceBtnOkCb, () =>
                 {
                     // cancel
                     Debug.Log("OnClickBtnCancel: cancel");
@@ -396,7 +396,7 @@ public class BagUI : ZalvanoUIBase
 
                 // Confirm is disabled when the balance is below the cost in bagSpaceCost.y, so
                 // AddSpaceBtnOkCb is only reached with enough currency.
-                if ((long) ZalvanoPlayerData.instance.Violet < (int) ZalvanoDefineScriptableObject.instance.bagSpaceCost.y)
+                if ((long) SeniaPlayerData.instance.Violet < (int) SeniaDefineScriptableObject.instance.bagSpaceCost.y)
                 {
                     ui.YesBtn.interactable = false;
                 }
@@ -408,14 +408,14 @@ public class BagUI : ZalvanoUIBase
     {
         // The old value is captured before the increment so the message can show the before and
         // after sizes.
-        int spaceOld = ZalvanoPlayerData.instance.bagSpace;
+        int spaceOld = SeniaPlayerData.instance.bagSpace;
         // bagSpaceCost.x is the number of slots added, and .y is the currency price.
-        ZalvanoPlayerData.instance.bagSpace += (int)ZalvanoDefineScriptableObject.instance.bagSpaceCost.x;
-        ZalvanoPlayerData.instance.Violet -= (int)ZalvanoDefineScriptableObject.instance.bagSpaceCost.y;
+        SeniaPlayerData.instance.bagSpace += (int)SeniaDefineScriptableObject.instance.bagSpaceCost.x;
+        SeniaPlayerData.instance.Violet -= (int)SeniaDefineScriptableObject.instance.bagSpaceCost.y;
 
         UIManager.instance.OpenUI<CommonInfoUI>("UI/ui_commonInfo", ui =>
         {
-            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG2, true), spaceOld, ZalvanoPlayerData.instance.bagSpace), null, null, null);
+            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG2, true), spaceOld, SeniaPlayerData.instance.bagSpace), null, null, null);
         }, UIManager.TransferEffect.FADE, false);
 
         EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, false);
@@ -554,11 +554,11 @@ public class BagUI : ZalvanoUIBase
 /// </summary>
 public class BagEquipData
 {
-    public ZalvanoEquipData zalvanoEquipData;
+    public SeniaEquipData zalvanoEquipData;
     public WeaponData weaponData;
     public int weaponAtk;
 
-    public BagEquipData(ZalvanoEquipData zalvanoEquipData, WeaponData weaponData, int weaponAtk)
+    public BagEquipData(SeniaEquipData zalvanoEquipData, WeaponData weaponData, int weaponAtk)
     {
         this.zalvanoEquipData = zalvanoEquipData;
         this.weaponData = weaponData;

@@ -56,7 +56,7 @@ public class BagUIItem : MonoBehaviour
         // Loads asynchronously; the placeholder image stays until the callback runs.
         ResourceManager.instance.LoadGameObject<WeaponIconUI>(WEAPONICON_S2, icon => {
             icon.transform.SetParent(transform, false);
-            icon.Setup(equipData.weaponData, equipData.seniaEquipData.level, true, false, false, true);
+            icon.Setup(equipData.weaponData, equipData.zalvanoEquipData.level, true, false, false, true);
             
             // Once the icon is in place the placeholder Image is removed; image is null from then
             // on.
@@ -105,7 +105,7 @@ public class BagUIItem : MonoBehaviour
                 textWeaponInfo.text = "等级 " + equipData.weaponData.limitLv;
                 break;
             default:
-                textWeaponInfo.text = "等级 " + equipData.seniaEquipData.level;
+                textWeaponInfo.text = "等级 " + equipData.zalvanoEquipData.level;
                 break;
         }
     }
@@ -120,7 +120,7 @@ public class BagUIItem : MonoBehaviour
         if (equipData != null)
         {
             UIManager.instance.OpenUI<WeaponUI>("UI/ui_weapon", ui => {
-                var uid = equipData.seniaEquipData.uid;
+                var uid = equipData.zalvanoEquipData.uid;
                 ui.Setup(uid, isDismantlingMode);
             }, UIManager.TransferEffect.FADE, false);
         }

@@ -117,12 +117,12 @@ public partial class BattleScene : MonoBehaviour
         {
             Debug.Log("quest complete");
             //過關地區 紀錄
-            SeniaAnalyticsManager.LogArea(SeniaPlayerData.instance.CurrentAreaID.ToString());
+            ZalvanoAnalyticsManager.LogArea(SeniaPlayerData.instance.CurrentAreaID.ToString());
 
             //過關地圖 紀錄
             if (category == AreaCategory.boss_home || category == AreaCategory.boss_op || category == AreaCategory.boss_towertop || category == AreaCategory.boss_bgm)
             {
-                SeniaAnalyticsManager.LogMap(SeniaPlayerData.instance.CurrentAreaID.ToString());
+                ZalvanoAnalyticsManager.LogMap(SeniaPlayerData.instance.CurrentAreaID.ToString());
             }
 
             DestroyCurrentBattleMob();
@@ -329,7 +329,7 @@ public partial class BattleScene : MonoBehaviour
                         {
                             SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID;
                             SeniaPlayerData.instance.SaveClearGodRealm();
-                            SeniaAnalyticsManager.LogGodRealm("clear", SeniaPlayerData.instance.SelectGodRealmIdx.ToString());
+                            ZalvanoAnalyticsManager.LogGodRealm("clear", SeniaPlayerData.instance.SelectGodRealmIdx.ToString());
 
                             isShowingQuestClear = true;
                             yield return Timing.WaitForSeconds(SeniaDefineScriptableObject.instance.QuestClearPauseTime);
@@ -372,7 +372,7 @@ public partial class BattleScene : MonoBehaviour
                             // LastAreaID 57 gives currentAreaID 56.
                             currentAreaID = SeniaPlayerData.instance.LastAreaID - 1;
                             int thisRealmIdx = SeniaPlayerData.instance.SelectRealmIdx;
-                            SeniaAnalyticsManager.LogRealm("clear", SeniaPlayerData.instance.ListRealmId[thisRealmIdx].ToString());
+                            ZalvanoAnalyticsManager.LogRealm("clear", SeniaPlayerData.instance.ListRealmId[thisRealmIdx].ToString());
                             // ListRealmId and ListRealmRemainTime are parallel lists, so both must
                             // drop the same index together. Otherwise later indices would pair a
                             // realm with another realm's remaining time. SelectRealmIdx is reset

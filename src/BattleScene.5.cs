@@ -290,7 +290,7 @@ public partial class BattleScene : MonoBehaviour
 
 			SeniaPlayerData.instance.CurrentAreaID = realmFinder.selectRealmAreaId;
 			SeniaPlayerData.instance.SelectRealmIdx = realmFinder.selectIdx;
-			SeniaAnalyticsManager.LogRealm("enter", SeniaPlayerData.instance.ListRealmId[realmFinder.selectIdx].ToString());
+			ZalvanoAnalyticsManager.LogRealm("enter", SeniaPlayerData.instance.ListRealmId[realmFinder.selectIdx].ToString());
 
 			if(SeniaPlayerData.instance.CanJumpToBossArea){
 				// With the boss jump available, progress is saved as complete. Otherwise the

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class BossSkillEffectUI : SeniaUIBase
+public class BossSkillEffectUI : ZalvanoUIBase
 {
     public Text textSkillName;
     UIManager.CloseComplete onEffectFinsih;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class BreakShieldUI : SeniaUIBase
+public class BreakShieldUI : ZalvanoUIBase
 {
     public GameObject activeObj;
     public Slider slider_shield;

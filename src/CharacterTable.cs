@@ -112,7 +112,7 @@ public class CharacterTable : TableBase
 				firstCharacter.Level = firstCharacter.Level + 1;
 
 				//레벨업시 마다 log남기는 코드
-				SeniaAnalyticsManager.LogLevelup(firstCharacter.Level);
+				ZalvanoAnalyticsManager.LogLevelup(firstCharacter.Level);
 
 				return true;
 			}

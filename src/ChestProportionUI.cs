@@ -118,7 +118,7 @@ public class ChestProportionUI : ZalvanoUIBase
 
         //抽卡紀錄
         AddUnitText(TextType.TITLE, new string[] { LocalizationManager.instance.GetString(L10N_PROPORTION_RECORD_TITLE) }, true);
-        AddUnitText(TextType.SMALL, new string[] { string.Format(LocalizationManager.instance.GetString(L10N_PROPORTION_RECORD_COUNT), ZalvanoPlayerData.instance.GetChestConutByGroup(groupId)) }, false);
+        AddUnitText(TextType.SMALL, new string[] { string.Format(LocalizationManager.instance.GetString(L10N_PROPORTION_RECORD_COUNT), SeniaPlayerData.instance.GetChestConutByGroup(groupId)) }, false);
 
         AddUnitLine();
         List<ChestData> listProtect = chestTable.GetChestGroupProtectList(groupId);

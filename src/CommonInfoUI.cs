@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// Yes/No dialog; each callback runs only after the fade-out close finishes.
 /// </summary>
-public class CommonInfoUI : SeniaUIBase
+public class CommonInfoUI : ZalvanoUIBase
 {
     public delegate void CommonUICallback();
 

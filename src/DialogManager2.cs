@@ -51,7 +51,7 @@ public class DialogManager2 : MonoBehaviour
     private bool isOPMode;                      //是否為OP模式
     private string currentDialogCategoryCallbackName;       //目前對白類型Callback名稱
     private DialogFinish currenDialogFinishCallback;        //目前對白的結束Callback
-    private ZalvanoTypewriterEffect zalvanoTypewriterEffect;    //逐字顯示的文字效果
+    private SeniaTypewriterEffect zalvanoTypewriterEffect;    //逐字顯示的文字效果
     private GameObject[] listCamera;
 
     private Language currentLanguage;           //目前語系
@@ -161,7 +161,7 @@ public class DialogManager2 : MonoBehaviour
 
             // The 2 second wait can outlast this object, so the search is skipped once it has been
             // destroyed.
-            if (!ZalvanoUtility.IsNullOrDestroyed(this))
+            if (!SeniaUtility.IsNullOrDestroyed(this))
             {
                 listCamera = GameObject.FindGameObjectsWithTag("BattleCamera");
                 foreach (GameObject otherCamera in listCamera)
@@ -306,7 +306,7 @@ public class DialogManager2 : MonoBehaviour
         //劇情的ID
         if (currentDialogData != null)
         {
-            ZalvanoPlayerData.instance.AddListReadedStoryID(currentDialogData.category);
+            SeniaPlayerData.instance.AddListReadedStoryID(currentDialogData.category);
         }
 
         //對白結束時 播放戰鬥的BGM (遊戲中)
@@ -493,7 +493,7 @@ public class DialogManager2 : MonoBehaviour
                         // Moves the speaker's slot to the top of the sibling order so it draws
                         // above the others.
                         SetSpeakingOrder(currentDialogData.value2);
-                        zalvanoTypewriterEffect = text_message.GetComponent<ZalvanoTypewriterEffect>();
+                        zalvanoTypewriterEffect = text_message.GetComponent<SeniaTypewriterEffect>();
                         zalvanoTypewriterEffect.StartEffect(OnTypewriterEffectEnd);
                         Timing.RunCoroutine(WaitShowText());
                     }
@@ -519,7 +519,7 @@ public class DialogManager2 : MonoBehaviour
                         if (strPosSprite.Length == 2) ShowTextAnim(strPosSprite[1], currentDialogData.value2);
                         ShowTextSetGrey(currentDialogData.value2, false);
                         SetSpeakingOrder(currentDialogData.value2);
-                        zalvanoTypewriterEffect = text_message.GetComponent<ZalvanoTypewriterEffect>();
+                        zalvanoTypewriterEffect = text_message.GetComponent<SeniaTypewriterEffect>();
                         zalvanoTypewriterEffect.StartEffect(OnTypewriterEffectEnd);
                         Timing.RunCoroutine(WaitShowText());
                     }
@@ -625,7 +625,7 @@ public class DialogManager2 : MonoBehaviour
                             comp.gameObject.name = currentDialogData.value0;
                             // The loaded background gets the layer of sprite_bg so the same camera
                             // renders it.
-                            ZalvanoUtility.SetAllGameObjectLayer(comp.gameObject, sprite_bg.layer);
+                            SeniaUtility.SetAllGameObjectLayer(comp.gameObject, sprite_bg.layer);
 
                             // Restacks all background images by depth after the new one has been
                             // added.
@@ -836,7 +836,7 @@ public class DialogManager2 : MonoBehaviour
                     }
                     else
                     {
-                        zalvanoTypewriterEffect = textMessageTypeB.GetComponent<ZalvanoTypewriterEffect>();
+                        zalvanoTypewriterEffect = textMessageTypeB.GetComponent<SeniaTypewriterEffect>();
                         // CG and black-box lines use OnFinishTypewritingEffect, which only clears
                         // the typing flag and plays no after-text animation.
                         zalvanoTypewriterEffect.StartEffect(OnFinishTypewritingEffect);
@@ -883,7 +883,7 @@ public class DialogManager2 : MonoBehaviour
                     textNameTypeC.text = GetLocalizationValue0(currentDialogData);
                     textMessageTypeC.text = GetLocalizationValue1(currentDialogData);
 
-                    zalvanoTypewriterEffect = textMessageTypeC.GetComponent<ZalvanoTypewriterEffect>();
+                    zalvanoTypewriterEffect = textMessageTypeC.GetComponent<SeniaTypewriterEffect>();
                     zalvanoTypewriterEffect.StartEffect(OnFinishTypewritingEffect);
                     Timing.RunCoroutine(WaitShowText());
                 }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Pays out a weapon breakdown: it grants SP and items and lists each reward as a row.
 /// </summary>
-public class DismantlingUI : SeniaUIBase
+public class DismantlingUI : ZalvanoUIBase
 {
     public const string PATH_ASSET = "UI/ui_dismantling";
     public DismantlingUiUnit unit;

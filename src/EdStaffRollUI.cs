@@ -1,7 +1,7 @@
 using UnityEngine;
 
 //엔딩크래딧
-public class EdStaffRollUI : SeniaUIBase
+public class EdStaffRollUI : ZalvanoUIBase
 {
     // 위치
     public RectTransform rect;

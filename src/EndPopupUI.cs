@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-public class EndPopupUI : SeniaUIBase
+public class EndPopupUI : ZalvanoUIBase
 {
     /// <summary>
     /// Indexes spriteBanner, so keep COUNT last.

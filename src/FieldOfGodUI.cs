@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Lists the realms of the selected tab as banners; a banner click spends BP and moves to the
 /// Battle scene.
 /// </summary>
-public class FieldOfGodUI : SeniaUIBase
+public class FieldOfGodUI : ZalvanoUIBase
 {
     public delegate void OnClickBannerCallback(int godRealmId, int areaId, int costBp);
 
@@ -213,7 +213,7 @@ public class FieldOfGodUI : SeniaUIBase
         SeniaPlayerData.instance.SelectRealmIdx = -1;
         SeniaPlayerData.instance.SelectGodRealmIdx = godRealmId;
 
-        SeniaAnalyticsManager.LogGodRealm("enter", godRealmId.ToString());
+        ZalvanoAnalyticsManager.LogGodRealm("enter", godRealmId.ToString());
 
         TutorialManager.instance.SaveTutorial(TutorialManager.TUTORIAL_STATE.GOD_REALM);
 

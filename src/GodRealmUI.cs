@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class GodRealmUI : SeniaUIBase
+public class GodRealmUI : ZalvanoUIBase
 {
     private const string L10N_UI_FIELD_OF_GOD_BP_NOT_ENOUGH = "UI_FIELD_OF_GOD_BP_NOT_ENOUGH";
 

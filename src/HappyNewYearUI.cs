@@ -1,7 +1,7 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-public class HappyNewYearUI : SeniaUIBase
+public class HappyNewYearUI : ZalvanoUIBase
 {
     /// <summary>
     /// Obscured so the stored amount is masked in memory; not read in this class.

@@ -911,8 +911,8 @@ public class HomeTopUI : MonoBehaviour
             this.OnChangeSettingEvent(this.nowCharaId, false);
 
             // log
-            SeniaAnalyticsManager.LogHometop("background", this.nowBgId.ToString());
-            SeniaAnalyticsManager.LogHometop("chara", this.nowCharaId.ToString());
+            ZalvanoAnalyticsManager.LogHometop("background", this.nowBgId.ToString());
+            ZalvanoAnalyticsManager.LogHometop("chara", this.nowCharaId.ToString());
         }
     }
 

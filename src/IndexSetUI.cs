@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class IndexSetUI : SeniaUIBase
+public class IndexSetUI : ZalvanoUIBase
 {
 
     public delegate void OnClickUnitCallback(int idx);

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class InterConectUI : SeniaUIBase
+public class InterConectUI : ZalvanoUIBase
 {
     private static readonly int HASH_ANIM_END = Animator.StringToHash("anim_ui_inter_conect_end");
 

@@ -4,7 +4,7 @@ using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class LanguageUI : SeniaUIBase
+public class LanguageUI : ZalvanoUIBase
 {
     public Button[] btnList = null;
 

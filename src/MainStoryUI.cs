@@ -4,7 +4,7 @@ using MovementEffects;
 using UnityEngine.UI;
 using UnityEngine;
 
-public class MainStoryUI : SeniaUIBase
+public class MainStoryUI : ZalvanoUIBase
 {
     private const string KEY_MAIN_STORY_UI_TAG = "senia_main_story_ui_tag";
     private const string L10N_UI_MAIN_STORY_LOCK_MSG = "UI_MAIN_STORY_LOCK_MSG";

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class OfflineRewardUI : SeniaUIBase
+public class OfflineRewardUI : ZalvanoUIBase
 {
 	#region sound effects
 	const string SOUNDFX_BTN_SOUND_YES = "lvup_general";

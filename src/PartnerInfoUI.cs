@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Detail panel for one partner. Setup may run repeatedly on the same instance after summon or
 /// rank-up, so it destroys the previous icons before loading new ones.
 /// </summary>
-public class PartnerInfoUI : SeniaUIBase
+public class PartnerInfoUI : ZalvanoUIBase
 {
 	//
 	//	const
@@ -299,7 +299,7 @@ public class PartnerInfoUI : SeniaUIBase
 		// Analytics are logged only when a partner ends up active, and never on unequip.
 		if ( SeniaPlayerData.instance.CurrentPartnerID != 0 )
 		{
-	SeniaAnalyticsManager.LogSetPartner( SeniaPlayerData.instance.CurrentPartnerID.ToString() );
+	ZalvanoAnalyticsManager.LogSetPartner( SeniaPlayerData.instance.CurrentPartnerID.ToString() );
 		}
 
 		// Every PartnerItemUI listens for this event and updates its active-partner marker.

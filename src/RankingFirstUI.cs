@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class RankingFirstUI : SeniaUIBase
+public class RankingFirstUI : ZalvanoUIBase
 {
 	private RankingFirstUI.CloseCB m_cb;
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Paged flag picker; the first choice is free, later changes cost premium currency.
 /// </summary>
-public class RankingFlagUI : SeniaUIBase
+public class RankingFlagUI : ZalvanoUIBase
 {
 	private RankingTopUI.OnCloseRankingUICallback m_cb;
 

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Ranking name entry; the first name is free and later changes cost premium currency.
 /// </summary>
-public class RankingInputUI : SeniaUIBase
+public class RankingInputUI : ZalvanoUIBase
 {
 	private RankingTopUI.OnCloseRankingUICallback m_cb;
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Reward popup for a cleared trial. Each row is granted to player data while the list is built,
 /// and confirm is enabled at the end.
 /// </summary>
-public class RankingRewardUI : SeniaUIBase {
+public class RankingRewardUI : ZalvanoUIBase {
 
     private const string RANKING_GET_REWARD_TITLE_TRIAL = "RANKING_GET_REWARD_TITLE_TRIAL";
     protected const string UI_ITEMICON = "ItemIcon/ui_itemicon";

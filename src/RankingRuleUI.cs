@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Lists the ranking reward rules, one row per rank tier from the rankReward table.
 /// </summary>
-public class RankingRuleUI : SeniaUIBase {
+public class RankingRuleUI : ZalvanoUIBase {
 
     public RankingRuleUnit unit;
     public Transform unitParent;

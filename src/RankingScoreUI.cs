@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class RankingScoreUI : SeniaUIBase {
+public class RankingScoreUI : ZalvanoUIBase {
     public Text textScore;
     public Text textScoreEft;
     public GameObject imageScore;

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-public class RankingTopUI : SeniaUIBase
+public class RankingTopUI : ZalvanoUIBase
 {
     private enum RankingTag
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class RankingTrialRuleUI : SeniaUIBase
+public class RankingTrialRuleUI : ZalvanoUIBase
 {
     public RankingTrialRuleUnit unit;
     public Transform unitParent;

@@ -266,7 +266,7 @@ public class RealmFinder : MonoBehaviour
 			OnRealmAcitve(nowAreaId);
 			UIManager.instance.OpenUI<RealmTouchUI>("UI/ui_realmTouch", (RealmTouchUI ui) =>
 				{
-					SeniaAnalyticsManager.LogRealm("trigger"
+					ZalvanoAnalyticsManager.LogRealm("trigger"
 					                               , SeniaPlayerData.instance.ListRealmId [SeniaPlayerData.instance.ListRealmId.Count -1].ToString ()
 					);
 

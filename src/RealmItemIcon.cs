@@ -27,7 +27,7 @@ public class RealmItemIcon : MonoBehaviour {
         {
             // The icon loads asynchronously, so this holder may have been destroyed before the
             // callback runs; dropping the callback keeps a dead slot from firing.
-            if (ZalvanoUtility.IsNullOrDestroyed(this))
+            if (SeniaUtility.IsNullOrDestroyed(this))
             {
                 m_cb = null;
                 return;
@@ -54,7 +54,7 @@ public class RealmItemIcon : MonoBehaviour {
         this.weaponData = p_weaponData;
         ResourceManager.instance.LoadGameObject<WeaponIconUI>(UI_WEAPONICON_S, delegate (WeaponIconUI weaponIcon)
         {
-            if (ZalvanoUtility.IsNullOrDestroyed(this))
+            if (SeniaUtility.IsNullOrDestroyed(this))
             {
                 m_cb = null;
                 return;

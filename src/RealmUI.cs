@@ -64,7 +64,7 @@ public class RealmUI : ZalvanoUIBase {
     /// </summary>
     private string GetLeaveTime(long currentUnixTime)
     {
-        var leaveTime = (currentUnixTime - ZalvanoPlayerData.GetUnixTimeNow);
+        var leaveTime = (currentUnixTime - SeniaPlayerData.GetUnixTimeNow);
         if(leaveTime > 0L)
         {
             var hours = (int)(leaveTime / 3600);
@@ -90,7 +90,7 @@ public class RealmUI : ZalvanoUIBase {
         // Reset so the arrows stay locked until all three rewards of the new realm are set up.
         LoadAmount = 0;
 
-        currentUnixTime = ZalvanoPlayerData.instance.ListRealmRemainTime[p_nowIdx];
+        currentUnixTime = SeniaPlayerData.instance.ListRealmRemainTime[p_nowIdx];
 
         // Stops the previous realm's countdown and loading before starting the new one, so only
         // one loop drives the text and the close.
@@ -133,7 +133,7 @@ public class RealmUI : ZalvanoUIBase {
 
             var tempBossObj = Object.Instantiate(obj) as GameObject;
             tempBossObj.transform.SetParent(bossPos, false);
-            ZalvanoUtility.SetAllGameObjectLayer(tempBossObj, bossPos.gameObject.layer);
+            SeniaUtility.SetAllGameObjectLayer(tempBossObj, bossPos.gameObject.layer);
             var boss = tempBossObj.GetComponent<BattleBossBase>();
             if (null != boss) {
                 p = boss.realmUiOffset;
@@ -250,7 +250,7 @@ public class RealmUI : ZalvanoUIBase {
 
         // A full bag sends the player to the paid expansion prompt instead of starting the
         // challenge.
-        if (ZalvanoPlayerData.instance.IsNeedAddBagSpace())
+        if (SeniaPlayerData.instance.IsNeedAddBagSpace())
         {
             OnAddSpace();
             return;
@@ -337,7 +337,7 @@ public class RealmUI : ZalvanoUIBase {
     {
         UIManager.instance.OpenUI<CommonCostInfoUI>("UI/ui_commonCostInfo", (CommonCostInfoUI ui) => {
             EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, true);
-            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG1, true), ZalvanoDefineScriptableObject.instance.bagSpaceCost.y), 
+            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG1, true), SeniaDefineScriptableObject.instance.bagSpaceCost.y), 
                 null,
                 AddSpaceBtnOkCb,
                 () => { 
@@ -346,7 +346,7 @@ public class RealmUI : ZalvanoUIBase {
             });
 
             // The prompt still opens when the player cannot afford it, but confirming is disabled.
-            if (ZalvanoPlayerData.instance.Violet < (int)ZalvanoDefineScriptableObject.instance.bagSpaceCost.y)
+            if (SeniaPlayerData.instance.Violet < (int)SeniaDefineScriptableObject.instance.bagSpaceCost.y)
             {
                 ui.YesBtn.interactable = false;
             }
@@ -360,11 +360,11 @@ public class RealmUI : ZalvanoUIBase {
     void AddSpaceBtnOkCb()
     {
         // 가방 공간 확장 요청
-        int spaceOld = ZalvanoPlayerData.instance.bagSpace;
-        ZalvanoPlayerData.instance.bagSpace += (int)ZalvanoDefineScriptableObject.instance.bagSpaceCost.x;
-        ZalvanoPlayerData.instance.Violet -= (int)ZalvanoDefineScriptableObject.instance.bagSpaceCost.y;
+        int spaceOld = SeniaPlayerData.instance.bagSpace;
+        SeniaPlayerData.instance.bagSpace += (int)SeniaDefineScriptableObject.instance.bagSpaceCost.x;
+        SeniaPlayerData.instance.Violet -= (int)SeniaDefineScriptableObject.instance.bagSpaceCost.y;
         UIManager.instance.OpenUI<CommonInfoUI>("UI/ui_commonInfo", (CommonInfoUI ui) => {
-            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG2, true), spaceOld, ZalvanoPlayerData.instance.bagSpace));       
+            ui.Setup(string.Format(LocalizationManager.instance.GetString(L10N_UI_BAG_SPACE_ADD_MSG2, true), spaceOld, SeniaPlayerData.instance.bagSpace));       
         });
 
         EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, false);

@@ -120,7 +120,7 @@ public class ResourceManager : MonoBehaviour
             }
             // The callback's owner is checked before instantiating, so no instance is created for
             // a destroyed receiver.
-            if (ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+            if (SeniaUtility.IsNullOrDestroyed(onComplete.Target))
             {
                 Debug.LogError("Target delegate object has been destroyed; bundlePrefabName=" + bundlePrefabName);
                 UnloadCache(bundlePrefabName);
@@ -176,7 +176,7 @@ public class ResourceManager : MonoBehaviour
             bool isContainsKey = dicLoadedResourceCache.TryGetValue(prefabName, out obj);
             if (isContainsKey)
             {
-                if (onComplete != null && !ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+                if (onComplete != null && !SeniaUtility.IsNullOrDestroyed(onComplete.Target))
                     onComplete(obj);
             }
             else
@@ -194,7 +194,7 @@ public class ResourceManager : MonoBehaviour
             bool isContainsKey = dicLoadedResourceCache.TryGetValue(bundlePrefabName, out obj);
             if (isContainsKey)
             {
-                if (onComplete != null && !ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+                if (onComplete != null && !SeniaUtility.IsNullOrDestroyed(onComplete.Target))
                     onComplete(obj);
             }
             else
@@ -308,7 +308,7 @@ public class ResourceManager : MonoBehaviour
 
         // The asset is cached only when it is handed to a live receiver. Otherwise it is neither
         // cached nor delivered.
-        if (onComplete != null && !ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+        if (onComplete != null && !SeniaUtility.IsNullOrDestroyed(onComplete.Target))
         {
             var obj = request.asset;
 
@@ -335,7 +335,7 @@ public class ResourceManager : MonoBehaviour
         AssetBundles.AssetBundleLoadAssetOperation request = AssetBundles.AssetBundleManager.LoadAssetAsync(bundleName, prefabName, typeof(UnityEngine.Object));
         if (request == null)
         {
-            if (onComplete != null && !ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+            if (onComplete != null && !SeniaUtility.IsNullOrDestroyed(onComplete.Target))
                 onComplete(null);
             yield break;
         }
@@ -344,7 +344,7 @@ public class ResourceManager : MonoBehaviour
 
         // The asset is cached only when it is handed to a live receiver. Otherwise it is neither
         // cached nor delivered.
-        if (onComplete != null && !ZalvanoUtility.IsNullOrDestroyed(onComplete.Target))
+        if (onComplete != null && !SeniaUtility.IsNullOrDestroyed(onComplete.Target))
         {
             var asset = request.GetAsset<UnityEngine.Object>();
             AddLoadedResourceCache(bundlePrefabName, asset);

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Boss-fight choice between retiring and paying violet to continue.
 /// </summary>
-public class RetireUI : SeniaUIBase
+public class RetireUI : ZalvanoUIBase
 {
     [SerializeField] public Button costBtn;
     [SerializeField] public Text textCost;

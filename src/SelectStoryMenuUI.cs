@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class SelectStoryMenuUI : SeniaUIBase
+public class SelectStoryMenuUI : ZalvanoUIBase
 {
     /// <summary>
     /// Closes the current screen before opening the story screen, both with a fade.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using MovementEffects;
 using UnityEngine;
 
-public class SeniaSkillCutinUI : SeniaUIBase
+public class SeniaSkillCutinUI : ZalvanoUIBase
 {
     // Use this for initialization
 	void Start ()

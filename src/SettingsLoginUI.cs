@@ -6,7 +6,7 @@ using JUTPack.IAP;
 using System;
 
 
-public class SettingsLoginUI : SeniaUIBase
+public class SettingsLoginUI : ZalvanoUIBase
 {
     public const string PATH_ASSET = "UI/ui_settings_login";
 

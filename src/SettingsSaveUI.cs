@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // 設定選單IO
-public class SettingsSaveUI : SeniaUIBase
+public class SettingsSaveUI : ZalvanoUIBase
 {
 
     const string SETTINGSUI_NO_SAVE = "SETTINGSUI_NO_SAVE";

@@ -82,7 +82,7 @@ public class ShopChestUI : ZalvanoUIBase
 
         // Setup still continues after closing, so the draw coroutine below runs even when the
         // player cannot afford it; the cost check is not repeated inside the draw.
-        if (!isTutorial && ZalvanoPlayerData.instance.Violet < ZalvanoDefineScriptableObject.instance.gachaCost)
+        if (!isTutorial && SeniaPlayerData.instance.Violet < SeniaDefineScriptableObject.instance.gachaCost)
         {
             OnClickCloseBtn();
         }
@@ -121,7 +121,7 @@ public class ShopChestUI : ZalvanoUIBase
         {
             // The +1 counts the draw being made now, so the protect list is used on the draw that
             // reaches chestCountProtect, not the one after.
-            if (ZalvanoPlayerData.instance.GetChestConutByGroup(groupId) + 1 >= ZalvanoDefineScriptableObject.instance.chestCountProtect)
+            if (SeniaPlayerData.instance.GetChestConutByGroup(groupId) + 1 >= SeniaDefineScriptableObject.instance.chestCountProtect)
             {
                 chestItemList = chestTable.GetChestGroupProtectList(groupId);
                 isProtectItem = true;
@@ -169,18 +169,18 @@ public class ShopChestUI : ZalvanoUIBase
         }
         else
         {
-            ZalvanoPlayerData.instance.Violet = ZalvanoPlayerData.instance.Violet - ZalvanoDefineScriptableObject.instance.gachaCost;
+            SeniaPlayerData.instance.Violet = SeniaPlayerData.instance.Violet - SeniaDefineScriptableObject.instance.gachaCost;
         }
         // Currency is spent and items granted before any animation plays, and the save follows, so
         // closing or skipping mid-animation cannot lose or undo the reward.
-        ZalvanoPlayerData.instance.AddItemCount(targetChestData.itemId, targetChestData.count);
+        SeniaPlayerData.instance.AddItemCount(targetChestData.itemId, targetChestData.count);
         // The bonus item is granted on every draw, tutorial included.
-        ZalvanoPlayerData.instance.AddItemCount(extraItemId, extraItemIdAmount);
+        SeniaPlayerData.instance.AddItemCount(extraItemId, extraItemIdAmount);
 
         TipManager.instance.CheckPartnerCardState();
 
-        ZalvanoPlayerData.instance.UpdateChestConutByGroup(groupId, 1, isProtectItem);
-        ZalvanoPlayerData.SaveToPlayerPrefs(true);
+        SeniaPlayerData.instance.UpdateChestConutByGroup(groupId, 1, isProtectItem);
+        SeniaPlayerData.SaveToPlayerPrefs(true);
 
         ActiveUI();
 
@@ -223,7 +223,7 @@ public class ShopChestUI : ZalvanoUIBase
 
         // Once disabled, nothing shown re-enables the repeat button, so it stays off for the rest
         // of this screen's life.
-        if (OpenRating || ZalvanoPlayerData.instance.Violet < ZalvanoDefineScriptableObject.instance.gachaCost)
+        if (OpenRating || SeniaPlayerData.instance.Violet < SeniaDefineScriptableObject.instance.gachaCost)
         {
             gharaAgainBtn.interactable = false;
         }
@@ -278,7 +278,7 @@ public class ShopChestUI : ZalvanoUIBase
             a.sortingOrder = -1;
 
             icon.SetParent(rewardPos, false);
-            ZalvanoUtility.SetAllGameObjectLayer(icon.gameObject, rewardPos.gameObject.layer);
+            SeniaUtility.SetAllGameObjectLayer(icon.gameObject, rewardPos.gameObject.layer);
 
             PartnerAnimController pAnim = icon.GetComponent<PartnerAnimController>();
 
@@ -416,7 +416,7 @@ public class ShopChestUI : ZalvanoUIBase
     public void HideLayout2AnimDone()
     {
         // canTouch is forced on because the close handler ignores the call otherwise.
-        if (ZalvanoPlayerData.instance.Violet < ZalvanoDefineScriptableObject.instance.gachaCost)
+        if (SeniaPlayerData.instance.Violet < SeniaDefineScriptableObject.instance.gachaCost)
         {
             canTouch = true;
             OnClickCloseBtn();

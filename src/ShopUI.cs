@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
-public class ShopUI : SeniaUIBase
+public class ShopUI : ZalvanoUIBase
 {
     /// <summary>
     /// Resource path used to load this screen.

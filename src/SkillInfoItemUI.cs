@@ -116,7 +116,7 @@ public class SkillInfoItemUI : MonoBehaviour {
 			//設定技能符文為無
 			SetupSkillInfo(currentNoRuneID);
 			seniaCharacterData.CurrentSkillRuneList[currentSkillID] = currentNoRuneID;
-			SeniaAnalyticsManager.LogSetSkill(currentNoRuneID.ToString());
+			ZalvanoAnalyticsManager.LogSetSkill(currentNoRuneID.ToString());
 		}
 		else {
 			//點不同個符文按鈕
@@ -128,7 +128,7 @@ public class SkillInfoItemUI : MonoBehaviour {
 			//設定技能符文
 			SetupSkillInfo(id);
 			seniaCharacterData.CurrentSkillRuneList[currentSkillID] = id;
-			SeniaAnalyticsManager.LogSetSkill(id.ToString());
+			ZalvanoAnalyticsManager.LogSetSkill(id.ToString());
 		}
 		SkillData skillData = skillTable.GetSkillData(seniaCharacterData.CurrentSkillRuneList[currentSkillID]);
 		EventManager.instance.SendEvent(EventManager.EventID.UpdateSkillRune, skillData);

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MovementEffects;
 
-public class SkillInfoUIv2 : SeniaUIBase {
+public class SkillInfoUIv2 : ZalvanoUIBase {
 	public SkillInfoItemUI[] listSkillInfoItemUI;
 
 	private SeniaCharacterData seniaCharacterData;

@@ -7,7 +7,7 @@ using MovementEffects;
 /// Popup for one unlock. Several can exist at once; UIManager.unlockUiList queues them and only the
 /// head entry is shown.
 /// </summary>
-public class SkillUnlockUI : SeniaUIBase {
+public class SkillUnlockUI : ZalvanoUIBase {
 
     private const string SKILL_ICON_PATH = "SkillUnlockIcon/";
     private const string RUNE_ICON_PATH = "RuneIcon/rune_";

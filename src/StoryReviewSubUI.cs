@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class StoryReviewSubUI : SeniaUIBase
+public class StoryReviewSubUI : ZalvanoUIBase
 {
     public StoryReviewSubUiUnit unit;
     public Transform content;
@@ -77,7 +77,7 @@ public class StoryReviewSubUI : SeniaUIBase
         {
             // Every open UI is captured before loading so the same set can be hidden during the
             // dialog and shown again in its end callback.
-            SeniaUIBase [] UIs = UIManager.instance.UIParent.GetComponentsInChildren<SeniaUIBase>();
+            ZalvanoUIBase [] UIs = UIManager.instance.UIParent.GetComponentsInChildren<ZalvanoUIBase>();
             ResourceManager.instance.LoadGameObject<DialogManager2>("Dialog/DialogManager2", comp =>
             {
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class StoryReviewUI : SeniaUIBase
+public class StoryReviewUI : ZalvanoUIBase
 {
     const string L10N_UI_MAIN_STORY_LOCK_MSG = "UI_MAIN_STORY_LOCK_MSG";
 

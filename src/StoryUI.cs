@@ -1,5 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class StoryUI : SeniaUIBase {
+public class StoryUI : ZalvanoUIBase {
 }

@@ -2,5 +2,5 @@ using UnityEngine;
 using UnityEngine.UI;
 using MovementEffects;
 
-public class SubStoryUI : SeniaUIBase {
+public class SubStoryUI : ZalvanoUIBase {
 }

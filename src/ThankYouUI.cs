@@ -1,7 +1,7 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-public class ThankYouUI : SeniaUIBase
+public class ThankYouUI : ZalvanoUIBase
 {
 
     // Use this for initialization

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Trade screen that fills a scroll list with offer rows for the selected tab.
 /// </summary>
-public class TradeUI : SeniaUIBase
+public class TradeUI : ZalvanoUIBase
 {
     private const int fontSize_big = 32;
     private const int fontSize_small = 30;

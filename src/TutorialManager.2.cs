@@ -273,8 +273,8 @@ public partial class TutorialManager : MonoBehaviour
                     EventManager.instance.SendEvent(EventManager.EventID.SettingsEnableMoonMoon, new object[] { true, true });
                     // The end time is stored as a Unix time 10 minutes ahead in UTC. For example,
                     // a UtcNow of 12:00 stores the Unix time for 12:10.
-                    long endingTime = ZalvanoPlayerData.ToUnixTime(DateTime.UtcNow.AddMinutes(10d));
-                    ZalvanoPlayerData.instance.tutorialMoonMoonEndingTime = endingTime;
+                    long endingTime = SeniaPlayerData.ToUnixTime(DateTime.UtcNow.AddMinutes(10d));
+                    SeniaPlayerData.instance.tutorialMoonMoonEndingTime = endingTime;
                     yield return Timing.WaitForSeconds(5f);
                     yield return Timing.WaitUntilDone(Timing.RunCoroutine(currentTutorialUI.UnactiveTutorialStep(false)));
                     yield return Timing.WaitForSeconds(0.2f);

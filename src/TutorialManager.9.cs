@@ -261,13 +261,13 @@ public partial class TutorialManager : MonoBehaviour
 		isTargetDead = false;
 		TargetUIloadingComplete = false;
 
-		SeniaAnalyticsManager.LogTutorial("begin", ((int)tutorialStep).ToString());
+		ZalvanoAnalyticsManager.LogTutorial("begin", ((int)tutorialStep).ToString());
 		// Begin is logged only once the UI is up. If this coroutine is stopped during UpdateStep,
 		// the tutorial is neither saved nor logged as complete.
 		yield return Timing.WaitUntilDone(Timing.RunCoroutine(UpdateStep()));
 
 		SaveTutorial(state);		
-		SeniaAnalyticsManager.LogTutorial("complete", ((int)tutorialStep).ToString());
+		ZalvanoAnalyticsManager.LogTutorial("complete", ((int)tutorialStep).ToString());
 		// NONE marks that no tutorial is active once the state has been saved.
 		tutorialStep = TUTORIAL_STEP.NONE;
     }

@@ -187,12 +187,12 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 			this.isTargetDead = false;
 			this.TargetUIloadingComplete = false;
 
-			SeniaAnalyticsManager.LogTutorial("begin", ((int)this.tutorialStep).ToString());
+			ZalvanoAnalyticsManager.LogTutorial("begin", ((int)this.tutorialStep).ToString());
 			
 			yield return Timing.WaitUntilDone(Timing.RunCoroutine(this.UpdateStep()));
 			{
 				SaveTutorial (state);
-				SeniaAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
+				ZalvanoAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
 
 				this.tutorialStep = TUTORIAL_STEP.NONE;
 			}
@@ -632,7 +632,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 			}
 			else {
 				this.SaveTutorial((TUTORIAL_STATE)tutorialStep);
-				SeniaAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
+				ZalvanoAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
 
 				this.tutorialStep = TUTORIAL_STEP.NONE;
 			}

@@ -42,8 +42,8 @@ public class WeaponChangeUI : ZalvanoInfiniteScroll
         weaponStatTable = TableManager.instance.GetLoadedTable<WeaponStatTable>("weapon_stat").dicTableData;
 
         // Copied so sorting and removing entries leave the player's own equipment list untouched.
-        List<ZalvanoEquipData> equipList = new List<ZalvanoEquipData>(ZalvanoPlayerData.instance.ListEquipData);
-        equipList.Sort(delegate(ZalvanoEquipData x, ZalvanoEquipData y)
+        List<SeniaEquipData> equipList = new List<SeniaEquipData>(SeniaPlayerData.instance.ListEquipData);
+        equipList.Sort(delegate(SeniaEquipData x, SeniaEquipData y)
         {
             // Attack = (stat atk for the level + weapon bonusAtk) * atkMod, cut to an int; for
             // example (40 + 5) * 1.5 = 67.5 shows as 67. Sorted with the highest first.
@@ -52,14 +52,14 @@ public class WeaponChangeUI : ZalvanoInfiniteScroll
             return y_atk.CompareTo(x_atk);
         });
 
-        long[] currentEquipList = ZalvanoPlayerData.instance.GetCurrentCharacterData().CurrentEquipList;
+        long[] currentEquipList = SeniaPlayerData.instance.GetCurrentCharacterData().CurrentEquipList;
 
         long currentUid = currentEquipList[currentSlotIndex];
         int currentWeaponAtk = 0;
         // A uid of 0 means the slot is empty, so every other weapon is compared against 0 attack.
         if (currentUid != 0)
         {
-            ZalvanoEquipData wrapData = equipList.Find(x => x.uid == currentUid);
+            SeniaEquipData wrapData = equipList.Find(x => x.uid == currentUid);
             currentWeaponAtk = (int)( (weaponStatTable[wrapData.level].atk + weaponTable[wrapData.id].bonusAtk) * weaponTable[wrapData.id].atkMod);
 
             // The weapon in this slot is added first, so it always sits at the top of the list,
@@ -70,7 +70,7 @@ public class WeaponChangeUI : ZalvanoInfiniteScroll
 
         for (int i = 0; i < equipList.Count; i++)
         {
-            ZalvanoEquipData wrapData = equipList[i];
+            SeniaEquipData wrapData = equipList[i];
 
             // Weapons already in another slot get SWITCH, with switchIndex set to the index of the
             // slot holding them.
@@ -109,7 +109,7 @@ public class WeaponChangeUI : ZalvanoInfiniteScroll
         }
     }
 
-    void SetItemObj(ZalvanoEquipData equipData, int slotIndex, int currentWeaponAtk, int type)
+    void SetItemObj(SeniaEquipData equipData, int slotIndex, int currentWeaponAtk, int type)
     {
         WeaponChangeUnitData data = new WeaponChangeUnitData();
         data.zalvanoEquipData = equipData;
@@ -151,7 +151,7 @@ public class WeaponChangeUI : ZalvanoInfiniteScroll
 
 public class WeaponChangeUnitData
 {
-    public ZalvanoEquipData zalvanoEquipData;
+    public SeniaEquipData zalvanoEquipData;
     public int slotIIndex;
     public int currentSlotIndex;
     public int currentWeaponAtk;

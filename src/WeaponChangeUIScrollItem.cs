@@ -44,7 +44,7 @@ public class WeaponChangeUIScrollItem : MonoBehaviour
         SWITCH = 2,
     }
 
-    public void Setup(ZalvanoEquipData data, int slotIndex, int targetIndex, int currentWeaponAtk, EquipBtnType equipBtnType)
+    public void Setup(SeniaEquipData data, int slotIndex, int targetIndex, int currentWeaponAtk, EquipBtnType equipBtnType)
     {
         this.uid = data.uid;
         this.id = data.id;
@@ -149,7 +149,7 @@ public class WeaponChangeUIScrollItem : MonoBehaviour
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 
         // Equipping marks the WEAPON_LV_UP tutorial step as saved; removing and switching do not.
-        ZalvanoPlayerData.instance.GetCurrentCharacterData().SetEquip(this.slotIndex, this.uid);
+        SeniaPlayerData.instance.GetCurrentCharacterData().SetEquip(this.slotIndex, this.uid);
         EventManager.instance.SendEvent(EventManager.EventID.ChangeWeapon);
 
         TutorialManager.instance.SaveTutorial(TutorialManager.TUTORIAL_STATE.WEAPON_LV_UP);
@@ -165,7 +165,7 @@ public class WeaponChangeUIScrollItem : MonoBehaviour
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 
         // uid 0 empties the slot, the same as the empty check in WeaponChangeUI.
-        ZalvanoPlayerData.instance.GetCurrentCharacterData().SetEquip(this.slotIndex, 0);
+        SeniaPlayerData.instance.GetCurrentCharacterData().SetEquip(this.slotIndex, 0);
         EventManager.instance.SendEvent(EventManager.EventID.ChangeWeapon);
     }
 
@@ -180,7 +180,7 @@ public class WeaponChangeUIScrollItem : MonoBehaviour
 
         // targetIndex is the slot this window was opened for; slotIndex is the slot this weapon is
         // in now.
-        ZalvanoPlayerData.instance.GetCurrentCharacterData().SwitchEquip(this.targetIndex, this.slotIndex, this.uid);
+        SeniaPlayerData.instance.GetCurrentCharacterData().SwitchEquip(this.targetIndex, this.slotIndex, this.uid);
         EventManager.instance.SendEvent(EventManager.EventID.ChangeWeapon);
     }
 }

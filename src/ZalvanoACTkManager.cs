@@ -55,8 +55,8 @@ public class ZalvanoACTkManager : MonoBehaviour
     /// </summary>
     private void OnObscuredTypeCheatingDetected()
     {
-        ZalvanoPlayerData.instance.IsCheater = true;
-        ZalvanoPlayerData.SaveToPlayerPrefs(true);
+        SeniaPlayerData.instance.IsCheater = true;
+        SeniaPlayerData.SaveToPlayerPrefs(true);
         Application.Quit();
     }
 }

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// The root objects each scene holds, with their components, as the scene files would place
+/// them (one line a root: name, components, field=value). The scene files themselves are not
+/// written; see DESIGN.md.
+/// </summary>
+public static class Scenes
+{
+    public static void Define()
+    {
+        Host.DefineScene("Bootup",
+            "UIManager  UIManager",
+            "BootupScene  BootupScene");
+        Host.DefineScene("HomeTop");
+        Host.DefineScene("Battle");
+        Host.DefineScene("Switch");
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game the way the player does: a fresh host, the scenes of player/Scenes.cs, one
+/// data folder for the test process (emptied unless a save is kept), and the game's static state
+/// of an earlier test dropped.
+/// </summary>
+public static class Game
+{
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "senia-tests-" + Environment.ProcessId);
+
+    public static void Start(string scene = "Bootup", bool keepSave = false)
+    {
+        if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+        ResetStatics();
+        Host.Start(Path.Combine(AppContext.BaseDirectory, "Assets", "Resources"), DataPath);
+        Scenes.Define();
+        Host.LoadScene(scene);
+        Host.Step();
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most the given simulated seconds.</summary>
+    public static bool RunUntil(Func<bool> condition, float seconds = 30f)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameTime)
+        {
+            if (condition()) return true;
+            Host.Step();
+        }
+        return condition();
+    }
+
+    static void ResetStatics()
+    {
+        foreach (var name in new[] { "SeniaPlayerData" })
+        {
+            var type = Type.GetType(name + ", Senia");
+            if (type == null) continue;
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+        }
+    }
+}
