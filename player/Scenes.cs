@@ -10,8 +10,8 @@ public static class Scenes
     public static void Define()
     {
         Host.DefineScene("Bootup",
-            "UIManager  UIManager",
-            "BootupScene  BootupScene");
+            "UIManager",
+            "BootupScene");
         Host.DefineScene("HomeTop");
         Host.DefineScene("Battle");
         Host.DefineScene("Switch");
