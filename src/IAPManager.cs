@@ -527,7 +527,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
         GGManager.Log("IAPManager OnPurchaseFailed");
         if (purchaseCallback != null)
         {
-            purchaseCallback(item.definition.id, item, r);
+            purchaseCallback(item.definition.id, item, (ResultCode)r);
             purchaseCallback = null;
         }
         m_PurchaseInProgress = false;

@@ -24,6 +24,7 @@ public partial class TutorialManager : MonoBehaviour
     }
     #endregion //Utility
 
+#if REPEAT
     IEnumerator<float> IEnumeratorStart(TUTORIAL_STATE state)
     {
         Debug.Log("!! TutorialManager StartTutorial ==========="+ state.ToString());
@@ -186,4 +187,5 @@ public partial class TutorialManager : MonoBehaviour
 
         tutorialStep = TUTORIAL_STEP.NONE;
     }
+#endif
 }

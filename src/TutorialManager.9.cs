@@ -106,6 +106,7 @@ public partial class TutorialManager : MonoBehaviour
 
 
 	//===Tutorial Step
+#if REPEAT
 	IEnumerator<float> TutorialStateStep(TUTORIAL_STATE state)
 	{
 		Debug.Log("!! TutorialManager StartTutorial ==========="+state.ToString());
@@ -271,4 +272,5 @@ public partial class TutorialManager : MonoBehaviour
 		// NONE marks that no tutorial is active once the state has been saved.
 		tutorialStep = TUTORIAL_STEP.NONE;
     }
+#endif
 }

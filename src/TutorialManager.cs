@@ -189,7 +189,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 
 			ZalvanoAnalyticsManager.LogTutorial("begin", ((int)this.tutorialStep).ToString());
 			
-			yield return Timing.WaitUntilDone(Timing.RunCoroutine(this.UpdateStep()));
+			yield return Timing.WaitUntilDone(Timing.RunCoroutine(this.OnStartTutorial()));
 			{
 				SaveTutorial (state);
 				ZalvanoAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
@@ -206,6 +206,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 		}
 	}
 
+#if REPEAT
 	public IEnumerator<float> UpdateStep() {
 		//업데이트 시작
 		while (this.tutorialStep != TutorialManager.TUTORIAL_STEP.NONE) {
@@ -638,6 +639,8 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 			}
 		}
 	}
+#endif
+#if REPEAT
 	/*waitNextUI - 트튜토리얼 체인지시 다음 UI 로딩 기다렸다가 튜토리얼 실행여부
 	onlyUpdateCanvas - 튜토리얼 UI 출력시 캔버스만 그림자 뜸
 	disableBtns - 튜토리얼 UI 출력시 터치 여부*/
@@ -679,6 +682,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 			yield return Timing.WaitForOneFrame;
 		}
 	}
+#endif
 
 	void OnBattleTapAttack(params object[] args) {
 		this.count++;
@@ -711,6 +715,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 		}
 	}
 
+#if REPEAT
 	IEnumerator<float> StartOpenTutorialUI(bool p_disableBtn, UnityAction p_cb = null) {
 		if (currentTutorialUI != null) {
 			yield break;
@@ -739,6 +744,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 
 		yield break;
 	}
+#endif
 
 	void OnCloseTutorialUI() {
 		if (currentTutorialUI == null) {
