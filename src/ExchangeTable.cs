@@ -72,5 +72,10 @@ public class ExchangeTable : TableBase
 			return x.tab == tab;
 		});
 	}
+
+	public List<ExchangeData> GetListDataByKey(string key)
+	{
+		return GetDataByTab(key);
+	}
 	#endregion
 }

@@ -10,6 +10,14 @@ public class ItemData {
 	public string icon;
 	public int value;
 	public string des;
+
+	/// <summary>
+	/// Item categories by value, matching ItemCategory; screens compare categories with these.
+	/// </summary>
+	public enum Category {
+		material = (int)ItemCategory.material,
+		OzarQuest,
+	}
 }
 
 /// <summary>
@@ -50,5 +58,10 @@ public class ItemTable : TableBase
 			dicTableData[data.id] = data;
 		}
 		Debug.LogFormat("Setup: ItemTable dicTableData.Count={0}", dicTableData.Count);
+	}
+
+	public Dictionary<int, ItemData> GetDicData()
+	{
+		return dicTableData;
 	}
 }

@@ -620,7 +620,7 @@ public class RankingTopUI : SeniaUIBase
             var item = dic[trialRewardData.itemids[i]];
             textRewradCounts[i].text = string.Format(countFormat, trialRewardData.counts[i].ToString());
             // Icons in categories below OzarQuest are shown at 70% scale.
-            bool needResize = item.category < (int)ItemData.Category.OzarQuest ? true : false;
+            bool needResize = (int)item.category < (int)ItemData.Category.OzarQuest ? true : false;
             ResourceManager.instance.Load(path + item.icon, (UnityEngine.Object obj) =>
             {
                 GameObject gameObject = Instantiate(obj as GameObject);

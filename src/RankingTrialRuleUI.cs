@@ -21,7 +21,7 @@ public class RankingTrialRuleUI : SeniaUIBase
     IEnumerator<float> StartSetUI()
     {
         Dictionary<int, PlatinumTrialRewardData> trialDictionary
-            = TableManager.instance.GetLoadedTable<PlatinumTrialRewardTable>("platinumTrialReward").dicTableData;
+            = TableManager.instance.GetLoadedTable<PlatinumTrialRewardTable>("platinumTrial_reward").dicTableData;
         foreach (KeyValuePair<int, PlatinumTrialRewardData> temp in trialDictionary)
         {
             // The template unit is cloned and activated, so the template itself may stay inactive

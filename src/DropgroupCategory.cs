@@ -1,0 +1,6 @@
+public enum DropgroupCategory
+{
+	weight,
+	chances,
+	cardChances,
+}

@@ -1,0 +1,6 @@
+public enum DropgroupType
+{
+	none,
+	item,
+	weapon,
+}

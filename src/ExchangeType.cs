@@ -1,0 +1,6 @@
+public enum ExchangeType
+{
+	none,
+	item,
+	weapon,
+}

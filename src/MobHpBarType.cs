@@ -1,0 +1,5 @@
+public enum MobHpBarType
+{
+	normal,
+	boss,
+}

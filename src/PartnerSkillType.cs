@@ -1,0 +1,20 @@
+public enum PartnerSkillType
+{
+	none,
+	PartnerHP,
+	PartnerSP,
+	PartnerCri,
+	PartnerReg,
+	PartnerCardDrop,
+	PartnerFireAtk,
+	PartnerIceAtk,
+	PartnerWindAtk,
+	PartnerHolyAtk,
+	PartnerDarkAtk,
+	PartnerSkill01CD,
+	PartnerSkill02CD,
+	PartnerSkill03CD,
+	PartnerSkill04CD,
+	PartnerFairySP,
+	PartnerBP,
+}

@@ -1,0 +1,6 @@
+public enum QuestCategory
+{
+	killMob,
+	clearArea,
+	characterLevel,
+}

@@ -1,0 +1,6 @@
+public enum ShopVioletDataTag
+{
+	none,
+	hot,
+	sale,
+}
