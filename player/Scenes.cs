@@ -10,8 +10,10 @@ public static class Scenes
     public static void Define()
     {
         Host.DefineScene("Bootup",
-            "UIManager",
-            "BootupScene");
+            "UIManager  UIManager",
+            "BootupScene  BootupScene",
+            "ZalvanoACTkManager  ZalvanoACTkManager",
+            "IAPManager  IAPManager");
         Host.DefineScene("HomeTop");
         Host.DefineScene("Battle");
         Host.DefineScene("Switch");

@@ -141,7 +141,7 @@ public const string TABLE_NAME = "godRealm";
 			return x.areaId == p_areaId;
 		});
 
-		return (null == data) ? true : false;
+		return (null == data) ? false : true;
     }
 	#endregion
 }

@@ -66,6 +66,6 @@ public class PlatinumTrialTable : TableBase
     {
         // Find returns the first stage in load order with this areaId, or null if there is none.
         var data = listTableData.Find(x => x.areaId == p_areaId);
-        return (null == data);
+        return (null != data);
     }
 }

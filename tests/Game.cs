@@ -17,8 +17,8 @@ public static class Game
     public static void Start(string scene = "Bootup", bool keepSave = false)
     {
         if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
-        ResetStatics();
         Host.Start(Path.Combine(AppContext.BaseDirectory, "Assets", "Resources"), DataPath);
+        ResetStatics();
         Scenes.Define();
         Host.LoadScene(scene);
         Host.Step();
@@ -37,7 +37,7 @@ public static class Game
 
     static void ResetStatics()
     {
-        foreach (var name in new[] { "SeniaPlayerData" })
+        foreach (var name in new[] { "SeniaPlayerData", "LocalizationManager" })
         {
             var type = Type.GetType(name + ", Senia");
             if (type == null) continue;
