@@ -9,18 +9,22 @@ public class ItemIconUI : MonoBehaviour
 {
     private const string PATH_ICON = "ItemIcon/";
 
-    public Image imageIcon;
+    public Transform iconPos;
     public Text textName;
     public Text textCount;
     public GameObject[] objStar;
 
     public void Setup(ItemData itemData, int count = -1, bool showName = false, bool showStar = true)
     {
-        ResourceManager.instance.Load(PATH_ICON + itemData.icon, obj =>
+        ResourceManager.instance.LoadGameObject<Transform>(PATH_ICON + itemData.icon, (icon) =>
         {
-            Texture2D texture = obj as Texture2D;
-            if (texture != null && imageIcon != null)
-                imageIcon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            // The load can finish after this icon is destroyed; the picture is then discarded.
+            if (SeniaUtility.IsNullOrDestroyed(this))
+            {
+                Destroy(icon.gameObject);
+                return;
+            }
+            icon.SetParent(iconPos, false);
         });
         textName.gameObject.SetActive(showName);
         textName.text = itemData.name;

@@ -9,7 +9,7 @@ public class WeaponIconUI : MonoBehaviour
 {
     private const string PATH_ICON = "WeaponIcon/";
 
-    public Image imageIcon;
+    public Transform iconPos;
     public Text textLevel;
     public Text textName;
     public GameObject[] objStar;
@@ -20,11 +20,15 @@ public class WeaponIconUI : MonoBehaviour
 
     public void Setup(WeaponData weaponData, int level = 0, bool showLevel = false, bool showName = false, bool showStar = true, bool showElement = false)
     {
-        ResourceManager.instance.Load(PATH_ICON + weaponData.icon, obj =>
+        ResourceManager.instance.LoadGameObject<Transform>(PATH_ICON + weaponData.icon, (icon) =>
         {
-            Texture2D texture = obj as Texture2D;
-            if (texture != null && imageIcon != null)
-                imageIcon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            // The load can finish after this icon is destroyed; the picture is then discarded.
+            if (SeniaUtility.IsNullOrDestroyed(this))
+            {
+                Destroy(icon.gameObject);
+                return;
+            }
+            icon.SetParent(iconPos, false);
         });
         textLevel.gameObject.SetActive(showLevel);
         textLevel.text = "Lv." + level;

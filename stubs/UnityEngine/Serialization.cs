@@ -63,7 +63,7 @@ namespace UnityEngine
                     throw new ArgumentException("Unknown component '" + tokens[i] + "' in line: " + line);
                 if (go.GetComponent(type) == null || type == typeof(Transform)) go.AddComponent(type);
             }
-            foreach (var c in go.m_components.ToArray()) Fill(c, 1);
+            foreach (var c in go.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
             foreach (var v in values) SetValue(go, v, line);
             return go;
         }
@@ -181,9 +181,20 @@ namespace UnityEngine
             if (c == null)
             {
                 c = child.gameObject.AddComponent(t);
+                AddDefaultChildren(c);
                 if (depth < MaxFillDepth) Fill(c, depth + 1);
             }
             return c;
+        }
+
+        /// <summary>What Unity's own UI templates put under a control: a button's label.</summary>
+        static void AddDefaultChildren(Component c)
+        {
+            if (!(c is UI.Button) || c.transform.Find("Text") != null) return;
+            var label = new GameObject("Text", true);
+            label.transform.m_parent = c.transform;
+            c.transform.m_children.Add(label.transform);
+            label.AddComponent<UI.Text>();
         }
 
         /// <summary>Fills what a saved prefab would hold in the null serialized fields of a game script.</summary>
