@@ -59,6 +59,7 @@ namespace UnityEngine
             s_operations.Clear();
             s_time = 0; s_unscaledTime = 0; s_frame = 0; s_activeScene = "";
             Time.timeScale = 1f;
+            Random.InitState(0);
             QuitRequested = false; IsPaused = false;
             ResourcesRoot = resourcesRoot;
             Application.s_persistentDataPath = persistentDataPath;
