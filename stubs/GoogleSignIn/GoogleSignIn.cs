@@ -1,6 +1,7 @@
 // Stand-in for Google Sign-In for Unity (namespace Google): signs in only the local account named by
-// the environment variable SENIA_GOOGLE_ACCOUNT; with none set, sign-in fails with status Canceled.
+// the environment variable SENIA_GOOGLE_ACCOUNT; with none set, the sign-in task ends canceled.
 using System;
+using System.Threading;
 using UnityEngine;
 
 namespace Google
@@ -48,7 +49,10 @@ namespace Google
         {
             string account = Environment.GetEnvironmentVariable(AccountVariable);
             if (string.IsNullOrEmpty(account))
-                return new MainThreadTask<GoogleSignInUser>(() => { throw new SignInException(GoogleSignInStatusCode.Canceled, "No local account (" + AccountVariable + " is not set)"); });
+            {
+                Debug.Log("GoogleSignIn: no local account (" + AccountVariable + " is not set), sign-in canceled");
+                return new MainThreadTask<GoogleSignInUser>(new CancellationToken(true));
+            }
             m_user = new GoogleSignInUser { m_account = account, IdToken = Guid.NewGuid().ToString("N") };
             var user = m_user;
             return new MainThreadTask<GoogleSignInUser>(() => user);

@@ -22,6 +22,9 @@ namespace UnityEngine
     {
         internal MainThreadTask(Func<T> result) : base(result) { RunSynchronously(TaskScheduler.Default); }
 
+        /// <summary>A canceled task (the token is already canceled).</summary>
+        internal MainThreadTask(CancellationToken canceled) : base(() => default(T), canceled) { }
+
         public new Task ContinueWith(Action<Task<T>> continuationAction)
         {
             return ContinueWith(continuationAction, CancellationToken.None, TaskContinuationOptions.None, NextFrame.Scheduler);
