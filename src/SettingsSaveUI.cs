@@ -37,7 +37,7 @@ public class SettingsSaveUI : ZalvanoUIBase
     /// </summary>
     void OnLoginResult(bool isSuccess, string msg, SeniaLoginManager.ReturnCode returnCode)
     {
-        UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
             Debug.LogError(msg);
 
@@ -47,14 +47,14 @@ public class SettingsSaveUI : ZalvanoUIBase
                 hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL");
             }
             else {
-                hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", hasColorTag: true);
+                hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", formatted: true);
             }
 
             // The return code is formatted into the hint, so a localized string may contain a {0}
             // placeholder for it.
             ui.Setup(string.Format(hintMsg, (int)returnCode));
 
-        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
         if (interConectUI != null) {
             interConectUI.OnClickCloseBtn();
@@ -77,7 +77,7 @@ public class SettingsSaveUI : ZalvanoUIBase
             textLastSaveTime.text = LocalizationManager.instance.GetString(SETTINGSUI_NO_SAVE);
         }
         else {
-            textLastSaveTime.text = LocalizationManager.instance.GetString(SETTINGSUI_LAST_SAVE, hasColorTag: true) + lastTime.ToLocalTime();
+            textLastSaveTime.text = LocalizationManager.instance.GetString(SETTINGSUI_LAST_SAVE, formatted: true) + lastTime.ToLocalTime();
         }
     }
 
@@ -86,22 +86,22 @@ public class SettingsSaveUI : ZalvanoUIBase
     {
         if (SeniaLoginManager.instance.IsLogined) {
             // 彈出是否執行確認窗
-            UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+            UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
                 ui.Setup(LocalizationManager.instance.GetString(SETTINGSUI_SAVE_CONFIRM_TITLE), LocalizationManager.instance.GetString(SETTINGSUI_SAVE_CONFIRM), delegate () {
 
                     // 檢查無網路
                     if (Application.internetReachability == NetworkReachability.NotReachable) {
                         // 提示無網路 並彈回設定UI
-                        UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui2) {
+                        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui2) {
 
                             ui2.Setup(LocalizationManager.instance.GetString("SETTINGSUI_NO_NETWORK"));
 
-                        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
                     }
                     else {
                         // 顯示讀取
-                        UIManager.instance.OpenUI<InterConectUI>(uiName: "UI/ui_inter_conect", openComplete: delegate (InterConectUI ui2) {
+                        UIManager.instance.OpenUI<InterConectUI>(uiPrefabName: "UI/ui_inter_conect", onComplete: delegate (InterConectUI ui2) {
 
                             // The overlay is kept so the result callback can close it. Every
                             // result path clears this field again, which stops a later callback
@@ -111,7 +111,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                             // 執行儲存數據
                             SeniaLoginManager.instance.SaveData(SeniaPlayerData.SaveToPlayerPrefs(false), OnSaveResult);
 
-                        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
                     }
 
                 }, delegate () {
@@ -119,7 +119,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                     Debug.Log("OnClickBtnSave: cancel");
                 });
 
-            }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+            }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
         }
         else {
             ShowNeedLoginUI();
@@ -131,36 +131,36 @@ public class SettingsSaveUI : ZalvanoUIBase
     {
         if (SeniaLoginManager.instance.IsLogined) {
             // 彈出是否執行確認窗
-            UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+            UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
-                ui.Setup(LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM_TITLE), LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM, hasColorTag: true), delegate() {
+                ui.Setup(LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM_TITLE), LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM, formatted: true), delegate() {
 
                     // 檢查無網路
                     if (Application.internetReachability == NetworkReachability.NotReachable) {
                         // 提示無網路 並彈回設定UI
-                        UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui2) {
+                        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui2) {
 
                             ui2.Setup(LocalizationManager.instance.GetString("SETTINGSUI_NO_NETWORK"));
 
-                        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
                     }
                     else {
                         // 顯示讀取
-                        UIManager.instance.OpenUI<InterConectUI>(uiName: "UI/ui_inter_conect", openComplete: delegate (InterConectUI ui2) {
+                        UIManager.instance.OpenUI<InterConectUI>(uiPrefabName: "UI/ui_inter_conect", onComplete: delegate (InterConectUI ui2) {
 
                             interConectUI = ui2;
 
                             // 執行讀取數據
                             SeniaLoginManager.instance.LoadData(OnLoadResult);
 
-                        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
                     }
                 }, delegate () {
 
                     Debug.Log("OnClickBtnLoad: cancel");
                 });
 
-            }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+            }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
         }
         else {
             ShowNeedLoginUI();
@@ -169,19 +169,19 @@ public class SettingsSaveUI : ZalvanoUIBase
 
     void ShowNeedLoginUI()
     {
-        UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
-            ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_NEED_LOGIN", hasColorTag: true), null, delegate () {
+            ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_NEED_LOGIN", formatted: true), null, delegate () {
 
                 // 連線進行登入
-                UIManager.instance.OpenUI<InterConectUI>(uiName: "UI/ui_inter_conect", openComplete: delegate (InterConectUI ui2) {
+                UIManager.instance.OpenUI<InterConectUI>(uiPrefabName: "UI/ui_inter_conect", onComplete: delegate (InterConectUI ui2) {
 
                     interConectUI = ui2;
                     // Login is started only after the overlay has opened, so OnLoginResult always
                     // has an overlay to dismiss.
                     SeniaLoginManager.instance.LoginFirebaseWithGoogle(OnLoginResult);
 
-                }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
             }, delegate () {
 
@@ -190,12 +190,12 @@ public class SettingsSaveUI : ZalvanoUIBase
                 OnClickCloseBtn();
             });
 
-        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
     }
 
     void OnSaveResult(bool isSuccess, string msg)
     {
-        UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
             if (isSuccess) {
                 ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_SAVE_SUCCESS"));
@@ -205,7 +205,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                 // localized string.
                 ui.Setup("OnSaveResult", string.Format("isSuccess={0}\nmsg={1}", isSuccess, msg));
             }
-        }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
 
         if (interConectUI != null) {
@@ -234,11 +234,11 @@ public class SettingsSaveUI : ZalvanoUIBase
             }
 
             if (data == null) {
-                UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+                UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
                     ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_LOAD_FAILED"));
 
-                }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
                 if (interConectUI != null) {
                     interConectUI.OnClickCloseBtn();
@@ -259,7 +259,7 @@ public class SettingsSaveUI : ZalvanoUIBase
 
                 Debug.LogError("進行雲端讀檔後24小時內無法再次讀檔: TotalHours=" + deltaTime.TotalHours);
 
-                UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+                UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
                     // The next allowed time is the last restore plus exactly one day, shown in
                     // local time. A restore at 10:00 local allows the next one at 10:00 the
@@ -268,7 +268,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                     var nextLoadLocalTime = lastLoadLocalTime + TimeSpan.FromDays(1d);
 
                     ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_LOAD_COOLDOWN_TITLE"),
-                        LocalizationManager.instance.GetString("SETTINGSUI_LOAD_COOLDOWN", hasColorTag: true) + nextLoadLocalTime);
+                        LocalizationManager.instance.GetString("SETTINGSUI_LOAD_COOLDOWN", formatted: true) + nextLoadLocalTime);
 
                     // 取消連線視窗
                     if (interConectUI != null) {
@@ -276,7 +276,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                         interConectUI = null;
                     }
 
-                }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+                }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
             }
             else {
@@ -296,7 +296,7 @@ public class SettingsSaveUI : ZalvanoUIBase
         }
         else {
 
-            UIManager.instance.OpenUI<CommonInfoUI>(uiName: "UI/ui_commonInfo", openComplete: delegate (CommonInfoUI ui) {
+            UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
                 // A failure with a null msg is treated as the player having no cloud save yet. Any
                 // other msg is reported as a load error.
@@ -308,7 +308,7 @@ public class SettingsSaveUI : ZalvanoUIBase
                     ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_LOAD_FAILED"));
                 }
 
-            }, effect: UIManager.TransferEffect.FADE, disableTouch: false);
+            }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
 
             if (interConectUI != null) {
                 interConectUI.OnClickCloseBtn();

@@ -320,6 +320,17 @@ public class UIManager : MonoBehaviour
         if (onComplete != null) onComplete();
     }
 
+    /// <summary>
+    /// 關閉全部UI
+    /// </summary>
+    public void CloseUI()
+    {
+        while (m_uiDataList.Count > 0)
+        {
+            CloseCurrentUI();
+        }
+    }
+
     private bool stopUseBackBtn;
     public bool StopUseBackBtn
     {
