@@ -16,6 +16,7 @@ public static class Scenes
             "IAPManager  IAPManager");
         Host.DefineScene("HomeTop");
         Host.DefineScene("Battle");
-        Host.DefineScene("Switch");
+        Host.DefineScene("Switch",
+            "SwitchScene  SwitchScene");
     }
 }
