@@ -1,0 +1,104 @@
+using System;
+using Firebase.Database;
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests
+{
+    const string Account = "SENIA_GOOGLE_ACCOUNT";
+
+    static void Boot()
+    {
+        Game.Start();
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
+    }
+
+    static void Press(string typeAndMethod, string arg = null)
+    {
+        Assert.True(HostInput.Press(typeAndMethod, arg));
+        Host.RunFor(1f);
+    }
+
+    static void Open<T>(string path) where T : Component
+    {
+        UIManager.instance.OpenUI<T>(path);
+        Host.RunFor(1f);
+    }
+
+    static void CloudLoad()
+    {
+        Press("SettingsSaveUI.OnClickBtnLoad");
+        Press("CommonInfoUI.OnClickYesBtn");
+    }
+
+    [Fact]
+    public void Login_WithNoLocalAccount_AnswersCancelled_AndClosesTheSavePage()
+    {
+        Environment.SetEnvironmentVariable(Account, null);
+        Boot();
+        Open<Transform>("UI/ui_settings");
+        Press("SettingsUI.OnClickSaveBtn");
+        Assert.Contains("Please sign in first.", HostInput.Screen());
+
+        Press("CommonInfoUI.OnClickYesBtn");
+        Assert.Contains("\"Cancelled.\"", HostInput.Screen());
+        Assert.DoesNotContain("ui_settings_save", HostInput.Screen());
+        Assert.False(SeniaLoginManager.instance.IsLogined);
+    }
+
+    [Fact]
+    public void CloudLoad_IsRefusedWithin24Hours_AndAfterwardsReplacesTheSaveAndQuits()
+    {
+        Environment.SetEnvironmentVariable(Account, "tester@example.com");
+        try
+        {
+            Boot();
+            bool signedIn = false;
+            SeniaLoginManager.instance.LoginFirebaseWithGoogle((ok, msg, code) => signedIn = ok);
+            Assert.True(Game.RunUntil(() => signedIn));
+
+            SeniaPlayerData.instance.CurrentAreaID = 7;
+            SeniaPlayerData.instance.LastLoadTime = DateTime.UtcNow.AddHours(-23).Ticks;
+            Open<SettingsSaveUI>("UI/ui_settings_save");
+            Press("SettingsSaveUI.OnClickBtnSave");
+            Press("CommonInfoUI.OnClickYesBtn");
+            Assert.Contains("\"Saved.\"", HostInput.Screen());
+            Press("CommonInfoUI.OnClickYesBtn");
+            SeniaPlayerData.instance.CurrentAreaID = 3;
+
+            CloudLoad();
+            Assert.Contains("You can load again at " + new DateTime(SeniaPlayerData.instance.LastLoadTime, DateTimeKind.Utc).AddDays(1).ToLocalTime(), HostInput.Screen());
+            Assert.False(Host.QuitRequested);
+            Assert.Equal(3, SeniaPlayerData.instance.CurrentAreaID);
+            Press("CommonInfoUI.OnClickYesBtn");
+
+            // The stored time of the last cloud load is aged; the clock is not touched.
+            var lastLoad = FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(SeniaPlayerData.instance.PlayerID).Child("LastLoadTime");
+            lastLoad.SetValueAsync(DateTime.UtcNow.AddHours(-25).Ticks);
+            CloudLoad();
+            Assert.True(Host.QuitRequested);
+            Assert.Equal(7, SeniaPlayerData.instance.CurrentAreaID);
+            Assert.True(DateTime.UtcNow - SeniaPlayerData.instance.GetLastLoadTime() < TimeSpan.FromMinutes(1));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(Account, null);
+        }
+    }
+
+    [Fact]
+    public void Language_ChangedAndClosed_GoesThroughSwitch_AndReloadsTableNames()
+    {
+        Boot();
+        Func<string> mapName = () => TableManager.instance.GetLoadedTable<AreaTable>("area").dicTableData[1].mapname;
+        Assert.Equal("Prologue", mapName());
+
+        Open<LanguageUI>("UI/ui_language");
+        Press("LanguageUI.OnClickLanguageBtn", "2");
+        Press("LanguageUI.OnClickCloseBtn");
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Switch"));
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
+        Assert.Equal("プロローグ", mapName());
+        Assert.Equal((int)Language.Japanese, PlayerPrefs.GetInt("LocalizationManager.language"));
+    }
+}
