@@ -15,7 +15,19 @@ public static class Scenes
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager");
         Host.DefineScene("HomeTop");
-        Host.DefineScene("Battle");
+        Host.DefineScene("Battle",
+            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
+            "Senia  SeniaController SeniaAnimEventReceiver",
+            "SpCoin  CoinDropout Animator active=false",
+            "DamageEffect  BattleDamageEffect Animator listNumberFont=6 active=false",
+            "ElementInhabitEffect  BattleElementInhabitEffect Animator listSpriteWeak=5 listSpriteReduce=5 active=false",
+            "BattleEffect  BattleEffect",
+            "BattleCamera  Camera ShakeCameraEventReceiver CameraBlurEventReceiver CameraFocusEventReceiver tag=BattleCamera",
+            "BattleHpSlider  BattleHpSlider textHpSub=@HpSubText animatorTextHpSub=@HpSubText",
+            "HpSubText  Text Animator",
+            "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
+            "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
+            "QuestClearUI  QuestClearUI CanvasGroup");
         Host.DefineScene("Switch");
     }
 }

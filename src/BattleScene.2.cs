@@ -260,6 +260,7 @@ public partial class BattleScene : MonoBehaviour
 		Timing.RunCoroutine(State_GotoStartPos());
 	}
 
+#if REPEAT
 	private IEnumerator<float> State_GotoStartPos()
 	{
 		// The start-position phase cannot begin while a partner attack is still running, so it
@@ -281,4 +282,5 @@ public partial class BattleScene : MonoBehaviour
 			Timing.RunCoroutine(State_ShowNextPhaseMob(true));
 		}
 	}
+#endif
 }

@@ -669,7 +669,7 @@ public partial class BattleScene : MonoBehaviour
         // 如果在 OnlyShowBossButton 狀態，才需要顯示 JumpToBoss btn
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiEnableJumpToBossBtn, SeniaPlayerData.instance.CanJumpToBossArea);
 
-        yield return Timing.WaitUntilDone(Timing.RunCoroutine(LoadRandomMobResource()));
+        yield return Timing.WaitUntilDone(Timing.RunCoroutine(State_LoadMob()));
         currentBattleMobData.mob_offset.SetActive(true);
         yield return Timing.WaitUntilDone(Timing.RunCoroutine(WaitAnimEvent(BattleAnimEvent.MobShow, 10f)));
 

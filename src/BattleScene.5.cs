@@ -8,7 +8,7 @@ using SeniaGameConfig;
 public partial class BattleScene : MonoBehaviour
 {
 
-	private IEnumerator<float> State_GotoPrevAreaPos(bool isOPMode)
+	private IEnumerator<float> State_GotoPrevAreaPos(bool isOPMode = false)
 	{
 		UpdateMobHpBar(false);
 		currentAreaID--;
@@ -337,6 +337,7 @@ public partial class BattleScene : MonoBehaviour
 		yield break;
 	}
 
+#if WARP_SKILL
 	public IEnumerator<float> State_WarpSkillAttack( int skillBtnIndex )
 	{
 		SkillData skillData = userUltraSkillDatasDic[ skillBtnIndex ];
@@ -382,7 +383,9 @@ public partial class BattleScene : MonoBehaviour
 		EventManager.instance.SendEvent( EventManager.EventID.MenuUiSetDropedWarpSkill, skillBtnIndex, skillData.rare ,locationIndex );
 		yield return Timing.WaitForOneFrame;
 	}
+#endif
 
+#if REPEAT
 	public IEnumerator<float> State_ShowNextPhaseMob(bool canAttackMob)
 	{
 		// These coroutines are started side by side and not awaited, so the dialog, fairy, effects
@@ -400,4 +403,5 @@ public partial class BattleScene : MonoBehaviour
 		isShowNextPhaseMob = false;
 		yield break;
 	}
+#endif
 }

@@ -436,6 +436,7 @@ public partial class BattleScene : MonoBehaviour
         }
     }
 
+#if REPEAT
     /// <summary>
     /// The same timing as WaitAnimDelayHit, but it posts a fake anim event with no break check, so
     /// it fires even after a chain interrupts the skill.
@@ -450,4 +451,5 @@ public partial class BattleScene : MonoBehaviour
         }
         receivedAnimAtkEvent.Add(animEvent);
     }
+#endif
 }

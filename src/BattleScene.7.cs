@@ -280,7 +280,7 @@ public partial class BattleScene : MonoBehaviour
         yield break;
     }
 
-    private IEnumerator<float> StartCountdownAdsChest()
+    private IEnumerator<float> StartImageFadeInOutEffect()
     {
         this.imageFadeinout.gameObject.SetActive(true);
         yield return Timing.WaitForSeconds(5.2f);
@@ -288,7 +288,7 @@ public partial class BattleScene : MonoBehaviour
         yield break;
     }
 
-    private IEnumerator<float> State_CountdownAdsChestWhenEnterBattle()
+    private IEnumerator<float> StartCountdownAdsChest()
     {
         // A saved remaining wait is read once and then deleted, so it resumes the countdown only
         // for the next entry into battle.
@@ -313,8 +313,7 @@ public partial class BattleScene : MonoBehaviour
             this.currentAdsWaitTime -= 1f;
         }
 
-        // At level 10 or above a chest drop is flagged; below that only the 5.2-second fade image
-        // is shown.
+        // At level 10 or above a chest drop is flagged; below that the countdown starts over.
         if (SeniaPlayerData.instance.GetCurrentCharacterData().Level >= 10)
         {
             this.dropAdsChest = true;

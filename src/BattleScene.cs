@@ -367,7 +367,7 @@ public partial class BattleScene : MonoBehaviour
             // IsValid stops a second auto-attack coroutine from starting on repeated taps;
             // OnReleaseTapAttack kills it and resets the handle.
             if(!coroutineAutoAttackMob.IsValid) {
-                coroutineAutoAttackMob = Timing.RunCoroutine(StartAutoAttackMob());
+                coroutineAutoAttackMob = Timing.RunCoroutine(Coroutine_StartQuest4Attack_TapToStart());
             }
         }
         if(!canAttackMob || isShowMobDie || isPause) {
@@ -644,7 +644,7 @@ public partial class BattleScene : MonoBehaviour
                     // The regen coroutine is killed before restarting so a rune change never
                     // leaves two running.
                     Timing.KillCoroutines(coroutineStartRevertMp);
-                    coroutineStartRevertMp = Timing.RunCoroutine(StartRevertMp((int)skillData.rune_value));             
+                    coroutineStartRevertMp = Timing.RunCoroutine(State_CharacterRevertMP((int)skillData.rune_value));             
                 }
                 else {
                     characterControllerBase.MaxTp = CharacterControllerBase.DEFAULT_MAX_TP;
@@ -756,7 +756,7 @@ public partial class BattleScene : MonoBehaviour
     void ChangeToHomeTopScene()
     {
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiCloseAllSub);
-        Timing.RunCoroutine(StartChangeScene("HomeTop"));
+        Timing.RunCoroutine(ToChapterBattleSceneLoadingCoroutine("HomeTop"));
     }
 
     static readonly int HASH_ANIM_COIN_0 = Animator.StringToHash("anim_coin_0");

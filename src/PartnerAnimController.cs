@@ -25,7 +25,7 @@ public class PartnerAnimController : MonoBehaviour
 		animator.Play(HASH_PARTNER_ATK, 0, 0f);
 	}
 
-	public void Run(bool enable)
+	public void Run(bool enable = true)
 	{
 		if (enable)
 		{

@@ -88,7 +88,7 @@ public class RankingManager : MonoBehaviour {
     /// Only switches to END. The clear bonus and the score UI come on the loop's next tick, up to
     /// one second later.
     /// </summary>
-    public void UnRegisterEvent(bool p_isClear) {
+    public void UnRegisterEvent(bool p_isClear = true) {
         isClear = p_isClear;
 
         SoundManager.instance.PlayJungle("questClear");

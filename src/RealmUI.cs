@@ -11,7 +11,7 @@ public class RealmUI : ZalvanoUIBase {
     private const string UI_ITEMICON = "ItemIcon/ui_itemicon";
     private const string UI_BATTLE = "Battle/";
 
-    public enum AnimatorState { FIND, DEFAULT }
+    public enum AnimatorState { FIND, DEFAULT, ENTRY }
     private const int REWARD_MAX = 3;
     private AnimatorState m_state = AnimatorState.DEFAULT;
     public RealmItemIcon[] realmItemIcons = new RealmItemIcon[3];

@@ -92,6 +92,7 @@ namespace UnityEngine
                 if (string.IsNullOrWhiteSpace(line)) continue;
                 built.Add(Serialization.BuildFromLine(line, false));
             }
+            Serialization.Link(built);
             foreach (var go in built) MakeLive(go, null);
         }
 

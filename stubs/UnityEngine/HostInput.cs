@@ -121,6 +121,8 @@ namespace UnityEngine
             if (slider != null) return "[slider " + slider.value.ToString("0.##") + "]";
             var toggle = c as Toggle;
             if (toggle != null) return toggle.isOn ? "[on]" : "[off]";
+            var animator = c as Animator;
+            if (animator != null) return animator.CurrentStateName.Length == 0 ? null : "[anim " + animator.CurrentStateName + "]";
             var image = c as Image;
             if (image != null && image.fillAmount < 1f) return "[fill " + image.fillAmount.ToString("0.##") + "]";
             return null;

@@ -144,6 +144,15 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>A blank asset of an art type (Sprite, Font, ...), as a listed placeholder gives.</summary>
+        internal static Object Blank(Type type, string name)
+        {
+            var asset = type == typeof(Sprite) ? Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f))
+                : (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+
         public static Object Load(string path) { return LoadAsset(path, null); }
 
         public static T Load<T>(string path) where T : Object { return (T)LoadAsset(path, typeof(T)); }

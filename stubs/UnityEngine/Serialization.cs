@@ -86,10 +86,20 @@ namespace UnityEngine
                 if (compName != null && c.GetType().Name != compName) continue;
                 var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == key);
                 if (f == null) continue;
+                if (value.StartsWith("@"))
+                {
+                    RemoveChild(c, f);
+                    var owner = c; var field = f; string target = value.Substring(1);
+                    s_links.Add(roots =>
+                    {
+                        var go2 = roots.First(r => r.name == target);
+                        field.SetValue(owner, field.FieldType == typeof(GameObject) ? go2 : (object)go2.GetComponent(field.FieldType));
+                    });
+                    return;
+                }
                 if (value == "-")
                 {
-                    var child = c.transform.Find(f.Name);
-                    if (child != null) { child.m_parent.m_children.Remove(child); child.gameObject.m_destroyed = true; }
+                    RemoveChild(c, f);
                     f.SetValue(c, null);
                     return;
                 }
@@ -103,6 +113,21 @@ namespace UnityEngine
                 return;
             }
             throw new ArgumentException("No serialized field '" + key + "' in line: " + line);
+        }
+
+        static readonly List<Action<List<GameObject>>> s_links = new List<Action<List<GameObject>>>();
+
+        /// <summary>Points the "field=@Root" values of the lines just built at those roots of the scene.</summary>
+        internal static void Link(List<GameObject> roots)
+        {
+            foreach (var link in s_links) link(roots);
+            s_links.Clear();
+        }
+
+        static void RemoveChild(Component c, FieldInfo f)
+        {
+            var child = c.transform.Find(f.Name);
+            if (child != null) { child.m_parent.m_children.Remove(child); child.gameObject.m_destroyed = true; }
         }
 
         internal static object Parse(Type t, string value)
@@ -125,7 +150,7 @@ namespace UnityEngine
         static bool IsObjectCollection(Type t)
         {
             Type e = ElementType(t);
-            return e != null && (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e));
+            return e != null && (e == typeof(GameObject) || typeof(Object).IsAssignableFrom(e));
         }
 
         static Type ElementType(Type t)
@@ -139,7 +164,9 @@ namespace UnityEngine
         {
             Type e = ElementType(f.FieldType);
             var items = new List<object>();
-            for (int i = 0; i < count; i++) items.Add(MakeChild(owner, f.Name + i, e, 1));
+            for (int i = 0; i < count; i++)
+                items.Add(e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) ? MakeChild(owner, f.Name + i, e, 1)
+                    : (object)Resources.Blank(e, f.Name + i));
             return MakeCollection(f.FieldType, items);
         }
 
