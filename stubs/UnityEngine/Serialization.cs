@@ -78,6 +78,27 @@ namespace UnityEngine
                 case "layer": go.layer = int.Parse(value); return;
                 case "active": go.m_activeSelf = bool.Parse(value); return;
             }
+            // "field.rest=value" sets rest on what a root field refers to (on each element of a list),
+            // and "field=+Comp" adds a component there: what a saved prefab holds deeper down.
+            int first = key.IndexOf('.');
+            string head = first > 0 ? key.Substring(0, first) : key;
+            if ((first > 0 || value.StartsWith("+")) && !go.m_components.Any(x => x.GetType().Name == head))
+                foreach (var c in go.m_components)
+                {
+                    var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == head);
+                    if (f == null) continue;
+                    object v = f.GetValue(c);
+                    foreach (var o in ElementType(f.FieldType) != null ? ((IEnumerable)v).Cast<object>() : new[] { v })
+                    {
+                        var target = o as GameObject ?? (o as Component)?.gameObject;
+                        if (target == null) continue;
+                        if (first > 0) { SetValue(target, key.Substring(first + 1) + "=" + value, line); continue; }
+                        var added = target.AddComponent(FindType(value.Substring(1)));
+                        AddDefaultChildren(added);
+                        Fill(added, 2);
+                    }
+                    return;
+                }
             string compName = null;
             int dot = key.LastIndexOf('.');
             if (dot > 0) { compName = key.Substring(0, dot); key = key.Substring(dot + 1); }
@@ -93,10 +114,18 @@ namespace UnityEngine
                     f.SetValue(c, null);
                     return;
                 }
-                int count;
-                if (IsObjectCollection(f.FieldType) && int.TryParse(value, out count))
+                if (IsObjectCollection(f.FieldType))
                 {
-                    f.SetValue(c, MakeChildren(c, f, count));
+                    f.SetValue(c, MakeChildren(c, f, value));
+                    return;
+                }
+                var ev = f.GetValue(c) as Events.UnityEventBase;
+                if (ev != null)
+                {
+                    int d = value.LastIndexOf('.');
+                    Component target = null;
+                    for (Transform t = go.transform; t != null && target == null; t = t.parent) target = t.gameObject.GetComponent(FindType(value.Substring(0, d)));
+                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = value.Substring(d + 1) });
                     return;
                 }
                 f.SetValue(c, Parse(f.FieldType, value));
@@ -125,7 +154,7 @@ namespace UnityEngine
         static bool IsObjectCollection(Type t)
         {
             Type e = ElementType(t);
-            return e != null && (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e));
+            return e != null && typeof(Object).IsAssignableFrom(e);
         }
 
         static Type ElementType(Type t)
@@ -135,11 +164,15 @@ namespace UnityEngine
             return null;
         }
 
-        static object MakeChildren(Component owner, FieldInfo f, int count)
+        /// <summary>"N": N children (N blank assets for a list of sprites ...); "A,B,...": one child a component type.</summary>
+        static object MakeChildren(Component owner, FieldInfo f, string value)
         {
             Type e = ElementType(f.FieldType);
+            int count;
+            Type[] types = int.TryParse(value, out count) ? Enumerable.Repeat(e, count).ToArray() : value.Split(',').Select(FindType).ToArray();
             var items = new List<object>();
-            for (int i = 0; i < count; i++) items.Add(MakeChild(owner, f.Name + i, e, 1));
+            for (int i = 0; i < types.Length; i++)
+                items.Add(e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) ? MakeChild(owner, f.Name + i, types[i], 1) : Activator.CreateInstance(types[i]));
             return MakeCollection(f.FieldType, items);
         }
 
