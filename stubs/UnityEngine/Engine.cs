@@ -428,7 +428,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { }
     }
 
-    // -------------------------------------------------------------------- Android bridge (logged)
+    // -------------------------------------------------------------------- Android bridge (logged; channel billing: stubs/ChannelBilling)
 
     public class AndroidJavaObject : IDisposable
     {
@@ -436,7 +436,7 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { m_className = className; }
         public void Call(string methodName, params object[] args) { Debug.Log("AndroidJava: " + m_className + "." + methodName); }
         public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default(T); }
-        public void CallStatic(string methodName, params object[] args) { Debug.Log("AndroidJava: " + m_className + "." + methodName + "(" + string.Join(", ", args) + ")"); }
+        public void CallStatic(string methodName, params object[] args) { if (!ChannelBilling.StandInChannelBilling.CallStatic(m_className, methodName, args)) Debug.Log("AndroidJava: " + m_className + "." + methodName + "(" + string.Join(", ", args) + ")"); }
         public T CallStatic<T>(string methodName, params object[] args) { CallStatic(methodName, args); return default(T); }
         public T GetStatic<T>(string fieldName) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_className + "." + fieldName) : default(T); }
         public void Dispose() { }
