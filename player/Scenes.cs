@@ -14,8 +14,8 @@ public static class Scenes
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager");
-        Host.DefineScene("HomeTop");
-        Host.DefineScene("Battle");
+        Host.DefineScene("HomeTop", "ui_menu_v3  MenuUI MenuUIPurchase");
+        Host.DefineScene("Battle", "ui_menu_v3  MenuUI MenuUIPurchase");
         Host.DefineScene("Switch");
     }
 }

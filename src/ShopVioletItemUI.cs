@@ -59,6 +59,7 @@ public class ShopVioletItemUI : MonoBehaviour {
 	public void OnCLickItemBtn() {
 		SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 		Debug.Log("!$! --InitiatePurchase-------" + _product.definition.id);
+		MenuUIPurchase.purchaseCallback = PurchaseCallback;
 		new AndroidJavaClass("org.roid.purchase.PurchaseHelper").CallStatic("setPurchaseObject", "ui_menu_v3");
 		new AndroidJavaClass("org.roid.purchase.PurchaseHelper").CallStatic("setPurchaseFunction", "budanSuccess");
 		new AndroidJavaClass("org.roid.oms.billing.OMSBillingManager").CallStatic("payNew", _product.definition.id);
