@@ -14,8 +14,10 @@ public static class Scenes
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager");
-        Host.DefineScene("HomeTop");
+        Host.DefineScene("HomeTop",
+            "ui_menu_v3  MenuUI MenuUIPurchase");
         Host.DefineScene("Battle",
+            "ui_menu_v3  MenuUI MenuUIPurchase",
             "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
             "Senia  SeniaController SeniaAnimEventReceiver",
             "SpCoin  CoinDropout Animator active=false",
