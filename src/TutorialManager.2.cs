@@ -362,6 +362,7 @@ public partial class TutorialManager : MonoBehaviour
             // The flag is cleared before the step changes. A loading signal from the old UI
             // arriving later still counts, so this must come first.
             TargetUIloadingComplete = false;
+            TargetUIState = TARGET_UI_STATE.WAIT_LOAD;
         }
         // Input is blocked while the step changes. isClear is reset so the loop does not advance
         // twice on the same clear.
@@ -390,6 +391,7 @@ public partial class TutorialManager : MonoBehaviour
 			}
 			// 코루틴 타임 아웃을 꺼준다
 			Timing.KillCoroutines(coroutineOnStartTimeOut);
+			TargetUIState = TARGET_UI_STATE.NONE;
 		}
 
 		// OnStart

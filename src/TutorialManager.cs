@@ -9,6 +9,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 	private const string L10N_TUTO_END_RATING = "TUTO_END_RATING";
 	private const string AndroidRatingURI = "http://play.google.com/store/apps/details?id={0}";
 	private const string iOSRatingURL = "itms-apps://itunes.apple.com/app/idAPP_STORE_ID";
+	private const string IOSRatingURI = "itms-apps://itunes.apple.com/app/id{0}";
 
 	private static TutorialManager m_instance;
 	public static TutorialManager instance {
@@ -22,6 +23,9 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 	}
 	public TUTORIAL_STEP tutorialStep = TUTORIAL_STEP.NONE;
 	public bool TargetUIloadingComplete = false;
+	public static bool IS_TUTORIAL;
+	public enum TARGET_UI_STATE { NONE, WAIT_LOAD }
+	public TARGET_UI_STATE TargetUIState;
 	private TutorialUI currentTutorialUI = null;
 
 	int count = 0;
@@ -186,6 +190,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 			this.isClear = false;
 			this.isTargetDead = false;
 			this.TargetUIloadingComplete = false;
+			IS_TUTORIAL = true;
 
 			ZalvanoAnalyticsManager.LogTutorial("begin", ((int)this.tutorialStep).ToString());
 			
@@ -195,6 +200,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 				ZalvanoAnalyticsManager.LogTutorial("complete", ((int)this.tutorialStep).ToString());
 
 				this.tutorialStep = TUTORIAL_STEP.NONE;
+				IS_TUTORIAL = false;
 			}
 		}
 	}
@@ -710,9 +716,7 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 	}
 
 	IEnumerator<float> StartWaitPlayerCloseUI() {
-		while(isWaitingPlayerCloseUI) {
-			yield return Timing.WaitForOneFrame;
-		}
+		yield return Timing.WaitUntilDone(Timing.RunCoroutine(WaitPlayerCloseUI()));
 	}
 
 #if REPEAT

@@ -8,17 +8,18 @@ using UnityEngine;
 /// <summary>
 /// Starts the game the way the player does: a fresh host, the scenes of player/Scenes.cs, one
 /// data folder for the test process (emptied unless a save is kept), and the game's static state
-/// of an earlier test dropped.
+/// of an earlier test dropped; tutorials stay off unless a test asks for them.
 /// </summary>
 public static class Game
 {
     public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "senia-tests-" + Environment.ProcessId);
 
-    public static void Start(string scene = "Bootup", bool keepSave = false)
+    public static void Start(string scene = "Bootup", bool keepSave = false, bool tutorials = false)
     {
         if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         Host.Start(Path.Combine(AppContext.BaseDirectory, "Assets", "Resources"), DataPath);
         ResetStatics();
+        SeniaDefineScriptableObject.instance.IgnoreTutorial = !tutorials;
         Scenes.Define();
         Host.LoadScene(scene);
         Host.Step();

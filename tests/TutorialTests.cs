@@ -1,0 +1,33 @@
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests
+{
+    static BattleScene Scene { get { return Object.FindObjectOfType<BattleScene>(); } }
+    static TutorialUI Ui { get { return Object.FindObjectOfType<TutorialUI>(); } }
+    static bool Done(TutorialManager.TUTORIAL_STATE state) { return SeniaPlayerData.instance.ListTutorialFlag.Contains((int)state); }
+
+    [Fact]
+    public void Attack_ShowsItsText_AdvancesWithTaps_IsRecorded_AndDoesNotStartAgain()
+    {
+        Game.Start(tutorials: true);
+        Assert.True(Game.RunUntil(() => Ui != null && Ui.tutoText.text == "Tap the enemy to attack!", 60f));
+        Assert.True(Ui.rectArrow.gameObject.activeSelf);
+        bool secondStep = false;
+        for (int i = 0; i < 600 && !Done(TutorialManager.TUTORIAL_STATE.ATTACK); i++)
+        {
+            Scene.OnClickTapAttack();
+            Game.RunUntil(() => false, 1f);
+            secondStep |= Ui != null && Ui.tutoText.text == "Great! Keep attacking to defeat it.";
+        }
+        Assert.True(secondStep);
+        Assert.True(Done(TutorialManager.TUTORIAL_STATE.ATTACK));
+        Assert.True(Game.RunUntil(() => Ui == null, 2f));
+        SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID = 1;
+        SeniaPlayerData.SaveToPlayerPrefs();
+
+        Game.Start(keepSave: true, tutorials: true);
+        Assert.True(Game.RunUntil(() => Scene != null && Object.FindObjectOfType<BattleMobData>() != null, 60f));
+        Assert.False(Game.RunUntil(() => Ui != null, 10f));
+    }
+}
