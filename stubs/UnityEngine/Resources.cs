@@ -1,10 +1,12 @@
 // Stand-in for Unity's Resources and asset types. Assets come from Host.ResourcesRoot
 // (Assets/Resources next to the binaries): a .csv/.txt/.json/.bytes file is a TextAsset (or a
 // ScriptableObject when one is asked for), and prefabs.txt lists prefabs and blank art, one line
-// each ("path  Component ..." or "path  Sprite"); a path ending in "/*" stands for every name below it.
+// each ("path  Component ..." or "path  Sprite"); a path ending in "/*" stands for every name below it,
+// and a line for "prefab/child/..." gives that child of the prefab its components and values.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -138,7 +140,7 @@ namespace UnityEngine
                 case "AudioClip": asset = new AudioClip(); break;
                 case "Material": asset = new Material((Shader)null); break;
                 case "Font": asset = new Font(); break;
-                default: asset = Serialization.BuildFromLine(line, true); break;
+                default: asset = Serialization.BuildFromLine(line, true, s_lines.Where(kv => kv.Key.StartsWith(path + "/") && !kv.Key.EndsWith("/*")).Select(kv => kv.Value)); break;
             }
             asset.name = name;
             return asset;

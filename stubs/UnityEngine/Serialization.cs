@@ -46,14 +46,39 @@ namespace UnityEngine
         // ------------------------------------------------------------------ building from a line
 
         /// <summary>
-        /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false".
+        /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false"
+        /// (field=self: the component of the field's type on the object itself).
         /// The name may be a path; the object is named after its last part. Built as an asset.
+        /// Lines for paths below it ("path/child/...  Comp ...") first give those children their
+        /// components and values, so the fields named after them find them.
         /// </summary>
-        internal static GameObject BuildFromLine(string line, bool isPrefab)
+        internal static GameObject BuildFromLine(string line, bool isPrefab, IEnumerable<string> childLines = null)
+        {
+            string path = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)[0];
+            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+            foreach (var cl in (childLines ?? new string[0]).OrderByDescending(l => l.Split(' ', '\t')[0].Count(ch => ch == '/')))
+            {
+                Transform t = go.transform;
+                foreach (var part in cl.Split(' ', '\t')[0].Substring(path.Length + 1).Split('/'))
+                {
+                    Transform next = t.Find(part);
+                    if (next == null)
+                    {
+                        next = new GameObject(part, true).transform;
+                        next.m_parent = t;
+                        t.m_children.Add(next);
+                    }
+                    t = next;
+                }
+                Apply(t.gameObject, cl);
+            }
+            Apply(go, line);
+            return go;
+        }
+
+        static void Apply(GameObject go, string line)
         {
             var tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            string path = tokens[0];
-            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
             var values = new List<string>();
             for (int i = 1; i < tokens.Length; i++)
             {
@@ -65,7 +90,6 @@ namespace UnityEngine
             }
             foreach (var c in go.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
             foreach (var v in values) SetValue(go, v, line);
-            return go;
         }
 
         static void SetValue(GameObject go, string assignment, string line)
@@ -86,6 +110,12 @@ namespace UnityEngine
                 if (compName != null && c.GetType().Name != compName) continue;
                 var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == key);
                 if (f == null) continue;
+                if (value == "self" && typeof(Component).IsAssignableFrom(f.FieldType))
+                {
+                    SetValue(go, (compName == null ? "" : compName + ".") + key + "=-", line);
+                    f.SetValue(c, go.GetComponent(f.FieldType));
+                    return;
+                }
                 if (value == "-")
                 {
                     var child = c.transform.Find(f.Name);
@@ -125,7 +155,7 @@ namespace UnityEngine
         static bool IsObjectCollection(Type t)
         {
             Type e = ElementType(t);
-            return e != null && (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e));
+            return e != null && (e == typeof(GameObject) || e == typeof(Sprite) || typeof(Component).IsAssignableFrom(e));
         }
 
         static Type ElementType(Type t)
@@ -139,7 +169,8 @@ namespace UnityEngine
         {
             Type e = ElementType(f.FieldType);
             var items = new List<object>();
-            for (int i = 0; i < count; i++) items.Add(MakeChild(owner, f.Name + i, e, 1));
+            for (int i = 0; i < count; i++)
+                items.Add(e == typeof(Sprite) ? Sprite.Create(new Texture2D(64, 64) { name = f.Name + i }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f)) : MakeChild(owner, f.Name + i, e, 1));
             return MakeCollection(f.FieldType, items);
         }
 
@@ -187,9 +218,16 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>What Unity's own UI templates put under a control: a button's label.</summary>
+        /// <summary>What Unity's own UI templates put on and under a control: a button's image and label, a
+        /// dropdown's label, a scroll view's Viewport/Content.</summary>
         static void AddDefaultChildren(Component c)
         {
+            var scroll = c as UI.ScrollRect;
+            if (scroll != null && scroll.m_Content == null)
+                scroll.m_Content = (RectTransform)MakeChild((Component)MakeChild(c, "Viewport", typeof(RectTransform), 1), "Content", typeof(RectTransform), 1);
+            var dropdown = c as UI.Dropdown;
+            if (dropdown != null && dropdown.m_CaptionText == null) dropdown.m_CaptionText = (UI.Text)MakeChild(c, "Label", typeof(UI.Text), 1);
+            if (c is UI.Button && c.GetComponent<UI.Graphic>() == null) c.gameObject.AddComponent<UI.Image>();
             if (!(c is UI.Button) || c.transform.Find("Text") != null) return;
             var label = new GameObject("Text", true);
             label.transform.m_parent = c.transform;
