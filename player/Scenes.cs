@@ -14,8 +14,10 @@ public static class Scenes
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager");
-        Host.DefineScene("HomeTop");
-        Host.DefineScene("Battle");
+        Host.DefineScene("HomeTop",
+            "MenuUI  MenuUI");
+        Host.DefineScene("Battle",
+            "MenuUI  MenuUI");
         Host.DefineScene("Switch");
     }
 }

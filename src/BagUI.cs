@@ -243,7 +243,7 @@ public class BagUI : ZalvanoUIBase
         SetInteractable(false);
         
         Dictionary<int, ItemData> itemTable = TableManager.instance.GetLoadedTable<ItemTable>(ItemTable.TABLE_NAME).GetDicData();
-        Dictionary<int, int> itemAmountList = SeniaPlayerData.instance.ListItemData;
+        Dictionary<int, int> itemAmountList = SeniaPlayerData.instance.DicItemData;
 
         foreach (KeyValuePair<int, int> item in itemAmountList)
         {

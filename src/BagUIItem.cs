@@ -51,6 +51,11 @@ public class BagUIItem : MonoBehaviour
         StartCreateItemIcon();
     }
 
+    public void Setup(ItemData itemData, int itemCount)
+    {
+        Setup(itemData.id, itemCount);
+    }
+
     private void StartCreateWeaponIcon()
     {
         // Loads asynchronously; the placeholder image stays until the callback runs.

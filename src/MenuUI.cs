@@ -9,6 +9,7 @@ public class MenuUI : MonoBehaviour
     private GameObject uiStory;
     private GameObject uiShop;
     private GameObject uiSetting;
+    private GameObject uiPartner;
 
     // Use this for initialization
     void Start()
@@ -28,6 +29,8 @@ public class MenuUI : MonoBehaviour
         UIManager.instance.CloseUI(uiStory, null, UIManager.TransferEffect.FADE);
         UIManager.instance.CloseUI(uiShop, null, UIManager.TransferEffect.FADE);
         UIManager.instance.CloseUI(uiSetting, null, UIManager.TransferEffect.FADE);
+        if (uiPartner != null) uiPartner.GetComponent<PartnerUI>().Close();
+        UIManager.instance.CloseUI(uiPartner, null, UIManager.TransferEffect.FADE);
     }
 
     /// <summary>
@@ -82,6 +85,11 @@ public class MenuUI : MonoBehaviour
         if (uiEquip == null)
         {
             CloseAllSubMenuUI();
+            UIManager.instance.OpenUI<EquipUI>("UI/ui_equip", ui =>
+            {
+                uiEquip = ui.gameObject;
+                ui.Open();
+            }, UIManager.TransferEffect.FADE, false);
         }
         else
         {
@@ -117,6 +125,10 @@ public class MenuUI : MonoBehaviour
         if (uiShop == null)
         {
             CloseAllSubMenuUI();
+            UIManager.instance.OpenUI<Transform>("UI/ui_shop", ui =>
+            {
+                uiShop = ui.gameObject;
+            }, UIManager.TransferEffect.FADE, false);
         }
         else
         {
@@ -127,5 +139,49 @@ public class MenuUI : MonoBehaviour
 
     public void OnClickSetting()
     {
+        // 先關再開
+        if (uiSetting == null)
+        {
+            CloseAllSubMenuUI();
+            UIManager.instance.OpenUI<Transform>("UI/ui_settings", ui =>
+            {
+                uiSetting = ui.gameObject;
+            }, UIManager.TransferEffect.FADE, false);
+        }
+        else
+        {
+            UIManager.instance.CloseCurrentUI(null, UIManager.TransferEffect.FADE);
+            uiSetting = null;
+        }
+    }
+
+    public void OnClickPartner()
+    {
+        // 先關再開
+        if (uiPartner == null)
+        {
+            CloseAllSubMenuUI();
+            UIManager.instance.OpenUI<PartnerUI>("UI/ui_partner", ui =>
+            {
+                uiPartner = ui.gameObject;
+                ui.Open();
+            }, UIManager.TransferEffect.FADE, false);
+        }
+        else
+        {
+            CloseAllSubMenuUI();
+            uiPartner = null;
+        }
+    }
+
+    public void OnClickBag()
+    {
+        CloseAllSubMenuUI();
+        UIManager.instance.OpenUI<BagUI>("UI/ui_bag", null, UIManager.TransferEffect.FADE, false);
+    }
+
+    public void OnClickOfflineReward()
+    {
+        UIManager.instance.OpenUI<OfflineRewardUI>("UI/ui_offline_reward", null, UIManager.TransferEffect.FADE, false);
     }
 }

@@ -22,6 +22,9 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 	}
 	public TUTORIAL_STEP tutorialStep = TUTORIAL_STEP.NONE;
 	public bool TargetUIloadingComplete = false;
+	public static bool IS_TUTORIAL;
+	public enum TARGET_UI_STATE { NONE, WAIT_LOAD }
+	public TARGET_UI_STATE TargetUIState;
 	private TutorialUI currentTutorialUI = null;
 
 	int count = 0;
