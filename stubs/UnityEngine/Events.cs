@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityEvent keeps the listeners code adds (runtime listeners
-// are not serialized, so Instantiate does not copy them, as in Unity).
+// are not serialized, so Instantiate does not copy them, as in Unity) and the persistent calls a
+// prefab line gives it (copied, with their targets, as in Unity).
 using System;
 using System.Collections.Generic;
 
@@ -14,8 +15,16 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] internal readonly List<Delegate> m_listeners = new List<Delegate>();
+        // Persistent calls, as a saved prefab holds them: a target and a method with no argument.
+        [SerializeField] internal List<Object> m_PersistentTargets = new List<Object>();
+        [SerializeField] internal List<string> m_PersistentMethods = new List<string>();
         public void RemoveAllListeners() { m_listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
+        public int GetPersistentEventCount() { return m_PersistentTargets.Count; }
+        internal void InvokePersistent()
+        {
+            for (int i = 0; i < m_PersistentTargets.Count; i++)
+                if (m_PersistentTargets[i] != null) m_PersistentTargets[i].GetType().GetMethod(m_PersistentMethods[i], Type.EmptyTypes).Invoke(m_PersistentTargets[i], null);
+        }
         internal void InvokeAll(params object[] args)
         {
             foreach (var d in m_listeners.ToArray()) d.DynamicInvoke(args);
@@ -28,7 +37,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-        public void Invoke() { foreach (var d in m_listeners.ToArray()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(); foreach (var d in m_listeners.ToArray()) ((UnityAction)d)(); }
     }
 
     [Serializable]

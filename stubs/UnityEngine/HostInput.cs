@@ -23,13 +23,21 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The topmost (last drawn) active object with this name that carries T.</summary>
+        /// <summary>The topmost (last drawn) active object with this name (or this end of its path,
+        /// "parent/name") that carries T.</summary>
         static T FindTop<T>(string name) where T : Component
         {
             T found = null;
             foreach (var go in Host.AllObjects(false))
             {
-                if (go.name != name) continue;
+                Transform t = go.transform;
+                bool match = true;
+                foreach (var part in name.Split('/').Reverse())
+                {
+                    if (t == null || t.name != part) { match = false; break; }
+                    t = t.parent;
+                }
+                if (!match) continue;
                 var c = go.GetComponent<T>();
                 if (c != null) found = c;
             }

@@ -47,16 +47,19 @@ namespace UnityEngine
 
         /// <summary>
         /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false"
-        /// (field=self: the component of the field's type on the object itself).
+        /// (field=self: the component of the field's type on the object itself; event=Type.Method: a
+        /// persistent call on the nearest component of that type, as a button's OnClick holds it).
         /// The name may be a path; the object is named after its last part. Built as an asset.
-        /// Lines for paths below it ("path/child/...  Comp ...") first give those children their
-        /// components and values, so the fields named after them find them.
+        /// Lines for paths below it ("path/child/...  Comp ...") give those children their components
+        /// and values; every component is added before any field is filled, so the fields named
+        /// after those children find them.
         /// </summary>
         internal static GameObject BuildFromLine(string line, bool isPrefab, IEnumerable<string> childLines = null)
         {
             string path = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)[0];
             var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
-            foreach (var cl in (childLines ?? new string[0]).OrderByDescending(l => l.Split(' ', '\t')[0].Count(ch => ch == '/')))
+            var objects = new List<KeyValuePair<GameObject, string>> { new KeyValuePair<GameObject, string>(go, line) };
+            foreach (var cl in (childLines ?? new string[0]).OrderBy(l => l.Split(' ', '\t')[0].Count(ch => ch == '/')))
             {
                 Transform t = go.transform;
                 foreach (var part in cl.Split(' ', '\t')[0].Substring(path.Length + 1).Split('/'))
@@ -70,13 +73,18 @@ namespace UnityEngine
                     }
                     t = next;
                 }
-                Apply(t.gameObject, cl);
+                objects.Add(new KeyValuePair<GameObject, string>(t.gameObject, cl));
             }
-            Apply(go, line);
+            var values = objects.Select(o => AddComponents(o.Key, o.Value)).ToList();
+            for (int i = 0; i < objects.Count; i++)
+            {
+                foreach (var c in objects[i].Key.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
+                foreach (var v in values[i]) SetValue(objects[i].Key, v, objects[i].Value);
+            }
             return go;
         }
 
-        static void Apply(GameObject go, string line)
+        static List<string> AddComponents(GameObject go, string line)
         {
             var tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             var values = new List<string>();
@@ -88,8 +96,7 @@ namespace UnityEngine
                     throw new ArgumentException("Unknown component '" + tokens[i] + "' in line: " + line);
                 if (go.GetComponent(type) == null || type == typeof(Transform)) go.AddComponent(type);
             }
-            foreach (var c in go.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
-            foreach (var v in values) SetValue(go, v, line);
+            return values;
         }
 
         static void SetValue(GameObject go, string assignment, string line)
@@ -110,6 +117,18 @@ namespace UnityEngine
                 if (compName != null && c.GetType().Name != compName) continue;
                 var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == key);
                 if (f == null) continue;
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+                {
+                    // A persistent call "Type.Method" on the nearest component of that type, here or above.
+                    int d = value.LastIndexOf('.');
+                    var ev = (Events.UnityEventBase)f.GetValue(c);
+                    Component target = null;
+                    for (Transform t = go.transform; t != null && target == null; t = t.m_parent)
+                        target = t.gameObject.m_components.FirstOrDefault(x => x.GetType().Name == value.Substring(0, d));
+                    ev.m_PersistentTargets.Add(target);
+                    ev.m_PersistentMethods.Add(value.Substring(d + 1));
+                    return;
+                }
                 if (value == "self" && typeof(Component).IsAssignableFrom(f.FieldType))
                 {
                     SetValue(go, (compName == null ? "" : compName + ".") + key + "=-", line);
