@@ -159,6 +159,15 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
+        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            Vector3 a = from.normalized, b = to.normalized, c = Vector3.Cross(a, b);
+            float w = 1f + Vector3.Dot(a, b);
+            if (w < 1e-6f) return Mathf.Abs(a.x) > Mathf.Abs(a.z) ? new Quaternion(-a.y, a.x, 0, 0) : new Quaternion(0, -a.z, a.y, 0);
+            float n = Mathf.Sqrt(c.x * c.x + c.y * c.y + c.z * c.z + w * w);
+            return new Quaternion(c.x / n, c.y / n, c.z / n, w / n);
+        }
+
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Euler(Vector3.Lerp(a.eulerAngles, b.eulerAngles, t)); }
     }
 
