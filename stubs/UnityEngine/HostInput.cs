@@ -123,6 +123,7 @@ namespace UnityEngine
             if (toggle != null) return toggle.isOn ? "[on]" : "[off]";
             var image = c as Image;
             if (image != null && image.fillAmount < 1f) return "[fill " + image.fillAmount.ToString("0.##") + "]";
+            if (image != null && image.enabled && image.sprite != null && image.sprite.name != "") return "[image " + image.sprite.name + "]";
             return null;
         }
     }

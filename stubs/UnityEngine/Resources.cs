@@ -138,7 +138,17 @@ namespace UnityEngine
                 case "AudioClip": asset = new AudioClip(); break;
                 case "Material": asset = new Material((Shader)null); break;
                 case "Font": asset = new Font(); break;
-                default: asset = Serialization.BuildFromLine(line, true); break;
+                default:
+                    var go = Serialization.BuildFromLine(line, true);
+                    // A picture prefab shows a blank sprite named after it.
+                    var image = go.GetComponent<UI.Image>();
+                    if (image != null && image.sprite == null)
+                    {
+                        image.sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+                        image.sprite.name = name;
+                    }
+                    asset = go;
+                    break;
             }
             asset.name = name;
             return asset;

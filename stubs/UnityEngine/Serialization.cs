@@ -78,6 +78,27 @@ namespace UnityEngine
                 case "layer": go.layer = int.Parse(value); return;
                 case "active": go.m_activeSelf = bool.Parse(value); return;
             }
+            // "name.rest=value" sets rest on what the root field (or else the child) called name holds,
+            // on each element of a list, and "name=+Comp" adds a component there: what a saved prefab
+            // holds deeper down.
+            int first = key.IndexOf('.');
+            string head = first > 0 ? key.Substring(0, first) : key;
+            object held = null;
+            if ((first > 0 || value.StartsWith("+")) && !go.m_components.Any(x => x.GetType().Name == head))
+                held = go.m_components.Select(c => SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == head)?.GetValue(c)).FirstOrDefault(x => x != null) ?? go.transform.Find(head);
+            if (held != null)
+            {
+                foreach (var o in held is IEnumerable && !(held is Object) ? ((IEnumerable)held).Cast<object>() : new[] { held })
+                {
+                    var target = o as GameObject ?? (o as Component)?.gameObject;
+                    if (target == null) continue;
+                    if (first > 0) { SetValue(target, key.Substring(first + 1) + "=" + value, line); continue; }
+                    var added = target.AddComponent(FindType(value.Substring(1)));
+                    AddDefaultChildren(added);
+                    Fill(added, 2);
+                }
+                return;
+            }
             string compName = null;
             int dot = key.LastIndexOf('.');
             if (dot > 0) { compName = key.Substring(0, dot); key = key.Substring(dot + 1); }
