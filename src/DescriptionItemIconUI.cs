@@ -16,11 +16,18 @@ public class DescriptionItemIconUI : MonoBehaviour
             itemIconUI.Setup(itemData, count, showName, showStar);
             return;
         }
+        // The row holding this icon may still be inactive while it is set up, so only a destroyed
+        // holder drops the icon.
         ResourceManager.instance.LoadGameObject<ItemIconUI>(UI_ITEMICON, icon =>
         {
+            if (SeniaUtility.IsNullOrDestroyed(this))
+            {
+                Destroy(icon.gameObject);
+                return;
+            }
             icon.transform.SetParent(transform, false);
             icon.Setup(itemData, count, showName, showStar);
             itemIconUI = icon;
-        }, gameObject);
+        });
     }
 }

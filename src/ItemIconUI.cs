@@ -14,6 +14,8 @@ public class ItemIconUI : MonoBehaviour
     public Text textCount;
     public GameObject[] objStar;
 
+    private Transform picture;
+
     public void Setup(ItemData itemData, int count = -1, bool showName = false, bool showStar = true)
     {
         ResourceManager.instance.LoadGameObject<Transform>(PATH_ICON + itemData.icon, (icon) =>
@@ -24,6 +26,12 @@ public class ItemIconUI : MonoBehaviour
                 Destroy(icon.gameObject);
                 return;
             }
+            // A second setup replaces the picture of the first.
+            if (picture != null)
+            {
+                Destroy(picture.gameObject);
+            }
+            picture = icon;
             icon.SetParent(iconPos, false);
         });
         textName.gameObject.SetActive(showName);
