@@ -13,8 +13,10 @@ public static class Scenes
             "UIManager  UIManager",
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
-            "IAPManager  IAPManager");
-        Host.DefineScene("HomeTop");
+            "IAPManager  IAPManager",
+            "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");
+        Host.DefineScene("HomeTop",
+            "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect");
         Host.DefineScene("Battle");
         Host.DefineScene("Switch");
     }
