@@ -13,9 +13,11 @@ public static class Scenes
             "UIManager  UIManager",
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
-            "IAPManager  IAPManager");
+            "IAPManager  IAPManager",
+            "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");
         Host.DefineScene("HomeTop",
-            "ui_menu_v3  MenuUI MenuUIPurchase");
+            "ui_menu_v3  MenuUI MenuUIPurchase",
+            "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect");
         Host.DefineScene("Battle",
             "ui_menu_v3  MenuUI MenuUIPurchase",
             "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",

@@ -133,6 +133,7 @@ namespace UnityEngine
             if (animator != null) return animator.CurrentStateName.Length == 0 ? null : "[anim " + animator.CurrentStateName + "]";
             var image = c as Image;
             if (image != null && image.fillAmount < 1f) return "[fill " + image.fillAmount.ToString("0.##") + "]";
+            if (image != null && image.enabled && image.sprite != null && image.sprite.name != "") return "[image " + image.sprite.name + "]";
             return null;
         }
     }
