@@ -295,6 +295,8 @@ public partial class BattleScene : MonoBehaviour
     {
         if (realmFinder.isChallenge)
         {
+            canAttackMob = false;
+            UpdateMobHpBar(false);
             Timing.RunCoroutine(State_GotoRealmScenePos());
         }
         else
