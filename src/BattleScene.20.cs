@@ -295,8 +295,6 @@ public partial class BattleScene : MonoBehaviour
     {
         if (realmFinder.isChallenge)
         {
-            canAttackMob = false;
-            UpdateMobHpBar(false);
             Timing.RunCoroutine(State_GotoRealmScenePos());
         }
         else

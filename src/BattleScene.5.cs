@@ -284,6 +284,14 @@ public partial class BattleScene : MonoBehaviour
 
 		if(areaDicTable.ContainsKey(realmFinder.selectRealmAreaId)){
 
+			// The mob being shown is left only once it is shown, and is not attacked while left.
+			while (isShowNextPhaseMob)
+			{
+				yield return Timing.WaitForOneFrame;
+			}
+			canAttackMob = false;
+			UpdateMobHpBar(false);
+
 			UpdateCharacterHpBar(true);
 
 			fairyAnimController.HideFairy();

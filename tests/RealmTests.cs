@@ -77,6 +77,8 @@ public class RealmTests
         Assert.Equal(PD.ListRealmId[0] == 1 ? "Realm of Flames" : "Realm of Mist", ui.realmName.text);
         Assert.Matches("Disappears in 0(0:59|1:00)", ui.textDisappear.text);
         Assert.All(ui.realmItemIcons, x => Assert.NotNull(x.ImageIcon));
+        ui.OnClickChallengeNow();
+        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") >= 40 && Get<bool>("canAttackMob"), 60f));
     }
 
     [Fact]
