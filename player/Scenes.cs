@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The root objects each scene holds, with their components, as the scene files would place
-/// them (one line a root: name, components, field=value). The scene files themselves are not
-/// written; see DESIGN.md.
+/// them (one line a root: name, components, field=value; "root/child" lines for what lies below a
+/// root). The scene files themselves are not written; see DESIGN.md.
 /// </summary>
 public static class Scenes
 {
@@ -17,9 +17,19 @@ public static class Scenes
             "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");
         Host.DefineScene("HomeTop",
             "ui_menu_v3  MenuUI MenuUIPurchase",
-            "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect");
+            "ui_menu_v3/btn_menu_character  Button  m_OnClick=MenuUI.OnClickCharacter",
+            "ui_menu_v3/btn_menu_equip  Button  m_OnClick=MenuUI.OnClickEquip",
+            "ui_menu_v3/btn_menu_partner  Button  m_OnClick=MenuUI.OnClickPartner",
+            "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
+            "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect",
+            "HomeTopController/homeTopUI/btn_main_quest  Button  m_OnClick=HomeTopUI.OnClickMainQuestBtn",
+            "HomeTopController/homeTopUI/ReturnBtn  Button  m_OnClick=HomeTopUI.OnClickReturnBattleBtn");
         Host.DefineScene("Battle",
             "ui_menu_v3  MenuUI MenuUIPurchase",
+            "ui_menu_v3/btn_menu_character  Button  m_OnClick=MenuUI.OnClickCharacter",
+            "ui_menu_v3/btn_menu_equip  Button  m_OnClick=MenuUI.OnClickEquip",
+            "ui_menu_v3/btn_menu_partner  Button  m_OnClick=MenuUI.OnClickPartner",
+            "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
             "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
             "Senia  SeniaController SeniaAnimEventReceiver",
             "SpCoin  CoinDropout Animator active=false",

@@ -30,4 +30,26 @@ public class TutorialTests
         Assert.True(Game.RunUntil(() => Scene != null && Object.FindObjectOfType<BattleMobData>() != null, 60f));
         Assert.False(Game.RunUntil(() => Ui != null, 10f));
     }
+
+    [Fact]
+    public void HomeTopQuest_StartsInHomeTopAtArea11_OtherButtonsLocked_AndEndsOnTheMapList()
+    {
+        Game.Start();
+        SeniaPlayerData.instance.isClearPrologue = true;
+        SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID = 11;
+        SeniaPlayerData.SaveToPlayerPrefs();
+        Game.Start(keepSave: true, tutorials: true);
+        Assert.True(Game.RunUntil(() => Ui != null && Ui.tutoText.text.StartsWith("Welcome home"), 60f));
+        Host.RunFor(1f);
+        Assert.False(HostInput.Tap("btn_main_quest"));
+        foreach (var target in new[] { "tutoBtn", "tutoBtn", "tutoBtn", "tutoBtn", "tutoBtn", "btn_main_quest" })
+        {
+            Assert.True(HostInput.Tap(target));
+            Host.RunFor(1f);
+        }
+        Assert.Equal("Choose the map to continue your journey.", Ui.tutoText.text);
+        Assert.True(HostInput.Tap("unit01"));
+        Assert.True(Game.RunUntil(() => Ui == null, 2f));
+        Assert.True(Done(TutorialManager.TUTORIAL_STATE.HOME_TOP_QUEST));
+    }
 }

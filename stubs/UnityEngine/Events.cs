@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events: UnityEvent keeps the listeners code adds (runtime listeners
 // are not serialized, so Instantiate does not copy them, as in Unity) and the persistent calls a
-// prefab line gives it (copied by Instantiate onto the copied target).
+// prefab line gives it, with no argument or one ("Type.Method(0)"), copied by Instantiate onto the
+// copied target.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +13,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
-    public class PersistentCall { public Object target; public string methodName; }
+    public class PersistentCall { public Object target; public string methodName; public string argument; }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -25,7 +26,12 @@ namespace UnityEngine.Events
         {
             foreach (var p in m_PersistentCalls.ToArray())
             {
-                try { if (p.target != null) p.target.GetType().GetMethod(p.methodName, Type.EmptyTypes).Invoke(p.target, null); }
+                try
+                {
+                    if (p.target == null) continue;
+                    var m = Array.Find(p.target.GetType().GetMethods(), x => x.Name == p.methodName && x.GetParameters().Length == (p.argument == null ? 0 : 1));
+                    m.Invoke(p.target, p.argument == null ? null : new[] { Serialization.Parse(m.GetParameters()[0].ParameterType, p.argument) });
+                }
                 catch (System.Reflection.TargetInvocationException e) { Host.LogException(e.InnerException, p.target); }
             }
         }

@@ -1,12 +1,14 @@
 // The stand-in engine's host: it holds the one running "player" (scene objects, simulated time,
 // coroutines, pending destroys) and drives Unity's life cycle: Awake and OnEnable on activation,
 // Start before the first Update, Update, coroutines, LateUpdate, end-of-frame, then destroys
-// (OnDisable, OnDestroy). Scenes are lists of root lines that the player or a test defines.
+// (OnDisable, OnDestroy). Scenes are lists of root lines (and "root/child" lines for what lies
+// below a root) that the player or a test defines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -90,8 +92,9 @@ namespace UnityEngine
             var built = new List<GameObject>();
             foreach (var line in lines)
             {
-                if (string.IsNullOrWhiteSpace(line)) continue;
-                built.Add(Serialization.BuildFromLine(line, false));
+                string path = string.IsNullOrWhiteSpace(line) ? "/" : line.Split(' ', '\t')[0];
+                if (path.Contains("/")) continue;
+                built.Add(Serialization.BuildFromLine(line, false, lines.Where(l => l.StartsWith(path + "/"))));
             }
             Serialization.Link(built);
             foreach (var go in built) MakeLive(go, null);

@@ -73,7 +73,10 @@ namespace UnityEngine
         {
             var list = new List<Object>();
             foreach (var c in Host.AllComponents(false)) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
+            // As in Unity, the array is of the asked type, so "as Button[]" works.
+            var array = (Object[])Array.CreateInstance(type, list.Count);
+            list.CopyTo(array);
+            return array;
         }
 
         public static T FindObjectOfType<T>() where T : Object

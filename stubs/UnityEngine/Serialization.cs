@@ -47,8 +47,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false"
-        /// (field=self: the component of the field's type on the object itself; event=Type.Method: a
-        /// persistent call on the nearest component of that type, as a button's OnClick holds it).
+        /// (field=self: the component of the field's type on the object itself; event=Type.Method or
+        /// Type.Method(arg): a persistent call on the nearest component of that type, as a button's
+        /// OnClick holds it).
         /// The name may be a path; the object is named after its last part. Built as an asset.
         /// Lines for paths below it ("path/child/...  Comp ...") give those children their components
         /// and values; every component is added before any field is filled, so the fields named
@@ -169,10 +170,11 @@ namespace UnityEngine
                 var ev = f.GetValue(c) as Events.UnityEventBase;
                 if (ev != null)
                 {
-                    int d = value.LastIndexOf('.');
+                    int paren = value.IndexOf('('), d = value.LastIndexOf('.', paren < 0 ? value.Length - 1 : paren);
                     Component target = null;
                     for (Transform t = go.transform; t != null && target == null; t = t.parent) target = t.gameObject.GetComponent(FindType(value.Substring(0, d)));
-                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = value.Substring(d + 1) });
+                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = paren < 0 ? value.Substring(d + 1) : value.Substring(d + 1, paren - d - 1),
+                        argument = paren < 0 ? null : value.Substring(paren + 1, value.Length - paren - 2) });
                     return;
                 }
                 f.SetValue(c, Parse(f.FieldType, value));
