@@ -18,7 +18,7 @@ public static class Scenes
             "ui_menu_v3  MenuUI MenuUIPurchase");
         Host.DefineScene("Battle",
             "ui_menu_v3  MenuUI MenuUIPurchase",
-            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
+            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect  fairyAnimController.goButton=+Button  fairyAnimController.goButton.Button.m_OnClick=BattleScene.OnClickFairy  fairyAnimController.goButton.active=false",
             "Senia  SeniaController SeniaAnimEventReceiver",
             "SpCoin  CoinDropout Animator active=false",
             "DamageEffect  BattleDamageEffect Animator listNumberFont=6 active=false",
@@ -29,7 +29,9 @@ public static class Scenes
             "HpSubText  Text Animator",
             "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
-            "QuestClearUI  QuestClearUI CanvasGroup");
+            "QuestClearUI  QuestClearUI CanvasGroup",
+            "BattleSkillButton  BattleSkillButton",
+            "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn");
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");
     }

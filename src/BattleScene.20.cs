@@ -75,6 +75,7 @@ public partial class BattleScene : MonoBehaviour
     void Start()
     {
         isBattleScene = true;
+        EventManager.instance.RegisterEvent(EventManager.EventID.BattleClickPartner, OnBattleClickPartner);
         Timing.RunCoroutine(State_Init().CancelWith(gameObject));
     }
 
@@ -116,11 +117,13 @@ public partial class BattleScene : MonoBehaviour
         EventManager.instance.UnRegisterEvent(EventManager.EventID.StartCountdownAdsChest, OnStartCountdownAdsChest);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.TutorialEvent, OnStartCheckTutorialEvent);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.BattleShowQuestClearComplete, OnShowQuestClearComplete);
+        EventManager.instance.UnRegisterEvent(EventManager.EventID.BattleClickPartner, OnBattleClickPartner);
     }
 
     /// <summary>
-    /// Enters an area: its wave count, the realm finder, the area's music, then the mob models of
-    /// its map and the background.
+    /// Enters an area: its wave count, the realm finder, the area's music, the partners' attack,
+    /// the fairy's show/hide cycle (hidden when a map is left), then the mob models of its map and
+    /// the background.
     /// </summary>
     public void Setup(int areaId)
     {
@@ -130,6 +133,8 @@ public partial class BattleScene : MonoBehaviour
         GetQuestCompleteList();
         realmFinder.Setup();
         realmFinder.OnRealmAcitve(currentAreaID);
+        OnUpdatePartnerTotalAtk();
+        fairyAnimController.ShowFairy();
         SoundManager.instance.PlayBgm(areaDicTable[currentAreaID].bgmName, 1f, true);
         Timing.RunCoroutine(State_PreloadMobResource().CancelWith(gameObject));
     }
@@ -206,6 +211,7 @@ public partial class BattleScene : MonoBehaviour
     /// </summary>
     void DropAdsChest()
     {
+        Debug.Log("DropAdsChest");
         dropAdsChest = false;
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiEnableAdsBtn);
     }
@@ -245,7 +251,61 @@ public partial class BattleScene : MonoBehaviour
 
     void OnBattleClickSkillBtn(params object[] args)
     {
+        Debug.Log("OnBattleClickSkillBtn: skillBtnIndex=" + args[0] + ", battleTP=" + characterControllerBase.battleTP);
         OnBattleSkillBtnClicked((int)args[0]);
+    }
+
+    /// <summary>
+    /// The partner skill button: the partner attacks at once, in place of its timed attack.
+    /// </summary>
+    void OnBattleClickPartner(params object[] args)
+    {
+        if (!canAttackMob || isPause || isPartnerAttackMob || currentPartnerAnimController == null || currentBattleMobData == null)
+        {
+            return;
+        }
+        Timing.RunCoroutine(State_PartnerSkillAttackMob().CancelWith(gameObject));
+    }
+
+    /// <summary>
+    /// Bosses hold their attacks and the mob its death check from BattlePartnerAttackStart to
+    /// BattlePartnerAttackEnd, which also starts the button's cooldown. The timed attacks start
+    /// over afterwards. As a skill start sends its button index, this sends the kill type.
+    /// </summary>
+    IEnumerator<float> State_PartnerSkillAttackMob()
+    {
+        isPartnerAttackMob = true;
+        Timing.KillCoroutines(coroutineStatePartnerAttackMob);
+        coroutineStatePartnerAttackMob = new CoroutineHandle();
+        EventManager.instance.SendEvent(EventManager.EventID.BattlePartnerAttackStart, (int)BattleMobDieType.PartnerKill);
+        receivedAnimAtkEvent.RemoveAll(x => x == BattleAnimEvent.PartnerAtkMultiple || x == BattleAnimEvent.PartnerAtkEnd);
+        currentPartnerAnimController.Attack();
+        while (true)
+        {
+            if (receivedAnimAtkEvent.Remove(BattleAnimEvent.PartnerAtkMultiple) && currentBattleMobData != null &&
+                currentBattleMobData.currentHp > 0 && CalculatePartnerAtkDamage(currentPartnerComboSkillFactor) > 0)
+            {
+                EventManager.instance.SendEvent(EventManager.EventID.BattleMobHit);
+            }
+            if (receivedAnimAtkEvent.Remove(BattleAnimEvent.PartnerAtkEnd) || isShowMobDie || isShowNextPhaseMob ||
+                currentBattleMobData == null || currentPartnerAnimController == null)
+            {
+                break;
+            }
+            yield return Timing.WaitForOneFrame;
+        }
+        currentPartnerComboSkillFactor = 1f;
+        isPartnerAttackMob = false;
+        EventManager.instance.SendEvent(EventManager.EventID.BattlePartnerAttackEnd);
+        if (!coroutineStatePartnerAttackMob.IsValid && currentPartnerAnimController != null)
+        {
+            coroutineStatePartnerAttackMob = Timing.RunCoroutine(State_PartnerBuffAttackMob());
+        }
+        if (currentBattleMobData != null && currentBattleMobData.currentHp <= 0 && !isShowMobDie && !isSkillAttackMob)
+        {
+            isShowMobDie = true;
+            Timing.RunCoroutine(State_ShowMobDie(BattleMobDieType.PartnerKill).CancelWith(gameObject));
+        }
     }
 
     /// <summary>

@@ -3,6 +3,16 @@ using UnityEngine.UI;
 
 public class BossSkillEffectUI : ZalvanoUIBase
 {
+    /// <summary>
+    /// Compared by BattleBoss_Rita01 with the int a skill start sends (its button index).
+    /// </summary>
+    public enum DAMAGE_SKILL
+    {
+        PHANTOM_COUNTER,
+        DEFENSE,
+        DEFENSE_BREAK,
+    }
+
     public Text textSkillName;
     UIManager.CloseComplete onEffectFinsih;
     

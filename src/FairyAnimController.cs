@@ -56,6 +56,7 @@ public class FairyAnimController : MonoBehaviour
     {
         if (currentFairyState == FairyState.Hide)
         {
+            KillAllCoroutines();
             coroutineHandleStartHideToShowFairy = MovementEffects.Timing.RunCoroutine(StartHideToShowFairy());
         }
     }

@@ -13,17 +13,18 @@ public class BattleTests
 
     static BattleMobData Mob { get { return Get<BattleMobData>("currentBattleMobData"); } }
 
-    /// <summary>A new save (in the given area) boots into Battle; returns once the first mob can be attacked.</summary>
-    static void StartBattle(int areaId = 1)
+    /// <summary>A new save (in the given area, changed by setup) boots into Battle; returns once the first mob can be attacked.</summary>
+    static void StartBattle(int areaId = 1, System.Action<SeniaPlayerData> setup = null, bool waitForMob = true)
     {
         Game.Start();
-        if (areaId != 1)
+        if (areaId != 1 || setup != null)
         {
             SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID = areaId;
+            if (setup != null) setup(SeniaPlayerData.instance);
             SeniaPlayerData.SaveToPlayerPrefs();
             Game.Start(keepSave: true);
         }
-        Assert.True(Game.RunUntil(() => Scene != null && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => Scene != null && (!waitForMob || Get<bool>("canAttackMob")), 60f));
     }
 
     static void TapUntilDead()
@@ -89,5 +90,132 @@ public class BattleTests
         Assert.True(Game.RunUntil(() => Get<bool>("canAttackMob"), 40f));
         Assert.Equal(sp + mob.sp * mob.sp_num, (long)SeniaPlayerData.instance.SP);
         Assert.Equal(1, SeniaPlayerData.instance.CurrentAreaID);
+    }
+
+    static CharacterControllerBase Hero { get { return Get<CharacterControllerBase>("characterControllerBase"); } }
+
+    static void Press(string typeAndMethod, string arg = null)
+    {
+        Assert.True(HostInput.Press(typeAndMethod, arg));
+    }
+
+    [Fact]
+    public void SkillButton_WithEnoughTp_SpendsItAndDealsDamage_WithTooLittle_IsIgnored()
+    {
+        StartBattle(5, pd => pd.GetCurrentCharacterData().Level = 2);
+        int hp = Mob.currentHp;
+        Hero.battleTP = 4;
+        Press("BattleSkillButton.OnClickSkillBtn", "0");
+        Game.RunUntil(() => false, 2f);
+        Assert.Equal(hp, Mob.currentHp);
+        Assert.Equal(4, Hero.battleTP);
+
+        Hero.battleTP = 5;
+        Press("BattleSkillButton.OnClickSkillBtn", "0");
+        Assert.True(Game.RunUntil(() => Mob.currentHp < hp, 2f));
+        Assert.Equal(0, Hero.battleTP);
+    }
+
+    [Fact]
+    public void BossShield_TakesNoDamageUntilItsHitsAreSpent()
+    {
+        StartBattle(15);
+        var boss = Assert.IsType<BattleBoss_Shield01>(Mob);
+        boss.shieldCount_0 = 2;
+        boss.currentHp = (int)(boss.hp * 0.9f) + 1;
+        TapOnce();
+        int hp = boss.currentHp;
+        Assert.True(Object.FindObjectOfType<BreakShieldUI>().activeObj.activeSelf);
+        TapOnce();
+        TapOnce();
+        Assert.Equal(hp, boss.currentHp);
+        Assert.False(Object.FindObjectOfType<BreakShieldUI>().activeObj.activeSelf);
+        TapOnce();
+        Assert.True(boss.currentHp < hp);
+    }
+
+    static void TapOnce()
+    {
+        Scene.OnClickTapAttack();
+        Game.RunUntil(() => !Get<bool>("isTapAttackMob"), 1f);
+    }
+
+    [Fact]
+    public void HeroDeath_OpensRetire_ContinueSpendsViolet_ThenWithTooLittleIsRefused_AndRetireStepsBack()
+    {
+        StartBattle(25, pd => pd.Violet = 60, waitForMob: false);
+        Assert.IsType<BattleBoss_01>(Mob ?? (Game.RunUntil(() => Mob != null, 30f) ? Mob : null));
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<RetireUI>() != null, 60f));
+        Assert.True(Object.FindObjectOfType<RetireUI>().costBtn.interactable);
+        Press("RetireUI.OnClickContinueBtn");
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<CommonCostInfoUI>() != null, 2f));
+        Press("CommonCostInfoUI.OnClickYesBtn");
+        Assert.True(Game.RunUntil(() => Hero.battleHP == Hero.battleHPMax, 3f));
+        Assert.Equal(10, (long)SeniaPlayerData.instance.Violet);
+
+        Assert.True(Game.RunUntil(() => Hero.battleHP <= 0, 60f));
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<RetireUI>() != null, 2f));
+        Assert.False(Object.FindObjectOfType<RetireUI>().costBtn.interactable);
+        Press("RetireUI.OnClickContinueBtn");
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<CommonCostInfoUI>() != null, 2f));
+        Assert.False(Object.FindObjectOfType<CommonCostInfoUI>().YesBtn.interactable);
+        Press("CommonCostInfoUI.OnClickNoBtn");
+        Press("RetireUI.OnClickRetireBtn");
+        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 24 && Get<bool>("canAttackMob"), 40f));
+        Assert.Equal(24, SeniaPlayerData.instance.CurrentAreaID);
+        Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);
+        Assert.Equal(10, (long)SeniaPlayerData.instance.Violet);
+    }
+
+    [Fact]
+    public void MenuRetireBoss_StepsBackAnArea_AndTheJumpLeadsBackToTheBoss()
+    {
+        StartBattle(13);
+        EventManager.instance.SendEvent(EventManager.EventID.MenuUiClickRetireBossBtn);
+        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 12 && Get<bool>("canAttackMob"), 40f));
+        Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);
+        EventManager.instance.SendEvent(EventManager.EventID.BattleJumpToBossArea);
+        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 13 && Get<bool>("canAttackMob"), 40f));
+        Assert.IsType<BattleBoss_Slime01>(Mob);
+        Assert.False(SeniaPlayerData.instance.CanJumpToBossArea);
+    }
+
+    [Fact]
+    public void Fairy_Shows_AndItsAttackAddsDamage()
+    {
+        StartBattle(5);
+        var fairy = Get<FairyAnimController>("fairyAnimController");
+        Assert.True(Game.RunUntil(() => fairy.goButton.activeSelf, 40f));
+        int hp = Mob.currentHp;
+        Assert.True(HostInput.Tap("goButton"));
+        Assert.Equal("anim_fairy_atk", fairy.animatorFairy.CurrentStateName);
+        fairy.OnAnimAtkNoSp(1f);
+        Assert.True(Mob.currentHp < hp);
+        Assert.False(Get<bool>("isFairyAttackMob"));
+    }
+
+    [Fact]
+    public void Partner_AttacksOnItsTimer_AndItsSkillButtonAttacksAtOnce_ThenCoolsDown()
+    {
+        StartBattle(5, pd => { pd.ListPartnerData.Add(new SeniaPartnerData(501, 1)); pd.CurrentPartnerID = 501; });
+        var partner = Object.FindObjectOfType<PartnerAnimController>();
+        Assert.True(Game.RunUntil(() => partner.animator.CurrentStateName == "anim_pt_atk", 5f));
+        int hp = Mob.currentHp;
+        partner.OnAnimAtk();
+        partner.OnAnimAtkEnd();
+        Game.RunUntil(() => false, 0.1f);
+        Assert.True(Mob.currentHp < hp);
+
+        partner.animator.Play("anim_pt_idle");
+        Assert.True(HostInput.Tap("BtnPartnerSkill"));
+        Assert.Equal("anim_pt_atk", partner.animator.CurrentStateName);
+        Assert.True(Get<bool>("isPartnerAttackMob"));
+        hp = Mob.currentHp;
+        partner.OnAnimAtk();
+        partner.OnAnimAtkEnd();
+        Game.RunUntil(() => false, 0.1f);
+        Assert.True(Mob.currentHp < hp);
+        Assert.False(Get<bool>("isPartnerAttackMob"));
+        Assert.False(Object.FindObjectOfType<BtnPartnerSkill>().button.interactable);
     }
 }
