@@ -41,7 +41,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-        public void Invoke() { foreach (var d in m_listeners.ToArray()) ((UnityAction)d)(); InvokePersistent(); }
+        public void Invoke() { InvokePersistent(); foreach (var d in m_listeners.ToArray()) ((UnityAction)d)(); }
     }
 
     [Serializable]
