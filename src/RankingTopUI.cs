@@ -295,12 +295,13 @@ public class RankingTopUI : ZalvanoUIBase
     private void RankingRegistered()
     {
         GGManager.Log("上传用户数据");
-        // Without a day change the GetRankData step is skipped, so the pending offset is not
-        // cleared there.
+        SeniaPlayerData pd = SeniaPlayerData.instance;
+        SeniaLoginManager.instance.UpdateUserInfo(new SeniaLoginManager.RankingUserData { userId = RankUid, name = pd.RankId, flagId = pd.RankFlag, power = pd.GetPlayerPower(), score = pd.score, cheater = pd.IsCheater, violet = (int)(long)pd.Violet, lv = pd.GetCurrentCharacterData().Level });
+        // Without a day change the GetRankData step is skipped and only a pending offset is
+        // retried.
         if (checkDateChangeData.isChange)
         {
-            // A day change goes on to GetRankData, which clears the stored offset and jumps
-            // straight to Done, so the yesterday step is skipped in that branch.
+            // A day change goes on through GetRankData to the yesterday step.
             rankingCheckState++;
         }
         else
@@ -348,13 +349,12 @@ public class RankingTopUI : ZalvanoUIBase
     }
 
     /// <summary>
-    /// Makes no request: it only clears the pending reward offset and finishes the state machine.
+    /// Makes no request (the leaderboard tab is closed): it goes on to the yesterday step.
     /// </summary>
     private void GetRankData()
     {
         GGManager.Log("RankingTopUI GetRankData");
-        PlayerPrefs.SetInt(KEY_RANKING_TREASURE_OFFSET, -1);
-        rankingCheckState = RankingTopUI.RankingCheckState.Done;
+        rankingCheckState++;
         CheckRankingState();
     }
 

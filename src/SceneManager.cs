@@ -156,7 +156,7 @@ public class SceneManager : MonoBehaviour
 
 	public delegate void LoadingSceneCallback(string sceneName, float progress, bool isDone, params object[] paramObj);
 
-	public void ChangeScene(string sceneName, LoadingSceneCallback loadingCB, params object[] paramObj)
+	public void ChangeScene(string sceneName, LoadingSceneCallback loadingCB = null, params object[] paramObj)
 	{
 		SeniaPlayerData.SaveToPlayerPrefs(false);
 		// Only one scene change at a time. The request is dropped while another load is pending.
