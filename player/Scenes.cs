@@ -14,8 +14,23 @@ public static class Scenes
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager");
-        Host.DefineScene("HomeTop");
-        Host.DefineScene("Battle");
-        Host.DefineScene("Switch");
+        Host.DefineScene("HomeTop",
+            "ui_menu_v3  MenuUI MenuUIPurchase");
+        Host.DefineScene("Battle",
+            "ui_menu_v3  MenuUI MenuUIPurchase",
+            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
+            "Senia  SeniaController SeniaAnimEventReceiver",
+            "SpCoin  CoinDropout Animator active=false",
+            "DamageEffect  BattleDamageEffect Animator listNumberFont=6 active=false",
+            "ElementInhabitEffect  BattleElementInhabitEffect Animator listSpriteWeak=5 listSpriteReduce=5 active=false",
+            "BattleEffect  BattleEffect",
+            "BattleCamera  Camera ShakeCameraEventReceiver CameraBlurEventReceiver CameraFocusEventReceiver tag=BattleCamera",
+            "BattleHpSlider  BattleHpSlider textHpSub=@HpSubText animatorTextHpSub=@HpSubText",
+            "HpSubText  Text Animator",
+            "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
+            "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
+            "QuestClearUI  QuestClearUI CanvasGroup");
+        Host.DefineScene("Switch",
+            "SwitchScene  SwitchScene");
     }
 }
