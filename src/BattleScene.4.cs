@@ -9,6 +9,11 @@ public partial class BattleScene : MonoBehaviour
     private IEnumerator<float> State_ShowMobDie(BattleMobDieType dieType)
     {
         canAttackMob = false;
+        // In a trial every mob that does not flee is a cleared wave: the clock pauses and the score is taken.
+        if (RankingManager.instance.isActive && dieType != BattleMobDieType.Flee)
+        {
+            RankingManager.instance.CounterPause();
+        }
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiEnableRetireBossBtn, false);
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiEnableGroupSkillButton, false);
         if(dieType == BattleMobDieType.Killed)

@@ -23,15 +23,18 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The topmost (last drawn) active object with this name that carries T.</summary>
+        /// <summary>The topmost (last drawn) active object with this name that carries T; "NAME#N" the N-th (from 1) of them.</summary>
         static T FindTop<T>(string name) where T : Component
         {
+            int n = 0, hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
             T found = null;
             foreach (var go in Host.AllObjects(false))
             {
                 if (go.name != name) continue;
                 var c = go.GetComponent<T>();
                 if (c != null) found = c;
+                if (c != null && --n == 0) break;
             }
             return found;
         }
