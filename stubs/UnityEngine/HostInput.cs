@@ -23,7 +23,8 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The topmost (last drawn) active object with this name that carries T; "NAME#N" the N-th (from 1) of them.</summary>
+        /// <summary>The topmost (last drawn) active object with this name (or this end of its path,
+        /// "parent/name") that carries T; "NAME#N" the N-th (from 1) of them.</summary>
         static T FindTop<T>(string name) where T : Component
         {
             int n = 0, hash = name.LastIndexOf('#');
@@ -31,7 +32,14 @@ namespace UnityEngine
             T found = null;
             foreach (var go in Host.AllObjects(false))
             {
-                if (go.name != name) continue;
+                Transform t = go.transform;
+                bool match = true;
+                foreach (var part in name.Split('/').Reverse())
+                {
+                    if (t == null || t.name != part) { match = false; break; }
+                    t = t.parent;
+                }
+                if (!match) continue;
                 var c = go.GetComponent<T>();
                 if (c != null) found = c;
                 if (c != null && --n == 0) break;
