@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class RankingTests
@@ -36,29 +35,20 @@ public class RankingTests
         SeniaPlayerData.SaveToPlayerPrefs();
         Game.Start(keepSave: true);
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop"));
+        Game.RunUntil(() => false, 3f);
         return SeniaPlayerData.instance;
     }
 
-    /// <summary>Opens the ranking screen as HomeTopUI.OnClickEternalRealmBtn does, with the tables HomeTopUI loads.</summary>
     static RankingTopUI OpenRanking()
     {
-        MovementEffects.Timing.RunCoroutine(TableManager.instance.StartLoadTable<RankRewardTable>("rankReward"));
-        MovementEffects.Timing.RunCoroutine(TableManager.instance.StartLoadTable<FlagTable>("flag"));
-        MovementEffects.Timing.RunCoroutine(TableManager.instance.StartLoadTable<PlatinumTrialRewardTable>("platinumTrial_reward"));
-        Game.RunUntil(() => false, 0.5f);
-        RankingTopUI top = null;
-        UIManager.instance.OpenUI<RankingTopUI>("UI/ui_rankingTop", ui =>
-        {
-            top = ui;
-            ui.Setup(SeniaPlayerData.instance.RankId == string.Empty ? RankingTopUI.RankingCheckState.CreateID : RankingTopUI.RankingCheckState.DayChangeCheck);
-        });
+        Assert.True(HostInput.Press("HomeTopUI.OnClickEternalRealmBtn", null));
         Game.RunUntil(() => false, 3f);
-        return top;
+        return Top<RankingTopUI>();
     }
 
-    static void Step(string pressOrTap, string arg = null)
+    static void Step(string pressOrTap)
     {
-        Assert.True(pressOrTap.Contains('.') ? HostInput.Press(pressOrTap, arg) : HostInput.Tap(pressOrTap));
+        Assert.True(pressOrTap.Contains('.') ? HostInput.Press(pressOrTap, null) : HostInput.Tap(pressOrTap));
         Game.RunUntil(() => false, 1.5f);
     }
 
@@ -112,7 +102,14 @@ public class RankingTests
         // Five waves of 100 points and the clear's 500; the clock never ran, as no mob's show animation told it to start.
         Assert.Equal("1000", Top<RankingScoreUI>().textScore.text);
         Assert.Equal(1000, data.RankingScores[4]);
-        Assert.Equal(12, data.LastAreaID);
+
+        Step("RankingScoreUI.OnClickCloseBtn");
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop" && Top<RankingTopUI>() != null, 20f));
+        Game.RunUntil(() => false, 3f);
+        Assert.Equal(12, SeniaPlayerData.instance.CurrentAreaID);
+        Assert.Equal("1000", Top<RankingTopUI>().textScore.text);
+        var entry = JObject.Parse(File.ReadAllText(Path.Combine(Game.DataPath, "functions_server.json")))[Day(0)][data.RankUid];
+        Assert.Equal(1000, (int)entry["score"]);
     }
 
     /// <summary>Starts trial 1 half a second off the counter's one-second tick.</summary>
@@ -195,7 +192,7 @@ public class RankingTests
     public void TheTreasureOfTheTierReached_OpensOnceADay()
     {
         var data = StartLevel40("Senia", 300, 500);
-        GGManager.isNewDay();
+        GGManager.isNewDay();  // the time service has seen today already, so today's scores stand
         var top = OpenRanking();
         long sp = data.SP;
         Assert.Equal("Bronze Chest", top.textTreasureName.text);
