@@ -23,6 +23,7 @@ public static class Scenes
             "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
             "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect",
             "HomeTopController/homeTopUI/btn_main_quest  Button  m_OnClick=HomeTopUI.OnClickMainQuestBtn",
+            "HomeTopController/homeTopUI/btn_field_of_god  Button  m_OnClick=HomeTopUI.OnClickTheFieldOfGodBtn",
             "HomeTopController/homeTopUI/ReturnBtn  Button  m_OnClick=HomeTopUI.OnClickReturnBattleBtn");
         Host.DefineScene("Battle",
             "ui_menu_v3  MenuUI MenuUIPurchase",
@@ -42,7 +43,7 @@ public static class Scenes
             "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
             "QuestClearUI  QuestClearUI CanvasGroup",
-            "BattleSkillButton  BattleSkillButton",
+            "BattleSkillButton  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)",
             "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn");
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");
