@@ -29,7 +29,8 @@ public static class Scenes
             "HpSubText  Text Animator",
             "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
-            "QuestClearUI  QuestClearUI CanvasGroup");
+            "QuestClearUI  QuestClearUI CanvasGroup",
+            "EventTouchUI  EventTouchUI  btn.m_OnClick=EventTouchUI.OnClickEventTouch");
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");
     }
