@@ -52,11 +52,14 @@ namespace UnityEngine
             int dot = typeAndMethod.LastIndexOf('.');
             if (dot <= 0) { Debug.LogWarning("press: expected TYPE.METHOD"); return false; }
             string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
+            // "TYPE#N": the Nth (from 0, in the order of `screen`) of several active ones.
+            int hash = typeName.IndexOf('#'), index = hash > 0 ? int.Parse(typeName.Substring(hash + 1)) : -1;
+            if (hash > 0) typeName = typeName.Substring(0, hash);
             var type = Serialization.FindType(typeName);
             if (type == null) { Debug.LogWarning("press: no component type " + typeName); return false; }
             Component target = null;
             foreach (var c in Host.AllComponents(false))
-                if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) target = c;
+                if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled) && index-- <= 0) { target = c; if (index == -1) break; }
             if (target == null) { Debug.LogWarning("press: no active " + typeName); return false; }
             int argc = arg == null ? 0 : 1;
             var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
