@@ -17,6 +17,7 @@ public class BattleTests
     static void StartBattle(int areaId = 1)
     {
         Game.Start();
+        SeniaPlayerData.instance.ListReadedStoryID.AddRange(new[] { "prologue_01", "prologue_boss", "prologue_end" });
         if (areaId != 1)
         {
             SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID = areaId;

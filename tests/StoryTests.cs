@@ -1,0 +1,154 @@
+using MovementEffects;
+using UnityEngine;
+using Xunit;
+
+public class StoryTests
+{
+    static DialogManager2 Dialog { get { return Object.FindObjectOfType<DialogManager2>(); } }
+
+    static string Line { get { return Dialog.text_message.text; } }
+
+    static void Boot()
+    {
+        Game.Start();
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle" && SeniaPlayerData.IsloadTableComplete));
+    }
+
+    static void Play(string category)
+    {
+        ResourceManager.instance.LoadGameObject<DialogManager2>("Dialog/DialogManager2", dm => dm.StartDialog(category));
+        Assert.True(Game.RunUntil(() => Dialog != null && Line.Length > 0, 5f));
+    }
+
+    static void Press(string method)
+    {
+        Assert.True(HostInput.Press("DialogManager2." + method, null));
+        Host.RunFor(2f);
+    }
+
+    static void PressUntilEnd()
+    {
+        for (int i = 0; i < 20 && Dialog != null; i++) Press("OnClickDialogButton");
+        Assert.Null(Dialog);
+    }
+
+    [Fact]
+    public void AreaDialog_StartsOnTheTapOverlay_StepsToItsEnd_IsRecorded_AndIsNotShownAgain()
+    {
+        Boot();
+        var touch = Object.FindObjectOfType<EventTouchUI>();
+        Assert.True(Game.RunUntil(() => touch.imageTouch.activeSelf, 60f));
+        Assert.Null(Dialog);
+        touch.btn.onClick.Invoke();
+        Assert.True(Game.RunUntil(() => Dialog != null && Line == "Where am I? This place feels strange.", 5f));
+        Assert.False(touch.imageTouch.activeSelf);
+        Host.RunFor(1f);
+        Press("OnClickDialogButton");
+        Assert.Equal("You are awake! Come, the monsters are near.", Line);
+        PressUntilEnd();
+        SeniaPlayerData.LoadFromPlayerPrefs();
+        Assert.Contains("prologue_01", SeniaPlayerData.instance.ListReadedStoryID);
+
+        Game.Start(keepSave: true);
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
+        touch = Object.FindObjectOfType<EventTouchUI>();
+        Assert.False(Game.RunUntil(() => touch.imageTouch.activeSelf || Dialog != null, 20f));
+    }
+
+    [Fact]
+    public void Skip_DuringTypingFinishesTheLine_ThenEndsTheDialog_WhichIsRecorded()
+    {
+        Boot();
+        Play("chapter1_01");
+        Assert.InRange(Line.Length, 1, 38);
+        HostInput.Press("DialogManager2.OnClickMenuBtn", null);
+        Assert.False(Dialog.btnSkip.activeSelf);
+        HostInput.Press("DialogManager2.OnClickMenuBtn", null);
+        HostInput.Press("DialogManager2.OnClickLogBtn", null);
+        Assert.True(Dialog.imageLogBg.activeSelf);
+        Assert.Single(Dialog.logContent.GetComponentsInChildren<DialogUItem>());
+
+        Assert.True(HostInput.Tap("btnSkip"));
+        Assert.NotNull(Dialog);
+        Assert.Equal("The plains stretch as far as I can see.", Line);
+        Assert.True(HostInput.Tap("btnSkip"));
+        Host.RunFor(1f);
+        Assert.Null(Dialog);
+        Assert.Contains("chapter1_01", SeniaPlayerData.instance.ListReadedStoryID);
+    }
+
+    [Fact]
+    public void EndingDialog_RollsTheStaffCredits_AndEndsAfterThem()
+    {
+        Boot();
+        Play("ending");
+        Host.RunFor(2f);
+        Press("OnClickDialogButton");
+        Assert.Equal("At the top of the tower, the eternal wish came true.", Dialog.textMessageTypeC.text);
+        Press("OnClickDialogButton");
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<EdStaffRollUI>() != null, 3f));
+        Assert.True(Game.RunUntil(() => Dialog == null, 25f));
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<EdStaffRollUI>() == null, 2f));
+        Assert.Contains("ending", SeniaPlayerData.instance.ListReadedStoryID);
+    }
+
+    static StoryReviewUiUnit[] OpenReview()
+    {
+        Boot();
+        SeniaPlayerData.instance.ListReadedStoryID.Add("prologue_01");
+        Timing.RunCoroutine(TableManager.instance.StartLoadTable<ChapterTable>("chapter"));
+        Timing.RunCoroutine(TableManager.instance.StartLoadTable<SectionTable>("section"));
+        Host.RunFor(1f);
+        UIManager.instance.OpenUI<StoryReviewUI>("UI/ui_story_review", ui => ui.Setup(ChapterTable.Tab.main));
+        Host.RunFor(1f);
+        return Object.FindObjectsOfType<StoryReviewUiUnit>();
+    }
+
+    [Fact]
+    public void Review_ListsTheChapters_AndReplaysAReadSection_HidingTheWindowsMeanwhile()
+    {
+        var chapters = OpenReview();
+        Assert.Equal(3, chapters.Length);
+        Assert.NotEqual("", chapters[0].textTitleName.text);
+        Assert.Equal("", chapters[1].textTitleName.text);
+        chapters[0].OnClickBanner();
+        Host.RunFor(1f);
+        var sections = Object.FindObjectsOfType<StoryReviewSubUiUnit>();
+        Assert.Equal(3, sections.Length);
+        Assert.True(sections[0].btn.interactable);
+
+        sections[0].OnClickUnit();
+        Assert.True(Game.RunUntil(() => Dialog != null && Line == "Where am I? This place feels strange.", 5f));
+        Assert.Null(Object.FindObjectOfType<StoryReviewUI>());
+        PressUntilEnd();
+        Assert.NotNull(Object.FindObjectOfType<StoryReviewSubUI>());
+    }
+
+    [Fact]
+    public void Review_ALockedChapterOrSectionDoesNotStart()
+    {
+        var chapters = OpenReview();
+        chapters[1].OnClickBanner();
+        Host.RunFor(1f);
+        Assert.Null(Object.FindObjectOfType<StoryReviewSubUI>());
+        chapters[0].OnClickBanner();
+        Host.RunFor(1f);
+        var sections = Object.FindObjectsOfType<StoryReviewSubUiUnit>();
+        Assert.False(sections[1].btn.interactable);
+        sections[1].OnClickUnit();
+        Host.RunFor(2f);
+        Assert.Null(Dialog);
+    }
+
+    [Fact]
+    public void StoryMenu_OpensFromTheMenuBar_AndLeadsToTheStoryScreen()
+    {
+        Boot();
+        Object.FindObjectOfType<MenuUI>().OnClickStory();
+        Host.RunFor(1f);
+        Object.FindObjectOfType<SelectStoryMenuUI>().OnClickMainStory();
+        Host.RunFor(1f);
+        Assert.NotNull(Object.FindObjectOfType<StoryUI>());
+        Assert.Null(Object.FindObjectOfType<SelectStoryMenuUI>());
+    }
+}
