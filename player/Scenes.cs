@@ -13,12 +13,14 @@ public static class Scenes
             "UIManager  UIManager",
             "BootupScene  BootupScene",
             "ZalvanoACTkManager  ZalvanoACTkManager",
-            "IAPManager  IAPManager");
+            "IAPManager  IAPManager",
+            "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");
         Host.DefineScene("HomeTop",
-            "ui_menu_v3  MenuUI MenuUIPurchase");
+            "ui_menu_v3  MenuUI MenuUIPurchase",
+            "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect");
         Host.DefineScene("Battle",
             "ui_menu_v3  MenuUI MenuUIPurchase",
-            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect",
+            "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect  fairyAnimController.goButton=+Button  fairyAnimController.goButton.Button.m_OnClick=BattleScene.OnClickFairy  fairyAnimController.goButton.active=false",
             "Senia  SeniaController SeniaAnimEventReceiver",
             "SpCoin  CoinDropout Animator active=false",
             "DamageEffect  BattleDamageEffect Animator listNumberFont=6 active=false",
@@ -30,6 +32,8 @@ public static class Scenes
             "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
             "QuestClearUI  QuestClearUI CanvasGroup",
+            "BattleSkillButton  BattleSkillButton",
+            "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn",
             "EventTouchUI  EventTouchUI  btn.m_OnClick=EventTouchUI.OnClickEventTouch");
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");

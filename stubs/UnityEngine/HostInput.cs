@@ -23,15 +23,26 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The topmost (last drawn) active object with this name that carries T.</summary>
+        /// <summary>The topmost (last drawn) active object with this name (or this end of its path,
+        /// "parent/name") that carries T; "NAME#N" the N-th (from 1) of them.</summary>
         static T FindTop<T>(string name) where T : Component
         {
+            int n = 0, hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
             T found = null;
             foreach (var go in Host.AllObjects(false))
             {
-                if (go.name != name) continue;
+                Transform t = go.transform;
+                bool match = true;
+                foreach (var part in name.Split('/').Reverse())
+                {
+                    if (t == null || t.name != part) { match = false; break; }
+                    t = t.parent;
+                }
+                if (!match) continue;
                 var c = go.GetComponent<T>();
                 if (c != null) found = c;
+                if (c != null && --n == 0) break;
             }
             return found;
         }
@@ -52,14 +63,11 @@ namespace UnityEngine
             int dot = typeAndMethod.LastIndexOf('.');
             if (dot <= 0) { Debug.LogWarning("press: expected TYPE.METHOD"); return false; }
             string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
-            // "TYPE#N": the Nth (from 0, in the order of `screen`) of several active ones.
-            int hash = typeName.IndexOf('#'), index = hash > 0 ? int.Parse(typeName.Substring(hash + 1)) : -1;
-            if (hash > 0) typeName = typeName.Substring(0, hash);
             var type = Serialization.FindType(typeName);
             if (type == null) { Debug.LogWarning("press: no component type " + typeName); return false; }
             Component target = null;
             foreach (var c in Host.AllComponents(false))
-                if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled) && index-- <= 0) { target = c; if (index == -1) break; }
+                if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) target = c;
             if (target == null) { Debug.LogWarning("press: no active " + typeName); return false; }
             int argc = arg == null ? 0 : 1;
             var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
@@ -128,6 +136,7 @@ namespace UnityEngine
             if (animator != null) return animator.CurrentStateName.Length == 0 ? null : "[anim " + animator.CurrentStateName + "]";
             var image = c as Image;
             if (image != null && image.fillAmount < 1f) return "[fill " + image.fillAmount.ToString("0.##") + "]";
+            if (image != null && image.enabled && image.sprite != null && image.sprite.name != "") return "[image " + image.sprite.name + "]";
             return null;
         }
     }

@@ -46,14 +46,47 @@ namespace UnityEngine
         // ------------------------------------------------------------------ building from a line
 
         /// <summary>
-        /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false".
+        /// Builds an object from "name  Comp Comp  [Comp.]field=value  tag=T layer=N active=false"
+        /// (field=self: the component of the field's type on the object itself; event=Type.Method: a
+        /// persistent call on the nearest component of that type, as a button's OnClick holds it).
         /// The name may be a path; the object is named after its last part. Built as an asset.
+        /// Lines for paths below it ("path/child/...  Comp ...") give those children their components
+        /// and values; every component is added before any field is filled, so the fields named
+        /// after those children find them.
         /// </summary>
-        internal static GameObject BuildFromLine(string line, bool isPrefab)
+        internal static GameObject BuildFromLine(string line, bool isPrefab, IEnumerable<string> childLines = null)
+        {
+            string path = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)[0];
+            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+            var objects = new List<KeyValuePair<GameObject, string>> { new KeyValuePair<GameObject, string>(go, line) };
+            foreach (var cl in (childLines ?? new string[0]).OrderBy(l => l.Split(' ', '\t')[0].Count(ch => ch == '/')))
+            {
+                Transform t = go.transform;
+                foreach (var part in cl.Split(' ', '\t')[0].Substring(path.Length + 1).Split('/'))
+                {
+                    Transform next = t.Find(part);
+                    if (next == null)
+                    {
+                        next = new GameObject(part, true).transform;
+                        next.m_parent = t;
+                        t.m_children.Add(next);
+                    }
+                    t = next;
+                }
+                objects.Add(new KeyValuePair<GameObject, string>(t.gameObject, cl));
+            }
+            var values = objects.Select(o => AddComponents(o.Key, o.Value)).ToList();
+            for (int i = 0; i < objects.Count; i++)
+            {
+                foreach (var c in objects[i].Key.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
+                foreach (var v in values[i]) SetValue(objects[i].Key, v, objects[i].Value);
+            }
+            return go;
+        }
+
+        static List<string> AddComponents(GameObject go, string line)
         {
             var tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            string path = tokens[0];
-            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
             var values = new List<string>();
             for (int i = 1; i < tokens.Length; i++)
             {
@@ -63,9 +96,7 @@ namespace UnityEngine
                     throw new ArgumentException("Unknown component '" + tokens[i] + "' in line: " + line);
                 if (go.GetComponent(type) == null || type == typeof(Transform)) go.AddComponent(type);
             }
-            foreach (var c in go.m_components.ToArray()) { AddDefaultChildren(c); Fill(c, 1); }
-            foreach (var v in values) SetValue(go, v, line);
-            return go;
+            return values;
         }
 
         static void SetValue(GameObject go, string assignment, string line)
@@ -78,27 +109,27 @@ namespace UnityEngine
                 case "layer": go.layer = int.Parse(value); return;
                 case "active": go.m_activeSelf = bool.Parse(value); return;
             }
-            // "field.rest=value" sets rest on what a root field refers to (on each element of a list),
-            // and "field=+Comp" adds a component there: what a saved prefab holds deeper down.
+            // "name.rest=value" sets rest on what the root field (or else the child) called name holds,
+            // on each element of a list, and "name=+Comp" adds a component there: what a saved prefab
+            // holds deeper down.
             int first = key.IndexOf('.');
             string head = first > 0 ? key.Substring(0, first) : key;
+            object held = null;
             if ((first > 0 || value.StartsWith("+")) && !go.m_components.Any(x => x.GetType().Name == head))
-                foreach (var c in go.m_components)
+                held = go.m_components.Select(c => SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == head)?.GetValue(c)).FirstOrDefault(x => x != null) ?? go.transform.Find(head);
+            if (held != null)
+            {
+                foreach (var o in held is IEnumerable && !(held is Object) ? ((IEnumerable)held).Cast<object>() : new[] { held })
                 {
-                    var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == head);
-                    if (f == null) continue;
-                    object v = f.GetValue(c);
-                    foreach (var o in ElementType(f.FieldType) != null ? ((IEnumerable)v).Cast<object>() : new[] { v })
-                    {
-                        var target = o as GameObject ?? (o as Component)?.gameObject;
-                        if (target == null) continue;
-                        if (first > 0) { SetValue(target, key.Substring(first + 1) + "=" + value, line); continue; }
-                        var added = target.AddComponent(FindType(value.Substring(1)));
-                        AddDefaultChildren(added);
-                        Fill(added, 2);
-                    }
-                    return;
+                    var target = o as GameObject ?? (o as Component)?.gameObject;
+                    if (target == null) continue;
+                    if (first > 0) { SetValue(target, key.Substring(first + 1) + "=" + value, line); continue; }
+                    var added = target.AddComponent(FindType(value.Substring(1)));
+                    AddDefaultChildren(added);
+                    Fill(added, 2);
                 }
+                return;
+            }
             string compName = null;
             int dot = key.LastIndexOf('.');
             if (dot > 0) { compName = key.Substring(0, dot); key = key.Substring(dot + 1); }
@@ -116,6 +147,12 @@ namespace UnityEngine
                         var go2 = roots.First(r => r.name == target);
                         field.SetValue(owner, field.FieldType == typeof(GameObject) ? go2 : (object)go2.GetComponent(field.FieldType));
                     });
+                    return;
+                }
+                if (value == "self" && typeof(Component).IsAssignableFrom(f.FieldType))
+                {
+                    SetValue(go, (compName == null ? "" : compName + ".") + key + "=-", line);
+                    f.SetValue(c, go.GetComponent(f.FieldType));
                     return;
                 }
                 if (value == "-")
@@ -245,9 +282,16 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>What Unity's own UI templates put under a control: a button's label.</summary>
+        /// <summary>What Unity's own UI templates put on and under a control: a button's image and label, a
+        /// dropdown's label, a scroll view's Viewport/Content.</summary>
         static void AddDefaultChildren(Component c)
         {
+            var scroll = c as UI.ScrollRect;
+            if (scroll != null && scroll.m_Content == null)
+                scroll.m_Content = (RectTransform)MakeChild((Component)MakeChild(c, "Viewport", typeof(RectTransform), 1), "Content", typeof(RectTransform), 1);
+            var dropdown = c as UI.Dropdown;
+            if (dropdown != null && dropdown.m_CaptionText == null) dropdown.m_CaptionText = (UI.Text)MakeChild(c, "Label", typeof(UI.Text), 1);
+            if (c is UI.Button && c.GetComponent<UI.Graphic>() == null) c.gameObject.AddComponent<UI.Image>();
             if (!(c is UI.Button) || c.transform.Find("Text") != null) return;
             var label = new GameObject("Text", true);
             label.transform.m_parent = c.transform;
