@@ -241,7 +241,7 @@ public partial class BattleScene : MonoBehaviour
 
     void OnBattlePauseEvent(params object[] args)
     {
-        isPause = (bool)args[0];
+        isPause = !(bool)args[0];
     }
 
     void OnBattleGetExp(params object[] args)

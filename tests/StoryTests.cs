@@ -1,4 +1,4 @@
-using MovementEffects;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +46,8 @@ public class StoryTests
         Press("OnClickDialogButton");
         Assert.Equal("You are awake! Come, the monsters are near.", Line);
         PressUntilEnd();
+        var isPause = typeof(BattleScene).GetField("isPause", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.False((bool)isPause.GetValue(Object.FindObjectOfType<BattleScene>()));
         SeniaPlayerData.LoadFromPlayerPrefs();
         Assert.Contains("prologue_01", SeniaPlayerData.instance.ListReadedStoryID);
 
@@ -94,12 +96,14 @@ public class StoryTests
 
     static StoryReviewUiUnit[] OpenReview()
     {
-        Boot();
+        Game.Start();
+        SeniaPlayerData.instance.isClearPrologue = true;
         SeniaPlayerData.instance.ListReadedStoryID.Add("prologue_01");
-        Timing.RunCoroutine(TableManager.instance.StartLoadTable<ChapterTable>("chapter"));
-        Timing.RunCoroutine(TableManager.instance.StartLoadTable<SectionTable>("section"));
-        Host.RunFor(1f);
-        UIManager.instance.OpenUI<StoryReviewUI>("UI/ui_story_review", ui => ui.Setup(ChapterTable.Tab.main));
+        SeniaPlayerData.SaveToPlayerPrefs();
+        Game.Start(keepSave: true);
+        HomeTopUI home = null;
+        Assert.True(Game.RunUntil(() => (home = Object.FindObjectOfType<HomeTopUI>()) != null && home.isLoadingComplete && !home.isClick));
+        home.OnClickcReviewStoryBtn();
         Host.RunFor(1f);
         return Object.FindObjectsOfType<StoryReviewUiUnit>();
     }
