@@ -44,7 +44,8 @@ public static class Scenes
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
             "QuestClearUI  QuestClearUI CanvasGroup",
             "BattleSkillButton  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)",
-            "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn");
+            "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn",
+            "EventTouchUI  EventTouchUI  btn.m_OnClick=EventTouchUI.OnClickEventTouch");
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");
     }

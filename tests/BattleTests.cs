@@ -17,6 +17,7 @@ public class BattleTests
     static void StartBattle(int areaId = 1, System.Action<SeniaPlayerData> setup = null, bool waitForMob = true)
     {
         Game.Start();
+        SeniaPlayerData.instance.ListReadedStoryID.AddRange(new[] { "prologue_01", "prologue_boss", "prologue_end" });
         if (areaId != 1 || setup != null)
         {
             SeniaPlayerData.instance.CurrentAreaID = SeniaPlayerData.instance.LastAreaID = areaId;

@@ -19,6 +19,7 @@ public class RealmTests
     {
         Game.Start();
         PD.isClearPrologue = true;
+        PD.ListReadedStoryID.Add("chapter1_01");
         PD.CurrentAreaID = PD.LastAreaID = areaId;
         if (realmEnd != 0)
         {
