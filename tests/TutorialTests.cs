@@ -11,6 +11,7 @@ public class TutorialTests
     public void Attack_ShowsItsText_AdvancesWithTaps_IsRecorded_AndDoesNotStartAgain()
     {
         Game.Start(tutorials: true);
+        SeniaPlayerData.instance.ListReadedStoryID.AddRange(new[] { "prologue_01", "prologue_boss" });
         Assert.True(Game.RunUntil(() => Ui != null && Ui.tutoText.text == "Tap the enemy to attack!", 60f));
         Assert.True(Ui.rectArrow.gameObject.activeSelf);
         bool secondStep = false;
