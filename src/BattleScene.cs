@@ -753,7 +753,7 @@ public partial class BattleScene : MonoBehaviour
         }
     }
 
-    void ChangeToHomeTopScene()
+    public void ChangeToHomeTopScene()
     {
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiCloseAllSub);
         Timing.RunCoroutine(ToChapterBattleSceneLoadingCoroutine("HomeTop"));

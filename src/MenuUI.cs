@@ -184,4 +184,15 @@ public class MenuUI : MonoBehaviour
     {
         UIManager.instance.OpenUI<OfflineRewardUI>("UI/ui_offline_reward", null, UIManager.TransferEffect.FADE, false);
     }
+
+    /// <summary>
+    /// Reopens the list of found realms; with none found there is nothing to show.
+    /// </summary>
+    public void OnClickRealm()
+    {
+        if (SeniaPlayerData.instance.ListRealmRemainTime.Count == 0)
+            return;
+        CloseAllSubMenuUI();
+        EventManager.instance.SendEvent(EventManager.EventID.RealmUIOpen, (int)RealmUI.AnimatorState.DEFAULT);
+    }
 }

@@ -194,4 +194,13 @@ public class MenuTests
         ui.OnClickRemoveBtn();
         Assert.Equal(713, PD.CurrentPartnerID);
     }
+
+    [Fact]
+    public void HomeButton_LeavesTheBattleForHomeTop()
+    {
+        Game.Start();
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<BattleScene>() != null, 60f));
+        Assert.True(HostInput.Tap("btn_menu_home"));
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop", 10f));
+    }
 }

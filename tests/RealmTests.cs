@@ -44,7 +44,7 @@ public class RealmTests
 
     static RealmUI OpenList()
     {
-        EventManager.instance.SendEvent(EventManager.EventID.RealmUIOpen, (int)RealmUI.AnimatorState.ENTRY);
+        Assert.True(HostInput.Tap("btn_menu_realm"));  // the menu's realm button
         Assert.True(Game.RunUntil(() => Top<RealmUI>() != null, 5f));
         Game.RunUntil(() => false, 1f);
         return Top<RealmUI>();
