@@ -135,7 +135,7 @@ namespace UnityEngine
             Object asset;
             switch (kind)
             {
-                case "Sprite": asset = Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f)); break;
+                case "Sprite": asset = Blank(typeof(Sprite), name); break;
                 case "Texture2D": asset = new Texture2D(64, 64); break;
                 case "AudioClip": asset = new AudioClip(); break;
                 case "Material": asset = new Material((Shader)null); break;
@@ -144,11 +144,7 @@ namespace UnityEngine
                     var go = Serialization.BuildFromLine(line, true, s_lines.Where(kv => kv.Key.StartsWith(path + "/") && !kv.Key.EndsWith("/*")).Select(kv => kv.Value));
                     // A picture prefab shows a blank sprite named after it.
                     var image = go.GetComponent<UI.Image>();
-                    if (image != null && image.sprite == null)
-                    {
-                        image.sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-                        image.sprite.name = name;
-                    }
+                    if (image != null && image.sprite == null) image.sprite = (Sprite)Blank(typeof(Sprite), name);
                     asset = go;
                     break;
             }

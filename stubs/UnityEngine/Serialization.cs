@@ -64,16 +64,7 @@ namespace UnityEngine
             {
                 Transform t = go.transform;
                 foreach (var part in cl.Split(' ', '\t')[0].Substring(path.Length + 1).Split('/'))
-                {
-                    Transform next = t.Find(part);
-                    if (next == null)
-                    {
-                        next = new GameObject(part, true).transform;
-                        next.m_parent = t;
-                        t.m_children.Add(next);
-                    }
-                    t = next;
-                }
+                    t = ChildNamed(t, part);
                 objects.Add(new KeyValuePair<GameObject, string>(t.gameObject, cl));
             }
             var values = objects.Select(o => AddComponents(o.Key, o.Value)).ToList();
@@ -264,14 +255,7 @@ namespace UnityEngine
                 t = s_concreteGraphics.FirstOrDefault(x => t.IsAssignableFrom(x));
                 if (t == null) return null;
             }
-            Transform child = owner.transform.Find(childName);
-            if (child == null)
-            {
-                var go = new GameObject(childName, true);
-                go.transform.m_parent = owner.transform;
-                owner.transform.m_children.Add(go.transform);
-                child = go.transform;
-            }
+            Transform child = ChildNamed(owner.transform, childName);
             if (t == typeof(GameObject)) return child.gameObject;
             if (typeof(Transform).IsAssignableFrom(t)) return child;
             var c = child.gameObject.GetComponent(t);
@@ -294,11 +278,18 @@ namespace UnityEngine
             var dropdown = c as UI.Dropdown;
             if (dropdown != null && dropdown.m_CaptionText == null) dropdown.m_CaptionText = (UI.Text)MakeChild(c, "Label", typeof(UI.Text), 1);
             if (c is UI.Button && c.GetComponent<UI.Graphic>() == null) c.gameObject.AddComponent<UI.Image>();
-            if (!(c is UI.Button) || c.transform.Find("Text") != null) return;
-            var label = new GameObject("Text", true);
-            label.transform.m_parent = c.transform;
-            c.transform.m_children.Add(label.transform);
-            label.AddComponent<UI.Text>();
+            if (c is UI.Button && c.transform.Find("Text") == null) ChildNamed(c.transform, "Text").gameObject.AddComponent<UI.Text>();
+        }
+
+        /// <summary>The child of that name, made (as part of the asset being built) when there is none.</summary>
+        static Transform ChildNamed(Transform parent, string name)
+        {
+            Transform child = parent.Find(name);
+            if (child != null) return child;
+            child = new GameObject(name, true).transform;
+            child.m_parent = parent;
+            parent.m_children.Add(child);
+            return child;
         }
 
         /// <summary>Fills what a saved prefab would hold in the null serialized fields of a game script.</summary>
