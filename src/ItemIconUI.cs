@@ -14,26 +14,9 @@ public class ItemIconUI : MonoBehaviour
     public Text textCount;
     public GameObject[] objStar;
 
-    private Transform picture;
-
     public void Setup(ItemData itemData, int count = -1, bool showName = false, bool showStar = true)
     {
-        ResourceManager.instance.LoadGameObject<Transform>(PATH_ICON + itemData.icon, (icon) =>
-        {
-            // The load can finish after this icon is destroyed; the picture is then discarded.
-            if (SeniaUtility.IsNullOrDestroyed(this))
-            {
-                Destroy(icon.gameObject);
-                return;
-            }
-            // A second setup replaces the picture of the first.
-            if (picture != null)
-            {
-                Destroy(picture.gameObject);
-            }
-            picture = icon;
-            icon.SetParent(iconPos, false);
-        });
+        SeniaUtility.LoadPicture(this, PATH_ICON + itemData.icon, iconPos);
         textName.gameObject.SetActive(showName);
         textName.text = itemData.name;
         textCount.gameObject.SetActive(count >= 0);

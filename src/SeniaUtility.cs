@@ -31,4 +31,25 @@ public static class SeniaUtility
             renderer.sortingOrder = order;
         }
     }
+
+    /// <summary>
+    /// Loads a picture prefab under parent in place of the one shown there before; a holder
+    /// destroyed while it loads discards it.
+    /// </summary>
+    public static void LoadPicture(MonoBehaviour holder, string bundlePrefabName, Transform parent)
+    {
+        ResourceManager.instance.LoadGameObject<Transform>(bundlePrefabName, (icon) =>
+        {
+            if (IsNullOrDestroyed(holder))
+            {
+                Object.Destroy(icon.gameObject);
+                return;
+            }
+            foreach (Transform old in parent)
+            {
+                Object.Destroy(old.gameObject);
+            }
+            icon.SetParent(parent, false);
+        });
+    }
 }

@@ -20,16 +20,7 @@ public class WeaponIconUI : MonoBehaviour
 
     public void Setup(WeaponData weaponData, int level = 0, bool showLevel = false, bool showName = false, bool showStar = true, bool showElement = false)
     {
-        ResourceManager.instance.LoadGameObject<Transform>(PATH_ICON + weaponData.icon, (icon) =>
-        {
-            // The load can finish after this icon is destroyed; the picture is then discarded.
-            if (SeniaUtility.IsNullOrDestroyed(this))
-            {
-                Destroy(icon.gameObject);
-                return;
-            }
-            icon.SetParent(iconPos, false);
-        });
+        SeniaUtility.LoadPicture(this, PATH_ICON + weaponData.icon, iconPos);
         textLevel.gameObject.SetActive(showLevel);
         textLevel.text = "Lv." + level;
         textName.gameObject.SetActive(showName);
