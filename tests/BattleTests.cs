@@ -1,17 +1,14 @@
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class BattleTests
 {
     static BattleScene Scene { get { return Object.FindObjectOfType<BattleScene>(); } }
 
-    static T Get<T>(string field)
-    {
-        return (T)typeof(BattleScene).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Scene);
-    }
 
-    static BattleMobData Mob { get { return Get<BattleMobData>("currentBattleMobData"); } }
+    static BattleMobData Mob { get { return BattleField<BattleMobData>("currentBattleMobData"); } }
 
     /// <summary>A new save (in the given area, changed by setup) boots into Battle; returns once the first mob can be attacked.</summary>
     static void StartBattle(int areaId = 1, System.Action<SeniaPlayerData> setup = null, bool waitForMob = true)
@@ -25,7 +22,7 @@ public class BattleTests
             SeniaPlayerData.SaveToPlayerPrefs();
             Game.Start(keepSave: true);
         }
-        Assert.True(Game.RunUntil(() => Scene != null && (!waitForMob || Get<bool>("canAttackMob")), 60f));
+        Assert.True(Game.RunUntil(() => Scene != null && (!waitForMob || BattleField<bool>("canAttackMob")), 60f));
     }
 
     static void TapUntilDead()
@@ -33,7 +30,7 @@ public class BattleTests
         for (int i = 0; i < 50 && Mob.currentHp > 0; i++)
         {
             Scene.OnClickTapAttack();
-            Game.RunUntil(() => !Get<bool>("isTapAttackMob"), 1f);
+            Game.RunUntil(() => !BattleField<bool>("isTapAttackMob"), 1f);
         }
     }
 
@@ -47,9 +44,9 @@ public class BattleTests
         Assert.InRange(mob.currentHp, 1, mob.hp - 1);
 
         TapUntilDead();
-        Assert.True(Get<bool>("isShowMobDie"));
+        Assert.True(BattleField<bool>("isShowMobDie"));
         Assert.Equal(sp + mob.sp * mob.sp_num, (long)SeniaPlayerData.instance.SP);
-        Assert.True(Game.RunUntil(() => Mob != null && Mob != mob && Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => Mob != null && Mob != mob && BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(Mob.hp, Mob.currentHp);
     }
 
@@ -58,12 +55,12 @@ public class BattleTests
     {
         StartBattle();
         TapUntilDead();
-        Assert.True(Game.RunUntil(() => Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(1, SeniaPlayerData.instance.CurrentAreaID);
         TapUntilDead();
-        Assert.True(Game.RunUntil(() => Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(2, SeniaPlayerData.instance.CurrentAreaID);
-        Assert.Equal(2, Get<int>("currentAreaID"));
+        Assert.Equal(2, BattleField<int>("currentAreaID"));
     }
 
     [Fact]
@@ -88,12 +85,12 @@ public class BattleTests
         var mob = Mob;
         TapUntilDead();
         EventManager.instance.SendEvent(EventManager.EventID.BattleFairyAttack, 1f, false);
-        Assert.True(Game.RunUntil(() => Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(sp + mob.sp * mob.sp_num, (long)SeniaPlayerData.instance.SP);
         Assert.Equal(1, SeniaPlayerData.instance.CurrentAreaID);
     }
 
-    static CharacterControllerBase Hero { get { return Get<CharacterControllerBase>("characterControllerBase"); } }
+    static CharacterControllerBase Hero { get { return BattleField<CharacterControllerBase>("characterControllerBase"); } }
 
     static void Press(string typeAndMethod, string arg = null)
     {
@@ -138,7 +135,7 @@ public class BattleTests
     static void TapOnce()
     {
         Scene.OnClickTapAttack();
-        Game.RunUntil(() => !Get<bool>("isTapAttackMob"), 1f);
+        Game.RunUntil(() => !BattleField<bool>("isTapAttackMob"), 1f);
     }
 
     [Fact]
@@ -162,7 +159,7 @@ public class BattleTests
         Assert.False(Object.FindObjectOfType<CommonCostInfoUI>().YesBtn.interactable);
         Press("CommonCostInfoUI.OnClickNoBtn");
         Press("RetireUI.OnClickRetireBtn");
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 24 && Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 24 && BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(24, SeniaPlayerData.instance.CurrentAreaID);
         Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);
         Assert.Equal(10, (long)SeniaPlayerData.instance.Violet);
@@ -173,10 +170,10 @@ public class BattleTests
     {
         StartBattle(13);
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiClickRetireBossBtn);
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 12 && Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 12 && BattleField<bool>("canAttackMob"), 40f));
         Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);
         EventManager.instance.SendEvent(EventManager.EventID.BattleJumpToBossArea);
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 13 && Get<bool>("canAttackMob"), 40f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 13 && BattleField<bool>("canAttackMob"), 40f));
         Assert.IsType<BattleBoss_Slime01>(Mob);
         Assert.False(SeniaPlayerData.instance.CanJumpToBossArea);
     }
@@ -185,14 +182,14 @@ public class BattleTests
     public void Fairy_Shows_AndItsAttackAddsDamage()
     {
         StartBattle(5);
-        var fairy = Get<FairyAnimController>("fairyAnimController");
+        var fairy = BattleField<FairyAnimController>("fairyAnimController");
         Assert.True(Game.RunUntil(() => fairy.goButton.activeSelf, 40f));
         int hp = Mob.currentHp;
         Assert.True(HostInput.Tap("goButton"));
         Assert.Equal("anim_fairy_atk", fairy.animatorFairy.CurrentStateName);
         fairy.OnAnimAtkNoSp(1f);
         Assert.True(Mob.currentHp < hp);
-        Assert.False(Get<bool>("isFairyAttackMob"));
+        Assert.False(BattleField<bool>("isFairyAttackMob"));
     }
 
     [Fact]
@@ -210,13 +207,13 @@ public class BattleTests
         partner.animator.Play("anim_pt_idle");
         Assert.True(HostInput.Tap("BtnPartnerSkill"));
         Assert.Equal("anim_pt_atk", partner.animator.CurrentStateName);
-        Assert.True(Get<bool>("isPartnerAttackMob"));
+        Assert.True(BattleField<bool>("isPartnerAttackMob"));
         hp = Mob.currentHp;
         partner.OnAnimAtk();
         partner.OnAnimAtkEnd();
         Game.RunUntil(() => false, 0.1f);
         Assert.True(Mob.currentHp < hp);
-        Assert.False(Get<bool>("isPartnerAttackMob"));
+        Assert.False(BattleField<bool>("isPartnerAttackMob"));
         Assert.False(Object.FindObjectOfType<BtnPartnerSkill>().button.interactable);
     }
 }

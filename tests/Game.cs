@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -34,6 +35,19 @@ public static class Game
             Host.Step();
         }
         return condition();
+    }
+
+    /// <summary>The last (topmost) active component of that type.</summary>
+    public static T Top<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
+    }
+
+    /// <summary>A field of the running BattleScene, as the battle holds it.</summary>
+    public static T BattleField<T>(string field)
+    {
+        var scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
+        return (T)typeof(BattleScene).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(scene);
     }
 
     static void ResetStatics()

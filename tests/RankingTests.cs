@@ -5,10 +5,10 @@ using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class RankingTests
 {
-    static T Top<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
 
     static string Day(int offset) { return DateTime.Now.AddDays(offset).ToString("yyyy-MM-dd"); }
 

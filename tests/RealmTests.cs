@@ -2,17 +2,13 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class RealmTests
 {
     static SeniaPlayerData PD { get { return SeniaPlayerData.instance; } }
     static BattleScene Scene { get { return Object.FindObjectOfType<BattleScene>(); } }
-    static T Top<T>() where T : Component { return Object.FindObjectsOfType<T>().LastOrDefault(); }
 
-    static T Get<T>(string field)
-    {
-        return (T)typeof(BattleScene).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Scene);
-    }
 
     /// <summary>A save past the prologue in the given area, holding realm 1 until realmEnd when given; returns once a mob can be attacked.</summary>
     static void StartBattle(int areaId, long realmEnd = 0)
@@ -30,16 +26,16 @@ public class RealmTests
         Game.Start(keepSave: true);
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop", 60f));
         SceneManager.instance.ChangeScene("Battle");  // HomeTop's battle button
-        Assert.True(Game.RunUntil(() => Scene != null && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => Scene != null && BattleField<bool>("canAttackMob"), 60f));
     }
 
     /// <summary>Kills the mob at hand; returns once the next can be attacked or a realm was found.</summary>
     static void Kill()
     {
-        var mob = Get<BattleMobData>("currentBattleMobData");
+        var mob = BattleField<BattleMobData>("currentBattleMobData");
         mob.currentHp = 1;
         Scene.OnClickTapAttack();
-        Assert.True(Game.RunUntil(() => Top<RealmTouchUI>() != null || Get<BattleMobData>("currentBattleMobData") != mob && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => Top<RealmTouchUI>() != null || BattleField<BattleMobData>("currentBattleMobData") != mob && BattleField<bool>("canAttackMob"), 60f));
     }
 
     static RealmUI OpenList()
@@ -69,7 +65,7 @@ public class RealmTests
         Assert.InRange(kills, need, need + 1);
         Assert.Equal(realmId, PD.ListRealmId[0]);
         Assert.InRange(PD.ListRealmRemainTime.Single() - SeniaPlayerData.GetUnixTimeNow, 3590, 3600);
-        Assert.True(Get<bool>("isPause"));
+        Assert.True(BattleField<bool>("isPause"));
 
         Top<RealmTouchUI>().OnAnimatorEnd();
         Assert.True(Game.RunUntil(() => Top<RealmUI>() != null, 5f));
@@ -79,7 +75,7 @@ public class RealmTests
         Assert.Matches("Disappears in 0(0:59|1:00)", ui.textDisappear.text);
         Assert.All(ui.realmItemIcons, x => Assert.NotNull(x.ImageIcon));
         ui.OnClickChallengeNow();
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") >= 40 && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") >= 40 && BattleField<bool>("canAttackMob"), 60f));
     }
 
     [Fact]
@@ -89,7 +85,7 @@ public class RealmTests
         long sp = PD.SP;
         var pending = PD.ListRealmId.Skip(1).ToList();
         OpenList().OnClickChallengeNow();
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 40 && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 40 && BattleField<bool>("canAttackMob"), 60f));
         Assert.Equal(0, PD.SelectRealmIdx);
         Assert.Equal(12, PD.LastAreaID);
 
@@ -101,7 +97,7 @@ public class RealmTests
         Assert.Equal(pending, PD.ListRealmId);
         Assert.Empty(PD.ListRealmRemainTime);
         Assert.Equal(-1, PD.SelectRealmIdx);
-        Assert.True(Game.RunUntil(() => Get<int>("currentAreaID") == 12 && Get<bool>("canAttackMob"), 60f));
+        Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 12 && BattleField<bool>("canAttackMob"), 60f));
     }
 
     [Fact]
@@ -113,7 +109,7 @@ public class RealmTests
         list.OnClickChallengeNow();
         Assert.True(Game.RunUntil(() => Top<CommonCostInfoUI>() != null, 5f));
         Assert.True(list != null && list.gameObject.activeInHierarchy);
-        Assert.Equal(12, Get<int>("currentAreaID"));
+        Assert.Equal(12, BattleField<int>("currentAreaID"));
         Assert.Equal(-1, PD.SelectRealmIdx);
     }
 

@@ -3,6 +3,7 @@ using ChannelBilling;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class ShopTests
 {
@@ -18,7 +19,6 @@ public class ShopTests
         return shop;
     }
 
-    static T Top<T>() where T : Component { return Object.FindObjectsOfType<T>().LastOrDefault(); }
 
     static ShopPackWindowUI OpenGacha(ShopUI shop)
     {
