@@ -11,7 +11,7 @@ public static class Scenes
     {
         Host.DefineScene("Bootup",
             "UIManager  UIManager",
-            "BootupScene  BootupScene",
+            "BootupScene  BootupScene  listPreloadBattlePrefab=Battle/mob_slime,Battle/mob_bat,Battle/BattleBoss_02,BattleEffect/CFXM3_ResurrectionLight_Circle,BattleBG/bg_prologue",
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager",
             "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");

@@ -38,8 +38,8 @@ public partial class BattleScene : MonoBehaviour {
 		yield return Timing.WaitForSeconds(1);
 		// partner 歸位
 		if (SeniaPlayerData.instance.CurrentPartnerID != 0) OnSetCurrentPartner();
-		// Waits until the partner controller is cleared before walking on.
-		while (currentPartnerAnimController != null) {
+		// Waits until the partner has finished loading before walking on.
+		while (SeniaPlayerData.instance.CurrentPartnerID != 0 && currentPartnerAnimController == null) {
 			yield return Timing.WaitForSeconds(0.7f);
 		}
 		// Runs at least one frame, then holds while a partner attack is still marked as running.

@@ -42,6 +42,7 @@ public class BootupScene : MonoBehaviour
         while (listPreloadBattlePrefab.Count > 0)
         {
             string prefabName = listPreloadBattlePrefab[0];
+            Debug.Log("StartPreloadResource: prefabName=" + prefabName);
             // Instantiating and destroying each loaded prefab once warms it up, so the first
             // battle spawn does not stall. A null load is skipped.
             yield return Timing.WaitUntilDone(Timing.RunCoroutine(ResourceManager.instance.StartLoad(prefabName, (UnityEngine.Object obj) => {

@@ -8,9 +8,9 @@ public class BossSkillEffectUI : ZalvanoUIBase
     /// </summary>
     public enum DAMAGE_SKILL
     {
-        PHANTOM_COUNTER,
-        DEFENSE,
-        DEFENSE_BREAK,
+        PHANTOM_COUNTER = 1,
+        DEFENSE = 3,
+        DEFENSE_BREAK = 0,
     }
 
     public Text textSkillName;

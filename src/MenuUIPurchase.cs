@@ -10,7 +10,7 @@ public class MenuUIPurchase : MonoBehaviour
 {
     public static Action<string, Product, ResultCode> purchaseCallback;
 
-    public void budanSuccess(string productId)
+    void budanSuccess(string productId)
     {
         Debug.Log("!$! MenuUIPurchase budanSuccess:" + productId);
         Action<string, Product, ResultCode> callback = purchaseCallback;

@@ -736,7 +736,7 @@ public class SeniaPlayerData
 
             // A past-time span below minus two hours means the device clock went backwards since
             // the last save; the player is flagged and saved with a backup.
-            if (pastTs.Hours < -2)
+            if (pastTs.TotalHours < -2)
             {
                 // 齁齁警告
                 UnityEngine.Debug.LogError("齁齁");

@@ -179,6 +179,27 @@ public class BattleTests
     }
 
     [Fact]
+    public void Rita_BreaksOnSkill0_AndAfterSkill3StillDefends()
+    {
+        StartBattle(23, pd => pd.GetCurrentCharacterData().Level = 12);
+        var rita = Assert.IsType<BattleBoss_Rita01>(Mob);
+        int hp = rita.currentHp;
+        Hero.battleTP = Hero.MaxTp;
+        Press("BattleSkillButton.OnClickSkillBtn", "3");
+        Assert.True(Game.RunUntil(() => BattleField<bool>("isSkillAttackMob"), 5f));
+        Assert.True(Game.RunUntil(() => !BattleField<bool>("isSkillAttackMob"), 30f));
+        Scene.OnClickTapAttack();
+        Assert.True(BattleField<bool>("isTapAttackMob"));
+        Game.RunUntil(() => !BattleField<bool>("isTapAttackMob"), 1f);
+        Assert.Equal(hp, rita.currentHp);
+
+        Hero.battleTP = Hero.MaxTp;
+        Press("BattleSkillButton.OnClickSkillBtn", "0");
+        Assert.True(Game.RunUntil(() => rita.animator.CurrentStateName == "anim_RitaBoss_break", 5f));
+        Assert.True(rita.currentHp < hp);
+    }
+
+    [Fact]
     public void Fairy_Shows_AndItsAttackAddsDamage()
     {
         StartBattle(5);
@@ -215,5 +236,18 @@ public class BattleTests
         Assert.True(Mob.currentHp < hp);
         Assert.False(BattleField<bool>("isPartnerAttackMob"));
         Assert.False(Object.FindObjectOfType<BtnPartnerSkill>().button.interactable);
+    }
+
+    [Fact]
+    public void WithABattlePartner_TheBattleStartsAgainAfterGoingHomeAndBack()
+    {
+        StartBattle(5, pd => { pd.ListPartnerData.Add(new SeniaPartnerData(501, 1)); pd.CurrentPartnerID = 501; });
+        Scene.ChangeToHomeTopScene();
+        Assert.True(Game.RunUntil(() => Top<HomeTopUI>() != null && Top<HomeTopUI>().isLoadingComplete, 30f));
+        Assert.True(HostInput.Tap("ReturnBtn"));
+        Assert.True(Game.RunUntil(() => Scene != null && BattleField<bool>("canAttackMob"), 60f));
+        int hp = Mob.currentHp;
+        TapOnce();
+        Assert.True(Mob.currentHp < hp);
     }
 }

@@ -20,6 +20,9 @@ public class BootTests
         foreach (var name in BootTables)
             Assert.NotNull(TableManager.instance.GetLoadedTable<TableBase>(name));
         Assert.True(File.Exists(SeniaPlayerData.PATH_SAVEFILE));
+        bool preloaded = false;
+        ResourceManager.instance.Load("BattleEffect/CFXM3_ResurrectionLight_Circle", obj => preloaded = obj != null);
+        Assert.True(preloaded);
     }
 
     [Fact]

@@ -155,6 +155,17 @@ public class HomeTopTests
     }
 
     [Fact]
+    public void OfflineReward_AClockPutBackThreeHours_MarksACheater_AndGivesNothing()
+    {
+        StartHome();
+        Host.ApplicationPause(true);
+        SeniaPlayerData.instance.LastOfflineRewardTime += TimeSpan.FromHours(3).Ticks;
+        Host.ApplicationPause(false);
+        Assert.True(SeniaPlayerData.instance.IsCheater);
+        Assert.Equal(0, SeniaPlayerData.instance.TotalOfflineRewardSP);
+    }
+
+    [Fact]
     public void BackKey_WithNoWindowOpen_AsksTheAndroidBridgeToExit()
     {
         StartHome();

@@ -79,6 +79,7 @@ public class ShopTests
     {
         var shop = OpenShop(0);
         VioletItem(shop, "300 ").OnCLickItemBtn();
+        Assert.False(HostInput.Press("MenuUIPurchase.budanSuccess", "violet_300"));
         Game.RunUntil(() => false, 1f);
         Assert.Null(MenuUIPurchase.purchaseCallback);
         Assert.Equal(0L, (long)SeniaPlayerData.instance.Violet);

@@ -53,4 +53,20 @@ public class TutorialTests
         Assert.True(Game.RunUntil(() => Ui == null, 2f));
         Assert.True(Done(TutorialManager.TUTORIAL_STATE.HOME_TOP_QUEST));
     }
+
+    [Fact]
+    public void Rating_YesOpensTheStorePageOfTheApp()
+    {
+        Game.Start();
+        Assert.True(Game.RunUntil(() => SeniaPlayerData.IsloadTableComplete, 60f));
+        SeniaDefineScriptableObject.instance.IgnoreTutorial = false;
+        MovementEffects.Timing.RunCoroutine(TutorialManager.instance.StartTutorial(TutorialManager.TUTORIAL_STATE.RATING));
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<CommonInfoUI>() != null, 5f));
+        var log = new System.IO.StringWriter();
+        var stdout = System.Console.Out;
+        System.Console.SetOut(log);
+        Object.FindObjectOfType<CommonInfoUI>().OnClickYesBtn();
+        System.Console.SetOut(stdout);
+        Assert.Contains("Application.OpenURL: http://play.google.com/store/apps/details?id=" + Application.identifier, log.ToString());
+    }
 }

@@ -194,6 +194,7 @@ namespace UnityEngine
             if (t == typeof(string)) return value;
             if (t.IsEnum) return Enum.Parse(t, value);
             if (t == typeof(bool)) return bool.Parse(value);
+            if (ElementType(t) != null) return MakeCollection(t, value.Split(',').Select(s => Parse(ElementType(t), s)).ToList());
             if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Color))
             {
                 var p = value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
