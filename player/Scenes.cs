@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,27 @@ using UnityEngine;
 /// </summary>
 public static class Scenes
 {
+    /// <summary>The in-game menu canvas, the same in HomeTop and Battle.</summary>
+    static readonly string[] Menu =
+    {
+        "ui_menu_v3  MenuUI MenuUIPurchase  listSkillButton=@ui_menu_v3/groupSkillButton/BattleSkillButton0,@ui_menu_v3/groupSkillButton/BattleSkillButton1,@ui_menu_v3/groupSkillButton/BattleSkillButton2,@ui_menu_v3/groupSkillButton/BattleSkillButton3  battleTpSlider=@ui_menu_v3/groupSkillButton/BattleTpSlider",
+        "ui_menu_v3/btn_menu_character  Button MenuUITip  EventID=TipCharacter tipLocation=BTN_CHARACTER tip_red=+Image tip_green=+Image  m_OnClick=MenuUI.OnClickCharacter",
+        "ui_menu_v3/btn_menu_equip  Button MenuUITip  EventID=TipWeapon tipLocation=BTN_WEAPON tip_red=+Image tip_green=+Image  m_OnClick=MenuUI.OnClickEquip",
+        "ui_menu_v3/btn_menu_partner  Button MenuUITip  EventID=TipPartner tipLocation=BTN_PARTNER tip_red=+Image tip_green=+Image  m_OnClick=MenuUI.OnClickPartner",
+        "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
+        "ui_menu_v3/btn_menu_story  Button  m_OnClick=MenuUI.OnClickStory",
+        "ui_menu_v3/btn_menu_setting  Button MenuUITip  EventID=TipAds tipLocation=BTN_SETTING tip_red=+Image tip_green=+Image  m_OnClick=MenuUI.OnClickSetting",
+        "ui_menu_v3/btn_menu_bag  Button  m_OnClick=MenuUI.OnClickBag",
+        "ui_menu_v3/btn_menu_offline_reward  Button  m_OnClick=MenuUI.OnClickOfflineReward  active=false",
+        "ui_menu_v3/btn_menu_retire_boss  Button  m_OnClick=MenuUI.OnClickRetireBoss  active=false",
+        "ui_menu_v3/btn_menu_jump_boss  Button  m_OnClick=MenuUI.OnClickJumpToBoss  active=false",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton0  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton1  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(1)",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton2  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(2)",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton3  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(3)",
+        "ui_menu_v3/groupSkillButton/BattleTpSlider  BattleTpSlider",
+    };
+
     public static void Define()
     {
         Host.DefineScene("Bootup",
@@ -15,22 +37,15 @@ public static class Scenes
             "ZalvanoACTkManager  ZalvanoACTkManager",
             "IAPManager  IAPManager",
             "PermanentUI  PermanentUI DontDestroyOnLoad  textViolet.m_Text=0");
-        Host.DefineScene("HomeTop",
-            "ui_menu_v3  MenuUI MenuUIPurchase",
-            "ui_menu_v3/btn_menu_character  Button  m_OnClick=MenuUI.OnClickCharacter",
-            "ui_menu_v3/btn_menu_equip  Button  m_OnClick=MenuUI.OnClickEquip",
-            "ui_menu_v3/btn_menu_partner  Button  m_OnClick=MenuUI.OnClickPartner",
-            "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
+        Host.DefineScene("HomeTop", Menu.Concat(new[] {
+            "ui_menu_v3/btn_menu_realm  active=false",
+            "ui_menu_v3/groupSkillButton  active=false",
             "HomeTopController  HomeTopController  homeTopUI.objBP=5 homeTopUI.textCharaDialog=+SeniaTypewriterEffect",
             "HomeTopController/homeTopUI/btn_main_quest  Button  m_OnClick=HomeTopUI.OnClickMainQuestBtn",
             "HomeTopController/homeTopUI/btn_field_of_god  Button  m_OnClick=HomeTopUI.OnClickTheFieldOfGodBtn",
-            "HomeTopController/homeTopUI/ReturnBtn  Button  m_OnClick=HomeTopUI.OnClickReturnBattleBtn");
-        Host.DefineScene("Battle",
-            "ui_menu_v3  MenuUI MenuUIPurchase",
-            "ui_menu_v3/btn_menu_character  Button  m_OnClick=MenuUI.OnClickCharacter",
-            "ui_menu_v3/btn_menu_equip  Button  m_OnClick=MenuUI.OnClickEquip",
-            "ui_menu_v3/btn_menu_partner  Button  m_OnClick=MenuUI.OnClickPartner",
-            "ui_menu_v3/btn_menu_shop  Button  m_OnClick=MenuUI.OnClickShop",
+            "HomeTopController/homeTopUI/ReturnBtn  Button  m_OnClick=HomeTopUI.OnClickReturnBattleBtn",
+            "HomeTopController/homeTopUI/btn_home_setting  Button MenuUITip  EventID=TipHomeSetting tipLocation=BTN_INDEX tip_red=+Image tip_green=+Image  m_OnClick=HomeTopUI.OnClickcChangeSettingBtn" }).ToArray());
+        Host.DefineScene("Battle", Menu.Concat(new[] {
             "ui_menu_v3/btn_menu_realm  Button  m_OnClick=MenuUI.OnClickRealm",
             "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect  fairyAnimController.goButton=+Button  fairyAnimController.goButton.Button.m_OnClick=BattleScene.OnClickFairy  fairyAnimController.goButton.active=false",
             "BattleScene/btn_menu_home  Button  m_OnClick=BattleScene.ChangeToHomeTopScene",
@@ -45,9 +60,8 @@ public static class Scenes
             "BattleMobHpSlider  BattleMobHpSlider spriteElement=6",
             "BattleBossHpSlider  BattleBossHpSlider mobHpBarType=boss spriteElement=6 fillImgs=3 TweenfillImgs=3",
             "QuestClearUI  QuestClearUI CanvasGroup",
-            "BattleSkillButton  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)",
             "BtnPartnerSkill  BtnPartnerSkill Button Image  button=@BtnPartnerSkill runeSprites=5  Button.m_OnClick=BtnPartnerSkill.OnClickSkillBtn",
-            "EventTouchUI  EventTouchUI  btn.m_OnClick=EventTouchUI.OnClickEventTouch");
+            "EventTouchUI  EventTouchUI  btn.m_OnClick=EventTouchUI.OnClickEventTouch" }).ToArray());
         Host.DefineScene("Switch",
             "SwitchScene  SwitchScene");
     }

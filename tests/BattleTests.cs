@@ -98,20 +98,23 @@ public class BattleTests
     }
 
     [Fact]
-    public void SkillButton_WithEnoughTp_SpendsItAndDealsDamage_WithTooLittle_IsIgnored()
+    public void SkillButton_WithEnoughTp_SpendsItAndDealsDamage_WithTooLittleOrCoolingDown_IsRefused()
     {
         StartBattle(5, pd => pd.GetCurrentCharacterData().Level = 2);
-        int hp = Mob.currentHp;
-        Hero.battleTP = 4;
-        Press("BattleSkillButton.OnClickSkillBtn", "0");
-        Game.RunUntil(() => false, 2f);
-        Assert.Equal(hp, Mob.currentHp);
-        Assert.Equal(4, Hero.battleTP);
+        Hero.battleTP = 0;
+        TapOnce();
+        Assert.False(HostInput.Tap("BattleSkillButton0/button"));
 
         Hero.battleTP = 5;
-        Press("BattleSkillButton.OnClickSkillBtn", "0");
+        TapOnce();
+        int hp = Mob.currentHp, tp = Hero.battleTP;
+        Assert.True(HostInput.Tap("BattleSkillButton0/button"));
         Assert.True(Game.RunUntil(() => Mob.currentHp < hp, 2f));
-        Assert.Equal(0, Hero.battleTP);
+        Assert.Equal(tp - 5, Hero.battleTP);
+        Assert.Equal(tp - 5, (int)Object.FindObjectOfType<BattleTpSlider>().sliderTp.value);
+
+        Game.RunUntil(() => false, 1.5f);
+        Assert.False(HostInput.Tap("BattleSkillButton0/button"));
     }
 
     [Fact]
@@ -169,13 +172,15 @@ public class BattleTests
     public void MenuRetireBoss_StepsBackAnArea_AndTheJumpLeadsBackToTheBoss()
     {
         StartBattle(13);
-        EventManager.instance.SendEvent(EventManager.EventID.MenuUiClickRetireBossBtn);
+        Assert.True(HostInput.Tap("btn_menu_retire_boss"));
         Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 12 && BattleField<bool>("canAttackMob"), 40f));
         Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);
-        EventManager.instance.SendEvent(EventManager.EventID.BattleJumpToBossArea);
+        Assert.False(HostInput.Tap("btn_menu_retire_boss"));
+        Assert.True(HostInput.Tap("btn_menu_jump_boss"));
         Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 13 && BattleField<bool>("canAttackMob"), 40f));
         Assert.IsType<BattleBoss_Slime01>(Mob);
         Assert.False(SeniaPlayerData.instance.CanJumpToBossArea);
+        Assert.False(HostInput.Tap("btn_menu_jump_boss"));
     }
 
     [Fact]
@@ -185,16 +190,20 @@ public class BattleTests
         var rita = Assert.IsType<BattleBoss_Rita01>(Mob);
         int hp = rita.currentHp;
         Hero.battleTP = Hero.MaxTp;
-        Press("BattleSkillButton.OnClickSkillBtn", "3");
+        TapOnce();
+        Assert.Equal(hp, rita.currentHp);
+        Assert.True(HostInput.Tap("BattleSkillButton3/button"));
         Assert.True(Game.RunUntil(() => BattleField<bool>("isSkillAttackMob"), 5f));
         Assert.True(Game.RunUntil(() => !BattleField<bool>("isSkillAttackMob"), 30f));
         Scene.OnClickTapAttack();
         Assert.True(BattleField<bool>("isTapAttackMob"));
         Game.RunUntil(() => !BattleField<bool>("isTapAttackMob"), 1f);
         Assert.Equal(hp, rita.currentHp);
+        Hero.battleTP = Hero.MaxTp;
+        TapOnce();
 
         Hero.battleTP = Hero.MaxTp;
-        Press("BattleSkillButton.OnClickSkillBtn", "0");
+        Assert.True(HostInput.Tap("BattleSkillButton0/button"));
         Assert.True(Game.RunUntil(() => rita.animator.CurrentStateName == "anim_RitaBoss_break", 5f));
         Assert.True(rita.currentHp < hp);
     }

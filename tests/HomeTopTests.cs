@@ -148,10 +148,24 @@ public class HomeTopTests
         // Partners 501 and 713 give offline SP level 2, capped at 300.
         Assert.Equal(300, SeniaPlayerData.instance.TotalOfflineRewardSP);
 
-        UIManager.instance.OpenUI<Transform>("UI/ui_offline_reward");
+        Assert.True(HostInput.Tap("btn_menu_offline_reward"));
         WaitFor<OfflineRewardUI>().OnClickYesBtn();
         Assert.Equal(sp + 300, (long)SeniaPlayerData.instance.SP);
         Assert.Equal(0, SeniaPlayerData.instance.TotalOfflineRewardSP);
+        Assert.False(HostInput.Tap("btn_menu_offline_reward"));
+    }
+
+    [Fact]
+    public void HomeButtons_CloseTheMenusWindows_SoTheMenuButtonOpensItAgain()
+    {
+        var ui = StartHome();
+        Assert.True(HostInput.Tap("btn_menu_bag"));
+        WaitFor<BagUI>();
+        Assert.True(HostInput.Tap("btn_main_quest"));
+        WaitFor<MainStoryUI>();
+        Assert.Null(Find<BagUI>());
+        Assert.True(HostInput.Tap("btn_menu_bag"));
+        Assert.NotNull(WaitFor<BagUI>());
     }
 
     [Fact]

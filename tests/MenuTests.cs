@@ -203,4 +203,35 @@ public class MenuTests
         Assert.True(HostInput.Tap("btn_menu_home"));
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop", 10f));
     }
+
+    [Fact]
+    public void MenuBar_StoryBagAndSettingsOpenByTap_AndASecondTapClosesTheWindow()
+    {
+        Boot();
+        Assert.True(HostInput.Tap("btn_menu_story"));
+        Host.RunFor(0.5f);
+        Assert.NotNull(Object.FindObjectOfType<SelectStoryMenuUI>());
+        Assert.True(HostInput.Tap("btn_menu_bag"));
+        Host.RunFor(0.5f);
+        Assert.Null(Object.FindObjectOfType<SelectStoryMenuUI>());
+        Assert.NotNull(Object.FindObjectOfType<BagUI>());
+        Assert.True(HostInput.Tap("btn_menu_bag"));
+        Host.RunFor(0.5f);
+        Assert.Null(Object.FindObjectOfType<BagUI>());
+        Assert.True(HostInput.Tap("btn_menu_setting"));
+        Host.RunFor(0.5f);
+        Assert.NotNull(Object.FindObjectOfType<SettingsUI>());
+    }
+
+    [Fact]
+    public void PartnerTip_ASummonablePartnerPutsARedDotOnThePartnerButton()
+    {
+        Game.Start();
+        PD.AddItemCount(501, 1);
+        SeniaPlayerData.SaveToPlayerPrefs();
+        Game.Start(keepSave: true);
+        Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
+        var tip = GameObject.Find("btn_menu_partner").GetComponent<MenuUITip>();
+        Assert.True(Game.RunUntil(() => tip.tip_red.activeSelf, 10f));
+    }
 }

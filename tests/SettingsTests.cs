@@ -101,4 +101,15 @@ public class SettingsTests
         Assert.Equal("プロローグ", mapName());
         Assert.Equal((int)Language.Japanese, PlayerPrefs.GetInt("LocalizationManager.language"));
     }
+
+    [Fact]
+    public void MoonMoonUnlock_ClosesTheSettings_AndOpensTheShop()
+    {
+        Boot();
+        Assert.True(HostInput.Tap("btn_menu_setting"));
+        Host.RunFor(1f);
+        Press("SettingsMoonMoonItemUI.OnClickUnlockMoonMoon");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SettingsUI>());
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<ShopUI>());
+    }
 }

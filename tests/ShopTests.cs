@@ -118,4 +118,25 @@ public class ShopTests
         Assert.Equal(503, data.CurrentPartnerID);
         Assert.False(shop.listShopItemUI[0].gameObject.activeSelf);
     }
+
+    [Fact]
+    public void Gacha_InABossFight_IsRefused()
+    {
+        Game.Start();
+        var data = SeniaPlayerData.instance;
+        data.ListReadedStoryID.AddRange(new[] { "prologue_01", "prologue_boss", "prologue_end" });
+        data.CurrentAreaID = data.LastAreaID = 13;
+        data.Violet = 600;
+        SeniaPlayerData.SaveToPlayerPrefs();
+        Game.Start(keepSave: true);
+        Assert.True(Game.RunUntil(() => Top<BattleBossBase>() != null && BattleField<bool>("canAttackMob"), 60f));
+        Assert.True(HostInput.Tap("btn_menu_shop"));
+        Game.RunUntil(() => false, 1f);
+        OpenGacha(Top<ShopUI>());
+        Assert.True(HostInput.Tap("btn_buy"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Contains("You cannot summon now.", Top<CommonInfoUI>().GetComponentsInChildren<Text>().Select(x => x.text));
+        Assert.Null(Top<ShopChestUI>());
+        Assert.Equal(600L, (long)data.Violet);
+    }
 }

@@ -119,6 +119,8 @@ namespace UnityEngine
                     var added = target.AddComponent(FindType(value.Substring(1)));
                     AddDefaultChildren(added);
                     Fill(added, 2);
+                    // An added picture shows a blank sprite named after its object.
+                    if (added is UI.Image) ((UI.Image)added).sprite = (Sprite)Resources.Blank(typeof(Sprite), target.name);
                 }
                 return;
             }
@@ -133,11 +135,14 @@ namespace UnityEngine
                 if (value.StartsWith("@"))
                 {
                     RemoveChild(c, f);
-                    var owner = c; var field = f; string target = value.Substring(1);
+                    var owner = c; var field = f; string[] targets = value.Split(',');
                     s_links.Add(roots =>
                     {
-                        var go2 = roots.First(r => r.name == target);
-                        field.SetValue(owner, field.FieldType == typeof(GameObject) ? go2 : (object)go2.GetComponent(field.FieldType));
+                        Type e = ElementType(field.FieldType) ?? field.FieldType;
+                        var found = targets.Select(x => x.Substring(1).Split(new[] { '/' }, 2))
+                            .Select(p => p.Length == 1 ? roots.First(r => r.name == p[0]) : roots.First(r => r.name == p[0]).transform.Find(p[1]).gameObject)
+                            .Select(go2 => e == typeof(GameObject) ? go2 : (object)go2.GetComponent(e)).ToList();
+                        field.SetValue(owner, e != field.FieldType ? MakeCollection(field.FieldType, found) : found[0]);
                     });
                     return;
                 }
