@@ -18,7 +18,7 @@ public class MenuUI : MonoBehaviour
     public GameObject btn_menu_retire_boss;
     public GameObject btn_menu_jump_boss;
     public Button btn_menu_realm;
-    public GameObject groupSkillButton;
+    public CanvasGroup groupSkillButton;
     public BattleSkillButton[] listSkillButton;
     public BattleTpSlider battleTpSlider;
     public Text textSp;
@@ -371,9 +371,14 @@ public class MenuUI : MonoBehaviour
         listSkillButton[3].SubCooldownTime((float)args[0]);
     }
 
+    /// <summary>
+    /// The skill group fades out but stays in place, so a tutorial can still find its buttons.
+    /// </summary>
     void OnMenuUiEnableGroupSkillButton(params object[] args)
     {
-        groupSkillButton.SetActive((bool)args[0]);
+        bool enable = (bool)args[0];
+        groupSkillButton.alpha = enable ? 1f : 0f;
+        groupSkillButton.interactable = enable;
     }
 
     void OnMenuUiUpdateSp(params object[] args)
