@@ -43,6 +43,7 @@ public static class Program
                     string[] t = rest.Split(new[] { ' ' }, 2);
                     HostInput.Type(t[0], t.Length > 1 ? t[1] : "");
                     break;
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); Host.RunFrames(1); break;
                 case "screen": Console.Write(HostInput.Screen()); break;
                 case "pause": Host.ApplicationPause(true); break;
                 case "resume": Host.ApplicationPause(false); break;
