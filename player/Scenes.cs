@@ -44,7 +44,11 @@ public static class Scenes
             "HomeTopController/homeTopUI/btn_main_quest  Button  m_OnClick=HomeTopUI.OnClickMainQuestBtn",
             "HomeTopController/homeTopUI/btn_field_of_god  Button  m_OnClick=HomeTopUI.OnClickTheFieldOfGodBtn",
             "HomeTopController/homeTopUI/ReturnBtn  Button  m_OnClick=HomeTopUI.OnClickReturnBattleBtn",
-            "HomeTopController/homeTopUI/btn_home_setting  Button MenuUITip  EventID=TipHomeSetting tipLocation=BTN_INDEX tip_red=+Image tip_green=+Image  m_OnClick=HomeTopUI.OnClickcChangeSettingBtn" }).ToArray());
+            "HomeTopController/homeTopUI/btn_home_setting  Button MenuUITip  EventID=TipHomeSetting tipLocation=BTN_INDEX tip_red=+Image tip_green=+Image  m_OnClick=HomeTopUI.OnClickcChangeSettingBtn",
+            "HomeTopController/homeTopUI/btn_eternal_realm  Button  m_OnClick=HomeTopUI.OnClickEternalRealmBtn",
+            "HomeTopController/homeTopUI/btn_review_story  Button  m_OnClick=HomeTopUI.OnClickcReviewStoryBtn",
+            "HomeTopController/homeTopUI/btn_trade  Button  m_OnClick=HomeTopUI.OnClickTradeBtn",
+            "HomeTopController/homeTopUI/btn_tachie  Button  m_OnClick=HomeTopUI.OnClickTachieBtn" }).ToArray());
         Host.DefineScene("Battle", Menu.Concat(new[] {
             "ui_menu_v3/btn_menu_realm  Button  m_OnClick=MenuUI.OnClickRealm",
             "BattleScene  BattleScene  characterControllerBase=@Senia spOffset=@SpCoin battleDamageEffect=@DamageEffect battleElementInhabitEffect=@ElementInhabitEffect  fairyAnimController.goButton=+Button  fairyAnimController.goButton.Button.m_OnClick=BattleScene.OnClickFairy  fairyAnimController.goButton.active=false",

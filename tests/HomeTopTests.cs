@@ -58,17 +58,16 @@ public class HomeTopTests
     [Fact]
     public void MainStory_ALockedMapIsIgnored_AndAnOpenOneGoesToBattleAfterTheConfirm()
     {
-        var ui = StartHome(d => d.ClearMap = (1 << 1) | (1 << 2) | (1 << 3));
-        ui.OnClickMainQuestBtn();
+        StartHome(d => d.ClearMap = (1 << 1) | (1 << 2) | (1 << 3));
+        Assert.True(HostInput.Tap("btn_main_quest"));
         WaitFor<MainStoryUiUnit>();
-        var units = Host.AllComponents(false).OfType<MainStoryUiUnit>().ToList();
-        Assert.Equal(5, units.Count);
+        Assert.Equal(5, Host.AllComponents(false).OfType<MainStoryUiUnit>().Count());
 
-        units[4].OnClickBanner();
+        Assert.True(HostInput.Tap("unit04"));
         Host.RunFor(1f);
         Assert.Null(Find<CommonInfoUI>());
 
-        units[2].OnClickBanner();
+        Assert.True(HostInput.Tap("unit02"));
         WaitFor<CommonInfoUI>().OnClickYesBtn();
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal(16, SeniaPlayerData.instance.CurrentAreaID);
@@ -77,18 +76,26 @@ public class HomeTopTests
     [Fact]
     public void FieldOfGod_SpendsBp_AndOffersVioletWhenBpIsShort()
     {
-        StartHome().OnClickTheFieldOfGodBtn();
-        WaitFor<FieldOfGodUI>().OnClickTagBtn(1);
-        WaitFor<FieldOfGodUiUnit>().OnClickBanner();
-        WaitFor<GodRealmUI>().OnClickChallageBtn();
+        StartHome();
+        Assert.True(HostInput.Tap("btn_field_of_god"));
+        WaitFor<FieldOfGodUI>();
+        Assert.True(HostInput.Tap("btnTag1"));
+        WaitFor<FieldOfGodUiUnit>();
+        Assert.True(HostInput.Tap("unit00"));
+        WaitFor<GodRealmUI>();
+        Assert.True(HostInput.Tap("btn_challenge"));
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal(2, SeniaPlayerData.instance.BP);
         Assert.Equal(3, SeniaPlayerData.instance.SelectGodRealmIdx);
 
-        Restart().OnClickTheFieldOfGodBtn();
-        WaitFor<FieldOfGodUI>().OnClickTagBtn(1);
-        WaitFor<FieldOfGodUiUnit>().OnClickBanner();
-        WaitFor<GodRealmUI>().OnClickChallageBtn();
+        Restart();
+        Assert.True(HostInput.Tap("btn_field_of_god"));
+        WaitFor<FieldOfGodUI>();
+        Assert.True(HostInput.Tap("btnTag1"));
+        WaitFor<FieldOfGodUiUnit>();
+        Assert.True(HostInput.Tap("unit00"));
+        WaitFor<GodRealmUI>();
+        Assert.True(HostInput.Tap("btn_challenge"));
         var cost = WaitFor<CommonCostInfoUI>();
         Assert.False(cost.YesBtn.interactable);
         cost.OnClickNoBtn();
@@ -100,8 +107,10 @@ public class HomeTopTests
     [Fact]
     public void Trade_GivesTheRewardForItsCost_AndRefusesWhenMaterialsAreShort()
     {
-        StartHome().OnClickTradeBtn();
-        WaitFor<TradeItemUI>().OnClickItem();
+        StartHome();
+        Assert.True(HostInput.Tap("btn_trade"));
+        WaitFor<TradeItemUI>();
+        Assert.True(HostInput.Tap("tradeItemUI(Clone)#2"));
         WaitFor<CommonCostInfoUI>().OnClickYesBtn();
         var reward = WaitFor<GetRewardUI>();
         // The box rolls one ore, crystal or scale; the 5 ore it cost are gone.
@@ -111,7 +120,7 @@ public class HomeTopTests
         reward.OnClickCloseBtn();
         Host.RunFor(1f);
 
-        Find<TradeItemUI>().OnClickItem();
+        Assert.True(HostInput.Tap("tradeItemUI(Clone)#2"));
         var refusal = WaitFor<CommonCostInfoUI>();
         Assert.Equal(LocalizationManager.instance.GetString("UI_TRADE_NO_ITEM"), refusal.GetComponentsInChildren<UnityEngine.UI.Text>().First().text);
         Assert.Equal(1, materials.Sum(id => SeniaPlayerData.instance.GetItemCount(id)));
@@ -120,20 +129,24 @@ public class HomeTopTests
     [Fact]
     public void IndexSet_TheChosenCharacterAndBackgroundAreKeptAfterARestart()
     {
-        var ui = StartHome();
-        ui.OnClickcChangeSettingBtn();
-        var set = WaitFor<IndexSetUI>();
-        Find<IndexSetUiUnit>().OnClickUnit();
-        set.OnClickTagBtn((int)IndexSetTable.IndexSetType.background);
+        StartHome();
+        Assert.True(HostInput.Tap("btn_home_setting"));
+        WaitFor<IndexSetUI>();
+        Assert.True(HostInput.Tap("unitChara(Clone)#2"));
+        Assert.True(HostInput.Tap("tags_active1"));
         Host.RunFor(0.5f);
-        Find<IndexSetUiUnit>().OnClickUnit();
+        Assert.True(HostInput.Tap("unitBg(Clone)#3"));
         Host.RunFor(0.5f);
-        set.OnClickSaveSettingBtn();
+        Assert.True(HostInput.Tap("btnSave"));
         Host.RunFor(1f);
 
-        ui = Restart();
-        Assert.Equal("tachie_713(Clone)", ui.TachiePos.GetChild(0).name);
+        var ui = Restart();
+        Assert.Equal("tachie_501(Clone)", ui.TachiePos.GetChild(0).name);
         Assert.Equal("bg_tower(Clone)", ui.BgPos.GetChild(0).name);
+        // Tapping the character plays one of its lines.
+        Assert.True(HostInput.Tap("btn_tachie"));
+        Host.RunFor(1f);
+        Assert.Equal("Lee is here to help!", ui.textCharaDialog.text);
     }
 
     [Fact]

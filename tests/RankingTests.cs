@@ -41,7 +41,7 @@ public class RankingTests
 
     static RankingTopUI OpenRanking()
     {
-        Assert.True(HostInput.Press("HomeTopUI.OnClickEternalRealmBtn", null));
+        Assert.True(HostInput.Tap("btn_eternal_realm"));
         Game.RunUntil(() => false, 3f);
         return Top<RankingTopUI>();
     }
@@ -57,15 +57,15 @@ public class RankingTests
     {
         var data = StartLevel40();
         OpenRanking();
-        Step("RankingFirstUI.OnClickCloseBtn");
+        Step("btnClose");
         Assert.True(HostInput.Type("inputField", ""));
-        Step("RankingInputUI.OnClickConfirmBtn");
+        Step("btnConfirm");
         Assert.Null(Top<CommonInfoUI>());
         HostInput.Type("inputField", "Senia");
-        Step("RankingInputUI.OnClickConfirmBtn");
+        Step("btnConfirm");
         Step("CommonInfoUI.OnClickYesBtn");
         Step("btn#3");
-        Step("RankingFlagUI.OnClickConfirmBtn");
+        Step("btnConfirm");
         Step("CommonInfoUI.OnClickYesBtn");
 
         Assert.Equal("Senia", data.RankId);
@@ -82,7 +82,7 @@ public class RankingTests
     {
         var data = StartLevel40("Senia");
         OpenRanking();
-        Step("RankingProgressUnit.OnClickChallengeBtn");
+        Step("progressUnit(Clone)/btnChallenge#1");
         Step("CommonInfoUI.OnClickYesBtn");
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle", 10f));
         Assert.Equal(60, data.CurrentAreaID);
@@ -101,9 +101,9 @@ public class RankingTests
         }
         // Five waves of 100 points and the clear's 500; the clock never ran, as no mob's show animation told it to start.
         Assert.Equal("1000", Top<RankingScoreUI>().textScore.text);
-        Assert.Equal(1000, data.RankingScores[4]);
+        Assert.Equal(1000, data.RankingScores[0]);
 
-        Step("RankingScoreUI.OnClickCloseBtn");
+        Step("btnClose");
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "HomeTop" && Top<RankingTopUI>() != null, 20f));
         Game.RunUntil(() => false, 3f);
         Assert.Equal(12, SeniaPlayerData.instance.CurrentAreaID);
@@ -172,7 +172,7 @@ public class RankingTests
         File.WriteAllText(Path.Combine(Game.DataPath, "functions_server.json"), new JObject { { Day(-1), day } }.ToString());
         long violet = data.Violet;
 
-        var top = OpenRanking();
+        OpenRanking();
         Assert.Equal(new[] { 0, 0, 0, 0, 0 }, data.RankingScores);
         Assert.False(data.AlreadyOpenTodayTreasure);
         var reward = Top<RankingRankRewardUI>();
@@ -180,7 +180,7 @@ public class RankingTests
         Assert.Equal(violet + 200, (long)data.Violet);
 
         Step("btnConfirm");
-        top.OnClickCloseBtn();
+        Step("btnClose");
         data.RankingScores[0] = 400;
         OpenRanking();
         Assert.Equal(400, data.RankingScores[0]);
@@ -205,7 +205,7 @@ public class RankingTests
         Assert.True(data.AlreadyOpenTodayTreasure);
 
         Step("btnConfirm");
-        top.OnClickCloseBtn();
+        Step("btnClose");
         OpenRanking();
         Assert.False(HostInput.Tap("btnOpenTreasure"));
     }
@@ -215,9 +215,10 @@ public class RankingTests
     {
         StartLevel40("Senia");
         OpenRanking();
-        Step("RankingTopUI.OnClckOpenRuleUIBtn");
+        Step("btnRule");
         Assert.Equal(5, Top<RankingRuleUI>().unitParent.childCount);
-        Step("RankingTopUI.OnClckOpenTrialRuleUIBtn");
+        Step("btnClose");
+        Step("btnTrialRule");
         Assert.Equal(5, Top<RankingTrialRuleUI>().unitParent.childCount);
     }
 }

@@ -74,7 +74,7 @@ public class RealmTests
         Assert.Equal(PD.ListRealmId[0] == 1 ? "Realm of Flames" : "Realm of Mist", ui.realmName.text);
         Assert.Matches("Disappears in 0(0:59|1:00)", ui.textDisappear.text);
         Assert.All(ui.realmItemIcons, x => Assert.NotNull(x.ImageIcon));
-        ui.OnClickChallengeNow();
+        Assert.True(HostInput.Tap("btnChallengeNow"));
         Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") >= 40 && BattleField<bool>("canAttackMob"), 60f));
     }
 
@@ -84,7 +84,8 @@ public class RealmTests
         StartBattle(12, SeniaPlayerData.GetUnixTimeNow + 3600);
         long sp = PD.SP;
         var pending = PD.ListRealmId.Skip(1).ToList();
-        OpenList().OnClickChallengeNow();
+        OpenList();
+        Assert.True(HostInput.Tap("btnChallengeNow"));
         Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 40 && BattleField<bool>("canAttackMob"), 60f));
         Assert.Equal(0, PD.SelectRealmIdx);
         Assert.Equal(12, PD.LastAreaID);
@@ -101,12 +102,35 @@ public class RealmTests
     }
 
     [Fact]
+    public void TheArrowsStepThroughTheFoundRealms_AndLaterClosesTheListKeepingThem()
+    {
+        StartBattle(12, SeniaPlayerData.GetUnixTimeNow + 3600);
+        PD.ListRealmId.Insert(1, 2);
+        PD.ListRealmRemainTime.Add(SeniaPlayerData.GetUnixTimeNow + 3600);
+        var found = PD.ListRealmId.ToList();
+        var ui = OpenList();
+        Assert.Equal("Realm of Mist", ui.realmName.text);
+        Assert.True(HostInput.Tap("arrows1"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Equal("Realm of Flames", ui.realmName.text);
+        Assert.True(HostInput.Tap("arrows0"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Equal("Realm of Mist", ui.realmName.text);
+
+        Assert.True(HostInput.Tap("btnChallengeLater"));
+        Assert.True(Game.RunUntil(() => Top<RealmUI>() == null, 5f));
+        Assert.Equal(found, PD.ListRealmId);
+        Assert.Equal(-1, PD.SelectRealmIdx);
+        Assert.Equal(12, BattleField<int>("currentAreaID"));
+    }
+
+    [Fact]
     public void AFullBag_RefusesTheChallenge_WithTheBagSpaceOffer()
     {
         StartBattle(12, SeniaPlayerData.GetUnixTimeNow + 3600);
         while (PD.ListEquipData.Count <= PD.bagSpace) PD.AddWeapon(1001);
         var list = OpenList();
-        list.OnClickChallengeNow();
+        Assert.True(HostInput.Tap("btnChallengeNow"));
         Assert.True(Game.RunUntil(() => Top<CommonCostInfoUI>() != null, 5f));
         Assert.True(list != null && list.gameObject.activeInHierarchy);
         Assert.Equal(12, BattleField<int>("currentAreaID"));

@@ -103,7 +103,7 @@ public class StoryTests
         Game.Start(keepSave: true);
         HomeTopUI home = null;
         Assert.True(Game.RunUntil(() => (home = Object.FindObjectOfType<HomeTopUI>()) != null && home.isLoadingComplete && !home.isClick));
-        home.OnClickcReviewStoryBtn();
+        Assert.True(HostInput.Tap("btn_review_story"));
         Host.RunFor(1f);
         return Object.FindObjectsOfType<StoryReviewUiUnit>();
     }
@@ -150,7 +150,7 @@ public class StoryTests
         Boot();
         Object.FindObjectOfType<MenuUI>().OnClickStory();
         Host.RunFor(1f);
-        Object.FindObjectOfType<SelectStoryMenuUI>().OnClickMainStory();
+        Assert.True(HostInput.Tap("btnMainStory"));
         Host.RunFor(1f);
         Assert.NotNull(Object.FindObjectOfType<StoryUI>());
         Assert.Null(Object.FindObjectOfType<SelectStoryMenuUI>());
