@@ -92,9 +92,9 @@ public class BattleTests
 
     static CharacterControllerBase Hero { get { return BattleField<CharacterControllerBase>("characterControllerBase"); } }
 
-    static void Press(string typeAndMethod, string arg = null)
+    static void Tap(string name)
     {
-        Assert.True(HostInput.Press(typeAndMethod, arg));
+        Assert.True(HostInput.Tap(name));
     }
 
     [Fact]
@@ -148,20 +148,16 @@ public class BattleTests
         Assert.IsType<BattleBoss_01>(Mob ?? (Game.RunUntil(() => Mob != null, 30f) ? Mob : null));
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<RetireUI>() != null, 60f));
         Assert.True(Object.FindObjectOfType<RetireUI>().costBtn.interactable);
-        Press("RetireUI.OnClickContinueBtn");
+        Tap("costBtn");
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<CommonCostInfoUI>() != null, 2f));
-        Press("CommonCostInfoUI.OnClickYesBtn");
+        Tap("YesBtn");
         Assert.True(Game.RunUntil(() => Hero.battleHP == Hero.battleHPMax, 3f));
         Assert.Equal(10, (long)SeniaPlayerData.instance.Violet);
 
         Assert.True(Game.RunUntil(() => Hero.battleHP <= 0, 60f));
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<RetireUI>() != null, 2f));
-        Assert.False(Object.FindObjectOfType<RetireUI>().costBtn.interactable);
-        Press("RetireUI.OnClickContinueBtn");
-        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<CommonCostInfoUI>() != null, 2f));
-        Assert.False(Object.FindObjectOfType<CommonCostInfoUI>().YesBtn.interactable);
-        Press("CommonCostInfoUI.OnClickNoBtn");
-        Press("RetireUI.OnClickRetireBtn");
+        Assert.False(HostInput.Tap("costBtn"));
+        Tap("retireBtn");
         Assert.True(Game.RunUntil(() => BattleField<int>("currentAreaID") == 24 && BattleField<bool>("canAttackMob"), 40f));
         Assert.Equal(24, SeniaPlayerData.instance.CurrentAreaID);
         Assert.True(SeniaPlayerData.instance.CanJumpToBossArea);

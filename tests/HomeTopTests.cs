@@ -69,7 +69,8 @@ public class HomeTopTests
         Assert.Null(Find<CommonInfoUI>());
 
         units[2].OnClickBanner();
-        WaitFor<CommonInfoUI>().OnClickYesBtn();
+        WaitFor<CommonInfoUI>();
+        Assert.True(HostInput.Tap("YesBtn"));
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal(16, SeniaPlayerData.instance.CurrentAreaID);
     }
@@ -91,7 +92,7 @@ public class HomeTopTests
         WaitFor<GodRealmUI>().OnClickChallageBtn();
         var cost = WaitFor<CommonCostInfoUI>();
         Assert.False(cost.YesBtn.interactable);
-        cost.OnClickNoBtn();
+        Assert.True(HostInput.Tap("NoBtn"));
         Host.RunFor(1f);
         Assert.Equal("HomeTop", Host.ActiveScene);
         Assert.Equal(2, SeniaPlayerData.instance.BP);
@@ -102,14 +103,16 @@ public class HomeTopTests
     {
         StartHome().OnClickTradeBtn();
         WaitFor<TradeItemUI>().OnClickItem();
-        WaitFor<CommonCostInfoUI>().OnClickYesBtn();
+        WaitFor<CommonCostInfoUI>();
+        Assert.True(HostInput.Tap("YesBtn"));
         var reward = WaitFor<GetRewardUI>();
         // The box rolls one ore, crystal or scale; the 5 ore it cost are gone.
         int[] materials = { 300, 301, 302 };
         Assert.Equal(1, materials.Sum(id => SeniaPlayerData.instance.GetItemCount(id)));
         Assert.Equal("x1", reward.GetComponentInChildren<ItemIconUI>().textCount.text);
-        reward.OnClickCloseBtn();
+        Assert.True(HostInput.Tap("btnClose"));
         Host.RunFor(1f);
+        Assert.Null(Find<GetRewardUI>());
 
         Find<TradeItemUI>().OnClickItem();
         var refusal = WaitFor<CommonCostInfoUI>();
@@ -149,7 +152,8 @@ public class HomeTopTests
         Assert.Equal(300, SeniaPlayerData.instance.TotalOfflineRewardSP);
 
         Assert.True(HostInput.Tap("btn_menu_offline_reward"));
-        WaitFor<OfflineRewardUI>().OnClickYesBtn();
+        WaitFor<OfflineRewardUI>();
+        Assert.True(HostInput.Tap("btnYes"));
         Assert.Equal(sp + 300, (long)SeniaPlayerData.instance.SP);
         Assert.Equal(0, SeniaPlayerData.instance.TotalOfflineRewardSP);
         Assert.False(HostInput.Tap("btn_menu_offline_reward"));

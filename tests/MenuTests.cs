@@ -160,11 +160,11 @@ public class MenuTests
         Host.RunFor(0.5f);
         var cost = UIManager.instance.UiDataList.OfType<CommonCostInfoUI>().Last();
         Assert.False(cost.YesBtn.interactable);
-        cost.OnClickNoBtn();
+        Assert.True(HostInput.Tap("NoBtn"));
         PD.Violet = 100;
         bag.OnClickAddSpaceBtn();
         Host.RunFor(0.5f);
-        UIManager.instance.UiDataList.OfType<CommonCostInfoUI>().Last().OnClickYesBtn();
+        Assert.True(HostInput.Tap("YesBtn"));
         Host.RunFor(1f);
         Assert.Equal(30, PD.bagSpace);
         Assert.Equal(0L, (long)PD.Violet);

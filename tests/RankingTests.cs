@@ -63,10 +63,10 @@ public class RankingTests
         Assert.Null(Top<CommonInfoUI>());
         HostInput.Type("inputField", "Senia");
         Step("RankingInputUI.OnClickConfirmBtn");
-        Step("CommonInfoUI.OnClickYesBtn");
+        Step("YesBtn");
         Step("btn#3");
         Step("RankingFlagUI.OnClickConfirmBtn");
-        Step("CommonInfoUI.OnClickYesBtn");
+        Step("YesBtn");
 
         Assert.Equal("Senia", data.RankId);
         Assert.Equal("3", data.RankFlag);
@@ -83,7 +83,7 @@ public class RankingTests
         var data = StartLevel40("Senia");
         OpenRanking();
         Step("RankingProgressUnit.OnClickChallengeBtn");
-        Step("CommonInfoUI.OnClickYesBtn");
+        Step("YesBtn");
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle", 10f));
         Assert.Equal(60, data.CurrentAreaID);
 
@@ -197,7 +197,7 @@ public class RankingTests
         long sp = data.SP;
         Assert.Equal("Bronze Chest", top.textTreasureName.text);
         Step("btnOpenTreasure");
-        Step("CommonInfoUI.OnClickYesBtn");
+        Step("YesBtn");
         Assert.True(Game.RunUntil(() => Top<RankingRewardUI>() != null, 3f));
         Game.RunUntil(() => false, 1f);
         Assert.Equal(sp + 1000, (long)data.SP);

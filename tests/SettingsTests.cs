@@ -19,6 +19,12 @@ public class SettingsTests
         Host.RunFor(1f);
     }
 
+    static void Tap(string name)
+    {
+        Assert.True(HostInput.Tap(name));
+        Host.RunFor(1f);
+    }
+
     static void Open<T>(string path) where T : Component
     {
         UIManager.instance.OpenUI<T>(path);
@@ -28,7 +34,7 @@ public class SettingsTests
     static void CloudLoad()
     {
         Press("SettingsSaveUI.OnClickBtnLoad");
-        Press("CommonInfoUI.OnClickYesBtn");
+        Tap("YesBtn");
     }
 
     [Fact]
@@ -40,7 +46,7 @@ public class SettingsTests
         Press("SettingsUI.OnClickSaveBtn");
         Assert.Contains("Please sign in first.", HostInput.Screen());
 
-        Press("CommonInfoUI.OnClickYesBtn");
+        Tap("YesBtn");
         Assert.Contains("\"Cancelled.\"", HostInput.Screen());
         Assert.DoesNotContain("ui_settings_save", HostInput.Screen());
         Assert.False(SeniaLoginManager.instance.IsLogined);
@@ -61,16 +67,16 @@ public class SettingsTests
             SeniaPlayerData.instance.LastLoadTime = DateTime.UtcNow.AddHours(-23).Ticks;
             Open<SettingsSaveUI>("UI/ui_settings_save");
             Press("SettingsSaveUI.OnClickBtnSave");
-            Press("CommonInfoUI.OnClickYesBtn");
+            Tap("YesBtn");
             Assert.Contains("\"Saved.\"", HostInput.Screen());
-            Press("CommonInfoUI.OnClickYesBtn");
+            Tap("YesBtn");
             SeniaPlayerData.instance.CurrentAreaID = 3;
 
             CloudLoad();
             Assert.Contains("You can load again at " + new DateTime(SeniaPlayerData.instance.LastLoadTime, DateTimeKind.Utc).AddDays(1).ToLocalTime(), HostInput.Screen());
             Assert.False(Host.QuitRequested);
             Assert.Equal(3, SeniaPlayerData.instance.CurrentAreaID);
-            Press("CommonInfoUI.OnClickYesBtn");
+            Tap("YesBtn");
 
             // The stored time of the last cloud load is aged; the clock is not touched.
             var lastLoad = FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(SeniaPlayerData.instance.PlayerID).Child("LastLoadTime");

@@ -34,6 +34,24 @@ public class ShopTests
         return shop.shopVioletItemUIContent.GetComponentsInChildren<ShopVioletItemUI>().First(x => x.textName.text.StartsWith(name));
     }
 
+    /// <summary>Taps the chest three times a level up to the reward's rank and opens it, pressing the
+    /// chest's animation events as their clips would fire them, then shows the reward.</summary>
+    static void OpenTheChest()
+    {
+        var chest = Top<ShopChestUI>();
+        for (int level = 0; level < 5 && chest.chest_layout1.gameObject.activeSelf; level++)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(HostInput.Tap("touch"));
+                Game.RunUntil(() => false, 0.3f);
+            }
+            Assert.True(HostInput.Press(chest.chestMobAnimator.CurrentStateName.EndsWith("_lvup") ? "ShopChestMob.OnAnimLevelUpEnd" : "ShopChestMob.OnAnimLevelDieEnd", null));
+        }
+        Assert.True(HostInput.Press("ShopChestUIAnimEvent.OnAnimationShowReward", null));
+        Assert.True(HostInput.Press("ShopChestUIAnimEvent.OnAnimationEnd", null));
+    }
+
     [Fact]
     public void Gacha_SpendsVioletForACard_AndThePityDrawResetsTheCount()
     {
@@ -49,8 +67,10 @@ public class ShopTests
         Assert.Equal(1, new[] { 501, 502 }.Concat(protect).Sum(data.GetItemCount));
         Assert.Equal(SeniaDefineScriptableObject.instance.chestCountProtect - 1, data.GetChestConutByGroup(1));
 
-        Top<ShopChestUI>().OnClickCloseBtn();
+        OpenTheChest();
+        Assert.True(HostInput.Tap("btnClose"));
         Game.RunUntil(() => false, 1f);
+        Assert.Null(Top<ShopChestUI>());
         int protectCards = protect.Sum(data.GetItemCount);
         window.OnClickPackWindowBtnBuy();
         Assert.True(Game.RunUntil(() => data.GetItemCount(200) == 2));
@@ -69,9 +89,34 @@ public class ShopTests
         Assert.Contains("Not enough violet", info.GetComponentsInChildren<Text>().First(x => x.name == "textDesc").text);
         Assert.Null(Top<ShopChestUI>());
 
-        info.OnClickYesBtn();
+        Assert.True(HostInput.Tap("YesBtn"));
         Assert.True(Game.RunUntil(() => shop.layoutViolet.activeSelf && shop.shopVioletItemUIContent.childCount == 3));
         Assert.Equal(299L, (long)SeniaPlayerData.instance.Violet);
+        Game.RunUntil(() => false, 1f);
+        Assert.True(HostInput.Tap("btnBack"));
+        Assert.True(shop.layoutPack.activeSelf);
+        Assert.True(HostInput.Tap("btnClose"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Null(Top<ShopUI>());
+    }
+
+    [Fact]
+    public void Gacha_ThePackWindowShowsTheRates_AndClosesBackToTheShop()
+    {
+        var shop = OpenShop(0);
+        SeniaPlayerData.instance.UpdateChestConutByGroup(1, 7, false);
+        OpenGacha(shop);
+        Assert.True(HostInput.Tap("btnProportion"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Contains("Summons so far: 7", Top<ChestProportionUI>().GetComponentsInChildren<Text>().Select(x => x.text));
+
+        Input.PressKey(KeyCode.Escape);
+        Game.RunUntil(() => false, 1f);
+        Assert.Null(Top<ChestProportionUI>());
+        Assert.True(HostInput.Tap("btnClose"));
+        Game.RunUntil(() => false, 1f);
+        Assert.Null(Top<ShopPackWindowUI>());
+        Assert.NotNull(Top<ShopUI>());
     }
 
     [Fact]

@@ -20,15 +20,15 @@ public class StoryTests
         Assert.True(Game.RunUntil(() => Dialog != null && Line.Length > 0, 5f));
     }
 
-    static void Press(string method)
+    static void Tap(string name)
     {
-        Assert.True(HostInput.Press("DialogManager2." + method, null));
+        Assert.True(HostInput.Tap(name));
         Host.RunFor(2f);
     }
 
-    static void PressUntilEnd()
+    static void TapUntilEnd()
     {
-        for (int i = 0; i < 20 && Dialog != null; i++) Press("OnClickDialogButton");
+        for (int i = 0; i < 20 && Dialog != null; i++) Tap("btnDialog");
         Assert.Null(Dialog);
     }
 
@@ -43,9 +43,9 @@ public class StoryTests
         Assert.True(Game.RunUntil(() => Dialog != null && Line == "Where am I? This place feels strange.", 5f));
         Assert.False(touch.imageTouch.activeSelf);
         Host.RunFor(1f);
-        Press("OnClickDialogButton");
+        Tap("btnDialog");
         Assert.Equal("You are awake! Come, the monsters are near.", Line);
-        PressUntilEnd();
+        TapUntilEnd();
         var isPause = typeof(BattleScene).GetField("isPause", BindingFlags.Instance | BindingFlags.NonPublic);
         Assert.False((bool)isPause.GetValue(Object.FindObjectOfType<BattleScene>()));
         SeniaPlayerData.LoadFromPlayerPrefs();
@@ -63,10 +63,10 @@ public class StoryTests
         Boot();
         Play("chapter1_01");
         Assert.InRange(Line.Length, 1, 38);
-        HostInput.Press("DialogManager2.OnClickMenuBtn", null);
+        Assert.True(HostInput.Tap("btnMenu"));
         Assert.False(Dialog.btnSkip.activeSelf);
-        HostInput.Press("DialogManager2.OnClickMenuBtn", null);
-        HostInput.Press("DialogManager2.OnClickLogBtn", null);
+        Assert.True(HostInput.Tap("btnMenu"));
+        Assert.True(HostInput.Tap("btnLog"));
         Assert.True(Dialog.imageLogBg.activeSelf);
         Assert.Single(Dialog.logContent.GetComponentsInChildren<DialogUItem>());
 
@@ -85,9 +85,9 @@ public class StoryTests
         Boot();
         Play("ending");
         Host.RunFor(2f);
-        Press("OnClickDialogButton");
+        Tap("btnDialog");
         Assert.Equal("At the top of the tower, the eternal wish came true.", Dialog.textMessageTypeC.text);
-        Press("OnClickDialogButton");
+        Tap("btnDialog");
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<EdStaffRollUI>() != null, 3f));
         Assert.True(Game.RunUntil(() => Dialog == null, 25f));
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<EdStaffRollUI>() == null, 2f));
@@ -124,7 +124,7 @@ public class StoryTests
         sections[0].OnClickUnit();
         Assert.True(Game.RunUntil(() => Dialog != null && Line == "Where am I? This place feels strange.", 5f));
         Assert.Null(Object.FindObjectOfType<StoryReviewUI>());
-        PressUntilEnd();
+        TapUntilEnd();
         Assert.NotNull(Object.FindObjectOfType<StoryReviewSubUI>());
     }
 

@@ -65,7 +65,7 @@ public class TutorialTests
         var log = new System.IO.StringWriter();
         var stdout = System.Console.Out;
         System.Console.SetOut(log);
-        Object.FindObjectOfType<CommonInfoUI>().OnClickYesBtn();
+        Assert.True(HostInput.Tap("YesBtn"));
         System.Console.SetOut(stdout);
         Assert.Contains("Application.OpenURL: http://play.google.com/store/apps/details?id=" + Application.identifier, log.ToString());
     }
