@@ -80,6 +80,30 @@ public class ShopTests
     }
 
     [Fact]
+    public void Gacha_TheTutorialDrawIsFree_AndClosingItAsksForARating()
+    {
+        Game.Start();
+        var data = SeniaPlayerData.instance;
+        data.isClearPrologue = true;
+        data.CurrentAreaID = data.LastAreaID = SeniaDefineScriptableObject.instance.Tutiroal_FreeGhara_AreaID;
+        SeniaPlayerData.SaveToPlayerPrefs();
+        Game.Start(keepSave: true, tutorials: true);
+        Assert.True(Game.RunUntil(() => Top<TutorialUI>() != null && Top<TutorialUI>().tutoText.text == "Open the shop.", 60f));
+        foreach (var target in new[] { "btn_menu_shop", "listShopItemUI5", "btn_buy" })
+        {
+            Assert.True(HostInput.Tap(target));
+            Game.RunUntil(() => false, 2f);
+        }
+        Assert.True(Game.RunUntil(() => SeniaPlayerData.instance.GetItemCount(200) == 1));
+        Assert.Equal(0L, (long)SeniaPlayerData.instance.Violet);
+
+        OpenTheChest();
+        Assert.True(HostInput.Tap("btnClose"));
+        Assert.True(Game.RunUntil(() => Top<CommonInfoUI>() != null, 5f));
+        Assert.Contains("Would you rate the game?", Top<CommonInfoUI>().GetComponentsInChildren<Text>().First(x => x.name == "textTitle").text);
+    }
+
+    [Fact]
     public void Gacha_WithTooLittleVioletSaysSo_AndYesOpensTheVioletPage()
     {
         var shop = OpenShop(299);
