@@ -68,7 +68,8 @@ public class HomeTopTests
         Assert.Null(Find<CommonInfoUI>());
 
         Assert.True(HostInput.Tap("unit02"));
-        WaitFor<CommonInfoUI>().OnClickYesBtn();
+        WaitFor<CommonInfoUI>();
+        Assert.True(HostInput.Tap("YesBtn"));
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal(16, SeniaPlayerData.instance.CurrentAreaID);
     }
@@ -98,7 +99,7 @@ public class HomeTopTests
         Assert.True(HostInput.Tap("btn_challenge"));
         var cost = WaitFor<CommonCostInfoUI>();
         Assert.False(cost.YesBtn.interactable);
-        cost.OnClickNoBtn();
+        Assert.True(HostInput.Tap("NoBtn"));
         Host.RunFor(1f);
         Assert.Equal("HomeTop", Host.ActiveScene);
         Assert.Equal(2, SeniaPlayerData.instance.BP);
@@ -111,14 +112,16 @@ public class HomeTopTests
         Assert.True(HostInput.Tap("btn_trade"));
         WaitFor<TradeItemUI>();
         Assert.True(HostInput.Tap("tradeItemUI(Clone)#2"));
-        WaitFor<CommonCostInfoUI>().OnClickYesBtn();
+        WaitFor<CommonCostInfoUI>();
+        Assert.True(HostInput.Tap("YesBtn"));
         var reward = WaitFor<GetRewardUI>();
         // The box rolls one ore, crystal or scale; the 5 ore it cost are gone.
         int[] materials = { 300, 301, 302 };
         Assert.Equal(1, materials.Sum(id => SeniaPlayerData.instance.GetItemCount(id)));
         Assert.Equal("x1", reward.GetComponentInChildren<ItemIconUI>().textCount.text);
-        reward.OnClickCloseBtn();
+        Assert.True(HostInput.Tap("btnClose"));
         Host.RunFor(1f);
+        Assert.Null(Find<GetRewardUI>());
 
         Assert.True(HostInput.Tap("tradeItemUI(Clone)#2"));
         var refusal = WaitFor<CommonCostInfoUI>();
@@ -162,7 +165,8 @@ public class HomeTopTests
         Assert.Equal(300, SeniaPlayerData.instance.TotalOfflineRewardSP);
 
         Assert.True(HostInput.Tap("btn_menu_offline_reward"));
-        WaitFor<OfflineRewardUI>().OnClickYesBtn();
+        WaitFor<OfflineRewardUI>();
+        Assert.True(HostInput.Tap("btnYes"));
         Assert.Equal(sp + 300, (long)SeniaPlayerData.instance.SP);
         Assert.Equal(0, SeniaPlayerData.instance.TotalOfflineRewardSP);
         Assert.False(HostInput.Tap("btn_menu_offline_reward"));
