@@ -39,12 +39,12 @@ public class MenuTests
         PD.SP = 4;
         var ui = Open<SkillEnhanceUI>("UI/ui_skill_enhance");
         Assert.Equal("5", ui.textNeedSp.text);
-        Assert.False(ui.buttonLevelup.interactable);
-        ui.OnClickLevelupBtn();
+        Assert.False(HostInput.Tap("buttonLevelup"));
         Assert.Equal(1, PD.GetCurrentCharacterData().Level);
 
         PD.SP = 7;
-        ui.OnClickLevelupBtn();
+        EventManager.instance.SendEvent(EventManager.EventID.MenuUiUpdateSp);
+        Assert.True(HostInput.Tap("buttonLevelup"));
         Assert.Equal(2, PD.GetCurrentCharacterData().Level);
         Assert.Equal(2L, (long)PD.SP);
         Assert.Equal(0, PD.GetCurrentCharacterData().Exp);
@@ -61,12 +61,10 @@ public class MenuTests
         var ui = Open<SkillInfoUIv2>(SkillEnhanceUI.PATH_SKILL_INFO);
         ui.Setup();
         Host.RunFor(0.5f);
-        var rune = ui.listSkillInfoItemUI[0].listBtnRune[0];
-        Assert.True(rune.button.interactable);
-        Assert.False(ui.listSkillInfoItemUI[0].listBtnRune[1].button.interactable);
-        rune.OnClickBtn();
+        Assert.False(HostInput.Tap("listSkillInfoItemUI0/listBtnRune1/button"));
+        Assert.True(HostInput.Tap("listSkillInfoItemUI0/listBtnRune0/button"));
         Assert.Equal(2, character.CurrentSkillRuneList[0]);
-        rune.OnClickBtn();
+        Assert.True(HostInput.Tap("listSkillInfoItemUI0/listBtnRune0/button"));
         Assert.Equal(1, character.CurrentSkillRuneList[0]);
     }
 
@@ -88,19 +86,31 @@ public class MenuTests
             click(list.GetComponentsInChildren<WeaponChangeUIScrollItem>().First(x => x.uid == uid));
             Host.RunFor(0.5f);
         }
-        void FromSlot0() { equip.OnClickEquipSlotBtn(0); Host.RunFor(0.5f); UIManager.instance.UiDataList.OfType<WeaponUI>().Last().OnClickChangeBtn(); }
-        Pick(() => equip.OnClickEquipSlotBtn(0), b, row => row.OnClickChangeBtn());
+        void FromSlot0() { Assert.True(HostInput.Tap("listEquipItemUI0")); Host.RunFor(0.5f); Assert.True(HostInput.Tap("buttonChange")); }
+        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI0")), b, row => row.OnClickChangeBtn());
         Assert.Equal(new long[] { b, 0, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
         Assert.Equal("30", equip.textTotalAtk.text);
         Assert.Equal(10 + 30, hero.battleAtk);
 
-        Pick(() => equip.OnClickEquipSlotBtn(1), a, row => row.OnClickChangeBtn());
+        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI1")), a, row => row.OnClickChangeBtn());
         Pick(FromSlot0, a, row => row.OnClickSwitchBtn());
         Assert.Equal(new long[] { a, b, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
         Pick(FromSlot0, a, row => row.OnClickRemoveBtn());
         Assert.Equal(new long[] { 0, b, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
         Assert.Equal(10 + 30, hero.battleAtk);
         Assert.Empty(UIManager.instance.UiDataList.OfType<WeaponUI>());
+
+        Assert.True(HostInput.Tap("listButtonSet2"));
+        Host.RunFor(0.5f);
+        Assert.Equal(2, PD.GetCurrentCharacterData().CurrentEquipListIndex);
+        Assert.Equal("0", equip.textTotalAtk.text);
+        Assert.True(HostInput.Tap("rectArrowR"));
+        Host.RunFor(0.5f);
+        Assert.True(HostInput.Tap("rectArrowL"));
+        Host.RunFor(0.5f);
+        Assert.True(HostInput.Tap("rectArrowL"));
+        Host.RunFor(0.5f);
+        Assert.Equal(1, PD.GetCurrentCharacterData().CurrentEquipListIndex);
     }
 
     [Fact]
@@ -112,12 +122,12 @@ public class MenuTests
         PD.SP = 49;
         var ui = Open<WeaponUI>("UI/ui_weapon");
         ui.Setup(uid, false);
-        Assert.False(ui.buttonEnhance.interactable);
-        ui.OnClickEnhanceBtn();
+        Assert.False(HostInput.Tap("buttonEnhance"));
         Assert.Equal(3, PD.ListEquipData[0].level);
 
         PD.SP = 50;
-        ui.OnClickEnhanceBtn();
+        ui.Setup(uid, false);
+        Assert.True(HostInput.Tap("buttonEnhance"));
         Assert.Equal(4, PD.ListEquipData[0].level);
         Assert.Equal(0L, (long)PD.SP);
         Assert.Equal("80", ui.textSp.text);
@@ -131,12 +141,31 @@ public class MenuTests
         var ui = Open<WeaponUI>("UI/ui_weapon");
         ui.Setup(uid, true);
         Assert.False(ui.buttonEnhance.gameObject.activeSelf);
-        ui.OnClickDismantlingBtn();
+        Assert.True(HostInput.Tap("buttonDismantling"));
         Host.RunFor(1f);
         Assert.Empty(PD.ListEquipData);
         Assert.Equal(1092L, (long)PD.SP);
         Assert.Equal(2, PD.GetItemCount(301));
         Assert.Equal(1, PD.GetItemCount(302));
+        Assert.True(HostInput.Tap("btnConfirm"));
+        Host.RunFor(0.5f);
+        Assert.Null(Object.FindObjectOfType<DismantlingUI>());
+    }
+
+    [Fact]
+    public void WeaponEvo_AtMaxLevelWithTheItems_SpendsThemAndBecomesTheEvolvedWeapon()
+    {
+        Boot();
+        long uid = AddWeapon(1001, 10);
+        PD.AddItemCount(300, 5);
+        PD.AddItemCount(200, 3);
+        var ui = Open<WeaponUI>("UI/ui_weapon");
+        ui.Setup(uid, false);
+        Assert.True(HostInput.Tap("buttonEvo"));
+        Assert.Equal(1101, PD.ListEquipData[0].id);
+        Assert.Equal(0, PD.GetItemCount(300));
+        Assert.Equal(0, PD.GetItemCount(200));
+        Assert.False(ui.buttonEvo.gameObject.activeSelf);
     }
 
     [Fact]
@@ -148,7 +177,7 @@ public class MenuTests
         PD.AddItemCount(300, 3);
         var bag = Open<BagUI>("UI/ui_bag");
         Assert.Single(bag.listBagUIItem);
-        bag.OnClickWeaponBtn();
+        Assert.True(HostInput.Tap("buttonWeapon"));
         bag.DropDownIndexChange(1);
         Host.RunFor(1f);
         Assert.Equal(100, bag.listBagUIItem.Count);
@@ -156,13 +185,13 @@ public class MenuTests
         Assert.Equal("2/20", bag.textSpaceWepon.text);
 
         PD.Violet = 99;
-        bag.OnClickAddSpaceBtn();
+        Assert.True(HostInput.Tap("btnAddSpace"));
         Host.RunFor(0.5f);
         var cost = UIManager.instance.UiDataList.OfType<CommonCostInfoUI>().Last();
         Assert.False(cost.YesBtn.interactable);
         cost.OnClickNoBtn();
         PD.Violet = 100;
-        bag.OnClickAddSpaceBtn();
+        Assert.True(HostInput.Tap("btnAddSpace"));
         Host.RunFor(0.5f);
         UIManager.instance.UiDataList.OfType<CommonCostInfoUI>().Last().OnClickYesBtn();
         Host.RunFor(1f);
@@ -191,6 +220,9 @@ public class MenuTests
         ui.OnClickRankupBtn();
         Assert.Equal(2, PD.GetUnlockPartnerData(713).rank);
         Assert.Equal(0, PD.GetItemCount(713));
+        Assert.True(HostInput.Tap("btnPartnerReward"));
+        Assert.Equal(50L, (long)PD.Violet);
+        Assert.False(HostInput.Tap("btnPartnerReward"));
         ui.OnClickRemoveBtn();
         Assert.Equal(713, PD.CurrentPartnerID);
     }

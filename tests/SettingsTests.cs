@@ -19,6 +19,12 @@ public class SettingsTests
         Host.RunFor(1f);
     }
 
+    static void Tap(string name)
+    {
+        Assert.True(HostInput.Tap(name));
+        Host.RunFor(1f);
+    }
+
     static void Open<T>(string path) where T : Component
     {
         UIManager.instance.OpenUI<T>(path);
@@ -27,7 +33,7 @@ public class SettingsTests
 
     static void CloudLoad()
     {
-        Press("SettingsSaveUI.OnClickBtnLoad");
+        Tap("btnLoad");
         Press("CommonInfoUI.OnClickYesBtn");
     }
 
@@ -37,7 +43,7 @@ public class SettingsTests
         Environment.SetEnvironmentVariable(Account, null);
         Boot();
         Open<Transform>("UI/ui_settings");
-        Press("SettingsUI.OnClickSaveBtn");
+        Tap("btnSave");
         Assert.Contains("Please sign in first.", HostInput.Screen());
 
         Press("CommonInfoUI.OnClickYesBtn");
@@ -60,7 +66,7 @@ public class SettingsTests
             SeniaPlayerData.instance.CurrentAreaID = 7;
             SeniaPlayerData.instance.LastLoadTime = DateTime.UtcNow.AddHours(-23).Ticks;
             Open<SettingsSaveUI>("UI/ui_settings_save");
-            Press("SettingsSaveUI.OnClickBtnSave");
+            Tap("btnSave");
             Press("CommonInfoUI.OnClickYesBtn");
             Assert.Contains("\"Saved.\"", HostInput.Screen());
             Press("CommonInfoUI.OnClickYesBtn");
@@ -94,8 +100,8 @@ public class SettingsTests
         Assert.Equal("Prologue", mapName());
 
         Open<LanguageUI>("UI/ui_language");
-        Press("LanguageUI.OnClickLanguageBtn", "2");
-        Press("LanguageUI.OnClickCloseBtn");
+        Tap("btnList2");
+        Tap("ui_language(Clone)/btnClose");
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Switch"));
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal("プロローグ", mapName());
@@ -108,8 +114,25 @@ public class SettingsTests
         Boot();
         Assert.True(HostInput.Tap("btn_menu_setting"));
         Host.RunFor(1f);
-        Press("SettingsMoonMoonItemUI.OnClickUnlockMoonMoon");
+        Assert.False(HostInput.Tap("toggleSlider"));
+        Tap("moonMoonItem/button");
         Assert.Null(UnityEngine.Object.FindObjectOfType<SettingsUI>());
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<ShopUI>());
+    }
+
+    [Fact]
+    public void MoonMoonToggle_ShownToAnOwner_TurnsAutoAttackOffAndOn()
+    {
+        Boot();
+        SeniaPlayerData.instance.MoonMoon = true;
+        Assert.True(HostInput.Tap("btn_menu_setting"));
+        Host.RunFor(1f);
+        Assert.False(HostInput.Tap("moonMoonItem/button"));
+        Tap("toggleSlider");
+        Assert.Equal(0, PlayerPrefs.GetInt("senia_settings_moonmoon"));
+        Assert.False(Game.BattleField<bool>("enableMoonMoon"));
+        Tap("toggleSlider");
+        Assert.Equal(1, PlayerPrefs.GetInt("senia_settings_moonmoon"));
+        Assert.True(Game.BattleField<bool>("enableMoonMoon"));
     }
 }

@@ -142,6 +142,8 @@ namespace UnityEngine
                 case "Font": asset = new Font(); break;
                 default:
                     var go = Serialization.BuildFromLine(line, true, s_lines.Where(kv => kv.Key.StartsWith(path + "/") && !kv.Key.EndsWith("/*")).Select(kv => kv.Value));
+                    // In a prefab's lines "field=@name/child/..." points at the prefab's own root (named as its last path part).
+                    Serialization.Link(new List<GameObject> { go });
                     // A picture prefab shows a blank sprite named after it.
                     var image = go.GetComponent<UI.Image>();
                     if (image != null && image.sprite == null) image.sprite = (Sprite)Blank(typeof(Sprite), name);

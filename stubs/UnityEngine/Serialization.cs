@@ -181,7 +181,7 @@ namespace UnityEngine
 
         static readonly List<Action<List<GameObject>>> s_links = new List<Action<List<GameObject>>>();
 
-        /// <summary>Points the "field=@Root" values of the lines just built at those roots of the scene.</summary>
+        /// <summary>Points the "field=@Root" values of the lines just built at those roots of the scene (or at the prefab just built).</summary>
         internal static void Link(List<GameObject> roots)
         {
             foreach (var link in s_links) link(roots);
