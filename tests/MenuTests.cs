@@ -78,24 +78,24 @@ public class MenuTests
         var equip = Open<EquipUI>("UI/ui_equip");
         Assert.Equal(10, hero.battleAtk);
 
-        void Pick(System.Action open, long uid, System.Action<WeaponChangeUIScrollItem> click)
+        void Pick(System.Action open, long uid, string button)
         {
             open();
             Host.RunFor(0.5f);
             var list = UIManager.instance.UiDataList.OfType<WeaponChangeUI>().Last();
-            click(list.GetComponentsInChildren<WeaponChangeUIScrollItem>().First(x => x.uid == uid));
+            Assert.True(HostInput.Tap(list.GetComponentsInChildren<WeaponChangeUIScrollItem>().First(x => x.uid == uid).name + "/" + button));
             Host.RunFor(0.5f);
         }
         void FromSlot0() { Assert.True(HostInput.Tap("listEquipItemUI0")); Host.RunFor(0.5f); Assert.True(HostInput.Tap("buttonChange")); }
-        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI0")), b, row => row.OnClickChangeBtn());
+        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI0")), b, "btnChange");
         Assert.Equal(new long[] { b, 0, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
         Assert.Equal("30", equip.textTotalAtk.text);
         Assert.Equal(10 + 30, hero.battleAtk);
 
-        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI1")), a, row => row.OnClickChangeBtn());
-        Pick(FromSlot0, a, row => row.OnClickSwitchBtn());
+        Pick(() => Assert.True(HostInput.Tap("listEquipItemUI1")), a, "btnChange");
+        Pick(FromSlot0, a, "btnSwtich");
         Assert.Equal(new long[] { a, b, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
-        Pick(FromSlot0, a, row => row.OnClickRemoveBtn());
+        Pick(FromSlot0, a, "btnRemove");
         Assert.Equal(new long[] { 0, b, 0, 0, 0 }, PD.GetCurrentCharacterData().CurrentEquipList);
         Assert.Equal(10 + 30, hero.battleAtk);
         Assert.Empty(UIManager.instance.UiDataList.OfType<WeaponUI>());
@@ -204,26 +204,28 @@ public class MenuTests
     {
         Boot();
         PD.AddItemCount(713, 4);
-        Object.FindObjectOfType<MenuUI>().OnClickPartner();
+        Assert.True(HostInput.Tap("btn_menu_partner"));
         Host.RunFor(1f);
-        PartnerUI.instance.GetComponentsInChildren<PartnerItemUI>()[0].OnClickIcon();
+        Assert.True(HostInput.Tap("partnerItemUI00/button"));
         Host.RunFor(0.5f);
-        var ui = UIManager.instance.UiDataList.OfType<PartnerInfoUI>().Last();
-        Assert.False(ui.buttonSummon.GetComponent<Button>().interactable);
-        ui.OnClickSummonBtn();
+        Assert.False(HostInput.Tap("buttonSummon"));
         Assert.Null(PD.GetUnlockPartnerData(713));
         Assert.Equal(4, PD.GetItemCount(713));
 
         PD.AddItemCount(713, 7);
-        ui.OnClickSummonBtn();
+        Assert.True(HostInput.Tap("ui_partner_info(Clone)/btnClose"));
+        Host.RunFor(0.5f);
+        Assert.True(HostInput.Tap("partnerItemUI00/button"));
+        Host.RunFor(0.5f);
+        Assert.True(HostInput.Tap("buttonSummon"));
         Assert.Equal(1, PD.GetUnlockPartnerData(713).rank);
-        ui.OnClickRankupBtn();
+        Assert.True(HostInput.Tap("buttonRankup"));
         Assert.Equal(2, PD.GetUnlockPartnerData(713).rank);
         Assert.Equal(0, PD.GetItemCount(713));
         Assert.True(HostInput.Tap("btnPartnerReward"));
         Assert.Equal(50L, (long)PD.Violet);
         Assert.False(HostInput.Tap("btnPartnerReward"));
-        ui.OnClickRemoveBtn();
+        Assert.True(HostInput.Tap("buttonRemove"));
         Assert.Equal(713, PD.CurrentPartnerID);
     }
 

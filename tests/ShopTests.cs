@@ -22,16 +22,18 @@ public class ShopTests
 
     static ShopPackWindowUI OpenGacha(ShopUI shop)
     {
-        shop.listShopItemUI[5].OnClickBanner();  // costViolet
+        Assert.True(HostInput.Tap("listShopItemUI5"));  // costViolet
         Game.RunUntil(() => false, 1f);
         return Top<ShopPackWindowUI>();
     }
 
-    static ShopVioletItemUI VioletItem(ShopUI shop, string name)
+    /// <summary>Opens the violet page; returns the tap name of the pack whose name starts so.</summary>
+    static string VioletItem(ShopUI shop, string name)
     {
-        shop.listShopItemUI[4].OnClickBanner();  // violet
+        Assert.True(HostInput.Tap("listShopItemUI4"));  // violet
         Game.RunUntil(() => false, 1f);
-        return shop.shopVioletItemUIContent.GetComponentsInChildren<ShopVioletItemUI>().First(x => x.textName.text.StartsWith(name));
+        var items = shop.shopVioletItemUIContent.GetComponentsInChildren<ShopVioletItemUI>();
+        return "shopVioletItemUI(Clone)#" + (System.Array.FindIndex(items, x => x.textName.text.StartsWith(name)) + 1);
     }
 
     /// <summary>Taps the chest three times a level up to the reward's rank and opens it, pressing the
@@ -58,10 +60,10 @@ public class ShopTests
         var shop = OpenShop(600);
         var data = SeniaPlayerData.instance;
         data.UpdateChestConutByGroup(1, SeniaDefineScriptableObject.instance.chestCountProtect - 2, false);
-        var window = OpenGacha(shop);
+        OpenGacha(shop);
         int[] protect = { 503, 713, 714, 715 };
 
-        window.OnClickPackWindowBtnBuy();
+        Assert.True(HostInput.Tap("btn_buy"));
         Assert.True(Game.RunUntil(() => data.GetItemCount(200) == 1));
         Assert.Equal(300L, (long)data.Violet);
         Assert.Equal(1, new[] { 501, 502 }.Concat(protect).Sum(data.GetItemCount));
@@ -72,7 +74,7 @@ public class ShopTests
         Game.RunUntil(() => false, 1f);
         Assert.Null(Top<ShopChestUI>());
         int protectCards = protect.Sum(data.GetItemCount);
-        window.OnClickPackWindowBtnBuy();
+        Assert.True(HostInput.Tap("btn_buy"));
         Assert.True(Game.RunUntil(() => data.GetItemCount(200) == 2));
         Assert.Equal(0L, (long)data.Violet);
         Assert.Equal(protectCards + 1, protect.Sum(data.GetItemCount));
@@ -107,7 +109,8 @@ public class ShopTests
     public void Gacha_WithTooLittleVioletSaysSo_AndYesOpensTheVioletPage()
     {
         var shop = OpenShop(299);
-        OpenGacha(shop).OnClickPackWindowBtnBuy();
+        OpenGacha(shop);
+        Assert.True(HostInput.Tap("btn_buy"));
         Game.RunUntil(() => false, 1f);
         var info = Top<CommonInfoUI>();
         Assert.Contains("Not enough violet", info.GetComponentsInChildren<Text>().First(x => x.name == "textDesc").text);
@@ -147,7 +150,7 @@ public class ShopTests
     public void Purchase_AnUnpaidPurchaseChangesNothing()
     {
         var shop = OpenShop(0);
-        VioletItem(shop, "300 ").OnCLickItemBtn();
+        Assert.True(HostInput.Tap(VioletItem(shop, "300 ")));
         Assert.False(HostInput.Press("MenuUIPurchase.budanSuccess", "violet_300"));
         Game.RunUntil(() => false, 1f);
         Assert.Null(MenuUIPurchase.purchaseCallback);
@@ -161,12 +164,12 @@ public class ShopTests
         var shop = OpenShop(0);
         var item = VioletItem(shop, "60 ");
         StandInChannelBilling.SucceedNextPurchase("violet_60");
-        item.OnCLickItemBtn();
+        Assert.True(HostInput.Tap(item));
         Assert.True(Game.RunUntil(() => SeniaPlayerData.instance.Violet == 120));
         Assert.Contains("violet_60", SeniaPlayerData.instance.FirstPurchasedViolet);
 
         StandInChannelBilling.SucceedNextPurchase("violet_60");
-        item.OnCLickItemBtn();
+        Assert.True(HostInput.Tap(item));
         Game.RunUntil(() => false, 1f);
         Assert.Equal(180L, (long)SeniaPlayerData.instance.Violet);
     }
@@ -175,10 +178,10 @@ public class ShopTests
     public void Purchase_APaidBundleGrantsItsGoodsAndPerk_AndHidesItsBanner()
     {
         var shop = OpenShop(0);
-        shop.listShopItemUI[0].OnClickBanner();
+        Assert.True(HostInput.Tap("listShopItemUI0"));
         Game.RunUntil(() => false, 1f);
         StandInChannelBilling.SucceedNextPurchase("moonmoonbundle_2");
-        Top<ShopPackWindowUI>().OnClickPackWindowBtnBuy();
+        Assert.True(HostInput.Tap("btn_buy"));
         Game.RunUntil(() => false, 2f);
         var data = SeniaPlayerData.instance;
         Assert.True(data.MoonMoon);

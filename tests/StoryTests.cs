@@ -115,13 +115,12 @@ public class StoryTests
         Assert.Equal(3, chapters.Length);
         Assert.NotEqual("", chapters[0].textTitleName.text);
         Assert.Equal("", chapters[1].textTitleName.text);
-        chapters[0].OnClickBanner();
+        Assert.True(HostInput.Tap("unit(Clone)#1"));
         Host.RunFor(1f);
         var sections = Object.FindObjectsOfType<StoryReviewSubUiUnit>();
         Assert.Equal(3, sections.Length);
-        Assert.True(sections[0].btn.interactable);
 
-        sections[0].OnClickUnit();
+        Assert.True(HostInput.Tap("unit(Clone)/btn#1"));
         Assert.True(Game.RunUntil(() => Dialog != null && Line == "Where am I? This place feels strange.", 5f));
         Assert.Null(Object.FindObjectOfType<StoryReviewUI>());
         TapUntilEnd();
@@ -131,15 +130,13 @@ public class StoryTests
     [Fact]
     public void Review_ALockedChapterOrSectionDoesNotStart()
     {
-        var chapters = OpenReview();
-        chapters[1].OnClickBanner();
+        OpenReview();
+        Assert.True(HostInput.Tap("unit(Clone)#2"));
         Host.RunFor(1f);
         Assert.Null(Object.FindObjectOfType<StoryReviewSubUI>());
-        chapters[0].OnClickBanner();
+        Assert.True(HostInput.Tap("unit(Clone)#1"));
         Host.RunFor(1f);
-        var sections = Object.FindObjectsOfType<StoryReviewSubUiUnit>();
-        Assert.False(sections[1].btn.interactable);
-        sections[1].OnClickUnit();
+        Assert.False(HostInput.Tap("unit(Clone)/btn#2"));
         Host.RunFor(2f);
         Assert.Null(Dialog);
     }
@@ -148,7 +145,7 @@ public class StoryTests
     public void StoryMenu_OpensFromTheMenuBar_AndLeadsToTheStoryScreen()
     {
         Boot();
-        Object.FindObjectOfType<MenuUI>().OnClickStory();
+        Assert.True(HostInput.Tap("btn_menu_story"));
         Host.RunFor(1f);
         Assert.True(HostInput.Tap("btnMainStory"));
         Host.RunFor(1f);
