@@ -77,26 +77,25 @@ public class HomeTopTests
     [Fact]
     public void FieldOfGod_SpendsBp_AndOffersVioletWhenBpIsShort()
     {
+        void ChallengeGodRealm()
+        {
+            Assert.True(HostInput.Tap("btn_field_of_god"));
+            WaitFor<FieldOfGodUI>();
+            Assert.True(HostInput.Tap("btnTag1"));
+            WaitFor<FieldOfGodUiUnit>();
+            Assert.True(HostInput.Tap("unit00"));
+            WaitFor<GodRealmUI>();
+            Assert.True(HostInput.Tap("btn_challenge"));
+        }
+
         StartHome();
-        Assert.True(HostInput.Tap("btn_field_of_god"));
-        WaitFor<FieldOfGodUI>();
-        Assert.True(HostInput.Tap("btnTag1"));
-        WaitFor<FieldOfGodUiUnit>();
-        Assert.True(HostInput.Tap("unit00"));
-        WaitFor<GodRealmUI>();
-        Assert.True(HostInput.Tap("btn_challenge"));
+        ChallengeGodRealm();
         Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
         Assert.Equal(2, SeniaPlayerData.instance.BP);
         Assert.Equal(3, SeniaPlayerData.instance.SelectGodRealmIdx);
 
         Restart();
-        Assert.True(HostInput.Tap("btn_field_of_god"));
-        WaitFor<FieldOfGodUI>();
-        Assert.True(HostInput.Tap("btnTag1"));
-        WaitFor<FieldOfGodUiUnit>();
-        Assert.True(HostInput.Tap("unit00"));
-        WaitFor<GodRealmUI>();
-        Assert.True(HostInput.Tap("btn_challenge"));
+        ChallengeGodRealm();
         var cost = WaitFor<CommonCostInfoUI>();
         Assert.False(cost.YesBtn.interactable);
         Assert.True(HostInput.Tap("NoBtn"));
