@@ -22,10 +22,14 @@ public static class Scenes
         "ui_menu_v3/btn_menu_offline_reward  Button  m_OnClick=MenuUI.OnClickOfflineReward  active=false",
         "ui_menu_v3/btn_menu_retire_boss  Button  m_OnClick=MenuUI.OnClickRetireBoss  active=false",
         "ui_menu_v3/btn_menu_jump_boss  Button  m_OnClick=MenuUI.OnClickJumpToBoss  active=false",
-        "ui_menu_v3/groupSkillButton/BattleSkillButton0  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)",
-        "ui_menu_v3/groupSkillButton/BattleSkillButton1  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(1)",
-        "ui_menu_v3/groupSkillButton/BattleSkillButton2  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(2)",
-        "ui_menu_v3/groupSkillButton/BattleSkillButton3  BattleSkillButton  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(3)",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton0  BattleSkillButton  button.m_Interactable=false  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(0)  textUnlockLv=@ui_menu_v3/groupSkillButton/BattleSkillButton0/goLock/textUnlockLv",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton0/goLock/textUnlockLv  Text",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton1  BattleSkillButton  button.m_Interactable=false  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(1)  textUnlockLv=@ui_menu_v3/groupSkillButton/BattleSkillButton1/goLock/textUnlockLv",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton1/goLock/textUnlockLv  Text",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton2  BattleSkillButton  button.m_Interactable=false  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(2)  textUnlockLv=@ui_menu_v3/groupSkillButton/BattleSkillButton2/goLock/textUnlockLv",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton2/goLock/textUnlockLv  Text",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton3  BattleSkillButton  button.m_Interactable=false  button.m_OnClick=BattleSkillButton.OnClickSkillBtn(3)  textUnlockLv=@ui_menu_v3/groupSkillButton/BattleSkillButton3/goLock/textUnlockLv",
+        "ui_menu_v3/groupSkillButton/BattleSkillButton3/goLock/textUnlockLv  Text",
         "ui_menu_v3/groupSkillButton/BattleTpSlider  BattleTpSlider",
     };
 

@@ -45,6 +45,7 @@ public class MenuUI : MonoBehaviour
         EventManager.instance.RegisterEvent(EventManager.EventID.MenuUiCriCooldownSkilll4Time, OnMenuUiCriCooldownSkilll4Time);
         EventManager.instance.RegisterEvent(EventManager.EventID.MenuUiEnableGroupSkillButton, OnMenuUiEnableGroupSkillButton);
         EventManager.instance.RegisterEvent(EventManager.EventID.MenuUiUpdateSp, OnMenuUiUpdateSp);
+        EventManager.instance.RegisterEvent(EventManager.EventID.MenuUiHomeTopOfflineRewardUpdateSp, OnMenuUiUpdateSp);
         EventManager.instance.RegisterEvent(EventManager.EventID.MenuUiUpdateMap, OnMenuUiUpdateMap);
         EventManager.instance.RegisterEvent(EventManager.EventID.RankingUpdateClockTime, OnRankingUpdateClockTime);
         OnMenuUiUpdateSp();
@@ -67,6 +68,7 @@ public class MenuUI : MonoBehaviour
         EventManager.instance.UnRegisterEvent(EventManager.EventID.MenuUiCriCooldownSkilll4Time, OnMenuUiCriCooldownSkilll4Time);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.MenuUiEnableGroupSkillButton, OnMenuUiEnableGroupSkillButton);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.MenuUiUpdateSp, OnMenuUiUpdateSp);
+        EventManager.instance.UnRegisterEvent(EventManager.EventID.MenuUiHomeTopOfflineRewardUpdateSp, OnMenuUiUpdateSp);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.MenuUiUpdateMap, OnMenuUiUpdateMap);
         EventManager.instance.UnRegisterEvent(EventManager.EventID.RankingUpdateClockTime, OnRankingUpdateClockTime);
     }
@@ -318,6 +320,8 @@ public class MenuUI : MonoBehaviour
     {
         isBattleBoss = (bool)args[0];
         btn_menu_retire_boss.SetActive(isBattleBoss);
+        if (uiShop != null)
+            uiShop.GetComponent<ShopUI>().IsBattleBoss = isBattleBoss;
     }
 
     void OnMenuUiEnableJumpToBossBtn(params object[] args)

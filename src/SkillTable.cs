@@ -97,7 +97,7 @@ public class SkillTable : TableBase
 
 	/// <summary>
 	/// Opens the skills and runes the current character's level has reached. A newly opened skill
-	/// is put in its slot. CurrentSkillRuneUnlockList keeps, per slot, how many rows (skill first,
+	/// is put in its slot and sent to the skill buttons. CurrentSkillRuneUnlockList keeps, per slot, how many rows (skill first,
 	/// then runes) are open, so each opening shows its popup once.
 	/// </summary>
 	public void UpdateSkillUnlock()
@@ -112,6 +112,7 @@ public class SkillTable : TableBase
 				if (i == 0)
 				{
 					characterData.CurrentSkillRuneList[slot] = data.id;
+					EventManager.instance.SendEvent(EventManager.EventID.UpdateSkillRune, data);
 					UIManager.instance.OpenUI<SkillUnlockUI>("UI/ui_skillunlock", (ui) => { ui.Setup(data); });
 				}
 				else

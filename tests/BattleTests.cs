@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -98,9 +99,18 @@ public class BattleTests
     }
 
     [Fact]
-    public void SkillButton_WithEnoughTp_SpendsItAndDealsDamage_WithTooLittleOrCoolingDown_IsRefused()
+    public void SkillButton_OpenedByALevelUpInBattle_WithEnoughTp_SpendsItAndDealsDamage_WithTooLittleOrCoolingDown_IsRefused()
     {
-        StartBattle(5, pd => pd.GetCurrentCharacterData().Level = 2);
+        StartBattle(5, pd => pd.SP = 9);
+        Assert.All(Object.FindObjectsOfType<BattleSkillButton>(), x => Assert.False(x.button.interactable));
+        Tap("btn_menu_character");
+        Game.RunUntil(() => false, 1f);
+        Tap("buttonLevelup");
+        Game.RunUntil(() => false, 1f);
+        Tap("btnConfirm");
+        Tap("btnClose");
+        var skillButton = Object.FindObjectsOfType<BattleSkillButton>().First(x => x.name == "BattleSkillButton0");
+        Assert.False(skillButton.goLock.activeSelf);
         Hero.battleTP = 0;
         TapOnce();
         Assert.False(HostInput.Tap("BattleSkillButton0/button"));
@@ -112,6 +122,7 @@ public class BattleTests
         Assert.True(Game.RunUntil(() => Mob.currentHp < hp, 2f));
         Assert.Equal(tp - 5, Hero.battleTP);
         Assert.Equal(tp - 5, (int)Object.FindObjectOfType<BattleTpSlider>().sliderTp.value);
+        Assert.NotEmpty(skillButton.textCoolDown.text);
 
         Game.RunUntil(() => false, 1.5f);
         Assert.False(HostInput.Tap("BattleSkillButton0/button"));

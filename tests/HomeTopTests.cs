@@ -167,6 +167,7 @@ public class HomeTopTests
         WaitFor<OfflineRewardUI>();
         Assert.True(HostInput.Tap("btnYes"));
         Assert.Equal(sp + 300, (long)SeniaPlayerData.instance.SP);
+        Assert.Equal((sp + 300).ToString(), Game.Top<MenuUI>().textSp.text);
         Assert.Equal(0, SeniaPlayerData.instance.TotalOfflineRewardSP);
         Assert.False(HostInput.Tap("btn_menu_offline_reward"));
     }

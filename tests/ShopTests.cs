@@ -191,8 +191,10 @@ public class ShopTests
         Assert.False(shop.listShopItemUI[0].gameObject.activeSelf);
     }
 
-    [Fact]
-    public void Gacha_InABossFight_IsRefused()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Gacha_InABossFight_IsRefused(bool shopOpenedBeforeTheBossCame)
     {
         Game.Start();
         var data = SeniaPlayerData.instance;
@@ -201,8 +203,11 @@ public class ShopTests
         data.Violet = 600;
         SeniaPlayerData.SaveToPlayerPrefs();
         Game.Start(keepSave: true);
+        if (shopOpenedBeforeTheBossCame)
+            Assert.True(Game.RunUntil(() => Top<BattleScene>() != null && HostInput.Tap("btn_menu_shop"), 60f));
         Assert.True(Game.RunUntil(() => Top<BattleBossBase>() != null && BattleField<bool>("canAttackMob"), 60f));
-        Assert.True(HostInput.Tap("btn_menu_shop"));
+        if (!shopOpenedBeforeTheBossCame)
+            Assert.True(HostInput.Tap("btn_menu_shop"));
         Game.RunUntil(() => false, 1f);
         OpenGacha(Top<ShopUI>());
         Assert.True(HostInput.Tap("btn_buy"));
