@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -109,7 +108,7 @@ public class BattleTests
         Game.RunUntil(() => false, 1f);
         Tap("btnConfirm");
         Tap("btnClose");
-        var skillButton = Object.FindObjectsOfType<BattleSkillButton>().First(x => x.name == "BattleSkillButton0");
+        var skillButton = Top<MenuUI>().listSkillButton[0];
         Assert.False(skillButton.goLock.activeSelf);
         Hero.battleTP = 0;
         TapOnce();
