@@ -15,6 +15,8 @@ public class AutoDestroyGameObject : MonoBehaviour
     /// </summary>
     public bool onlyDisable = true;
 
+    private int activationCount;
+
     private void OnEnable()
     {
         if (onlyDisable)
@@ -29,7 +31,13 @@ public class AutoDestroyGameObject : MonoBehaviour
 
     private IEnumerator<float> StartDisable()
     {
+        int activation = ++activationCount;
         yield return Timing.WaitForSeconds(delayTime);
+
+        if (this == null || activation != activationCount)
+        {
+            yield break;
+        }
         
         gameObject.SetActive(false);
     }
