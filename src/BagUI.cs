@@ -359,7 +359,12 @@ public class BagUI : ZalvanoUIBase
     private void OnUpdateBag(params object[] args)
     {
         TipManager.instance.CheckWeaponTipState();
-        // Any bag update rebuilds the weapon layout, whichever mode is active.
+        // Any bag update rebuilds the layout that matches the active mode.
+        if (bagMode == BagMode.item)
+        {
+            SetupItemLayout();
+            return;
+        }
         SetupWeaponLayout();
     }
 
