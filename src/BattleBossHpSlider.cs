@@ -56,11 +56,11 @@ public class BattleBossHpSlider : BattleMobHpSlider
 			// nowBarNum 2 and fill 34/333. If max_hp is less than maxBarNum, BarLife is 0 and the
 			// next line divides by zero.
 			int BarLife = (int)((max_hp)/maxBarNum);
-			nowBarNum = (int) hp/BarLife;		
+			nowBarNum = (hp > 0) ? Mathf.Min((hp - 1)/BarLife, maxBarNum - 1) : 0;		
 			ConfirmFillImg();
 
 			
-			float hpValue = (float) (hp%BarLife)/ BarLife;
+			float hpValue = (float) (hp - nowBarNum*BarLife)/ BarLife;
             slider_0.value = hpValue;
             
             LeanTween.cancel(slider_1.gameObject);
