@@ -52,7 +52,7 @@ public class BattleBoss_05: BattleMobData
 
             // Checked again because the boss may die during the one-second wait, and then no tick
             // or flee should follow.
-            if (currentHp <= 0)
+            if (this == null || currentHp <= 0)
             {
                 break;
             }
