@@ -181,6 +181,7 @@ public class BattleBoss_Shield01 : BattleBossBase
 	{
 		switch (tmpHpState)
 		{
+			case Boss_HP_State.HP_100:
 			case Boss_HP_State.HP_90:
 				currentShieldCount = shieldCount_0;
 				break;
