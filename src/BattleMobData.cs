@@ -155,29 +155,30 @@ public class BattleMobData : MonoBehaviour
         {
             if (currentHp <= 0)
             {
-                isDieAnimPlayed = true;
-
                 if (isSkillKill)
                 {
                     // A skill kill always uses the second death animation, with no wait for a
                     // skill signal.
+                    isDieAnimPlayed = true;
                     animator.Play(HASH_MOB_DIE_2, 0, 0f);
                 }
                 else
                 {
                     // While a skill or partner attack is running, death waits for the skill's
-                    // check signal; if the signal never arrives, isDieAnimPlayed is already set,
-                    // so this death animation does not play later.
+                    // check signal; until it arrives, isDieAnimPlayed stays clear, so this
+                    // death animation can still play on a later frame.
                     if (isCheckMobDie)
                     {
                         if (isShowMobDie)
                         {
                             isShowMobDie = false;
+                            isDieAnimPlayed = true;
                             animator.Play(HASH_MOB_DIE, 0, 0f);
                         }
                     }
                     else
                     {
+                        isDieAnimPlayed = true;
                         animator.Play(HASH_MOB_DIE, 0, 0f);
                     }
                 }
