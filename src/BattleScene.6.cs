@@ -4,6 +4,9 @@ using UnityEngine;
 
 public partial class BattleScene : MonoBehaviour
 {
+    // Counts chain casts, so delayed hits and events can tell whether a chain began after they started.
+    private int skillChainSerial;
+
     private IEnumerator<float> State_SkillAttackMob(int skillBtnIndex)
     {
         ClearSkillAnimEvent();
@@ -107,6 +110,11 @@ public partial class BattleScene : MonoBehaviour
                 // adds a second full hit 0.05s later, and the dodge flag is reset for the next
                 // cast.
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(WaitAnimDelayHit(0.45f, 1f)));
+                if (breakCurrentSkill)
+                {
+                    isDodgeSuccess = false;
+                    break;
+                }
                 if (isDodgeSuccess)
                 {
                     Timing.RunCoroutine(WaitAnimDelayHit(0.05f, 1f));
@@ -116,6 +124,10 @@ public partial class BattleScene : MonoBehaviour
                 // SkillEnd (at about 0.033s).
                 Timing.RunCoroutine(WaitAnimDelayEvent(0.03f, BattleAnimEvent.SkillCheckMobDie));
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(WaitAnimDelayEvent(0.033f, BattleAnimEvent.SkillEnd)));
+                if (breakCurrentSkill)
+                {
+                    break;
+                }
                 ClearSkillAnimEvent();
                 receivedAnimAtkEvent.Add(BattleAnimEvent.SkillEnd);
                 break;
@@ -157,6 +169,10 @@ public partial class BattleScene : MonoBehaviour
                 Timing.RunCoroutine(WaitAnimDelayEvent(0.03f, BattleAnimEvent.SkillCheckMobDie));
                 // Skill 2 ends about 1.3s after the start, past the last hit at 1.11s.
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(WaitAnimDelayEvent(1.3f, BattleAnimEvent.SkillEnd)));
+                if (breakCurrentSkill)
+                {
+                    break;
+                }
                 ClearSkillAnimEvent();
                 receivedAnimAtkEvent.Add(BattleAnimEvent.SkillEnd);
                 break;
@@ -277,6 +293,7 @@ public partial class BattleScene : MonoBehaviour
     private IEnumerator<float> State_SkillAttackMobChain(int skillBtnIndex)
     {
         UnityEngine.Debug.LogError("State_SkillAttackMobChain: skillBtnIndex=" + skillBtnIndex);
+        skillChainSerial++;
 
         ClearSkillAnimEvent();
         EventManager.instance.SendEvent(EventManager.EventID.MenuUiUpdateSkillCooldown, skillBtnIndex);
@@ -405,6 +422,7 @@ public partial class BattleScene : MonoBehaviour
     //delay後要跑的散落函式
     private IEnumerator<float> WaitAnimDelayHit(float waitTime, float comboSkillFactor)
     {
+        int chainSerial = skillChainSerial;
         // Subtracts the current frame's delta before the first wait, so a delay smaller than one
         // frame fires in the same frame it starts.
         waitTime -= Time.deltaTime;
@@ -412,7 +430,7 @@ public partial class BattleScene : MonoBehaviour
         {
             // Pending hits are dropped when a chain interrupts the skill. This is checked only
             // while waiting, so a hit whose delay has already run out still lands.
-            if (breakCurrentSkill)
+            if (breakCurrentSkill && chainSerial != skillChainSerial)
             {
                 yield break;
             }
@@ -438,18 +456,22 @@ public partial class BattleScene : MonoBehaviour
 
 #if REPEAT
     /// <summary>
-    /// The same timing as WaitAnimDelayHit, but it posts a fake anim event with no break check, so
-    /// it fires even after a chain interrupts the skill.
+    /// The same timing as WaitAnimDelayHit, but it posts a fake anim event. The break check runs
+    /// once the wait is over, so an event from an interrupted skill is not posted.
     /// </summary>
     private IEnumerator<float> WaitAnimDelayEvent(float waitTime, BattleAnimEvent animEvent)
     {
+        int chainSerial = skillChainSerial;
         waitTime -= Time.deltaTime;
         while (waitTime > 0f)
         {
             yield return Timing.WaitForOneFrame;
             waitTime -= Time.deltaTime;
         }
-        receivedAnimAtkEvent.Add(animEvent);
+        if (!breakCurrentSkill || chainSerial == skillChainSerial)
+        {
+            receivedAnimAtkEvent.Add(animEvent);
+        }
     }
 #endif
 }
