@@ -153,7 +153,7 @@ public class BattleSkillButton : MonoBehaviour {
         this.isCooldown = false;
         imageColddownMask.gameObject.SetActive(false);
         textCoolDown.gameObject.SetActive(false);
-        if (tpCount >= skillData.cost) {
+        if (isSkillChain || tpCount >= skillData.cost) {
             SetHighlight(true, true); 
         }
         else {
