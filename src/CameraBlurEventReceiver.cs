@@ -7,6 +7,8 @@ public class CameraBlurEventReceiver : MonoBehaviour
 {
     public BlurOptimized blurOptimized;
 
+    private int blurVersion;
+
     private void Start()
     {
         EventManager.instance.RegisterEvent(EventManager.EventID.BattleCameraBlur, OnBattleCameraBlur);
@@ -22,13 +24,14 @@ public class CameraBlurEventReceiver : MonoBehaviour
     private void OnBattleCameraBlur(params object[] args)
     {
         var isEnable = (bool)args[0];
-        // Each event starts its own coroutine, so a blur-in and a blur-out sent close together can
-        // run at once and both change blurSize.
+        // Each event starts its own coroutine; a newer coroutine makes any older one stop changing
+        // blurSize.
         Timing.RunCoroutine(StartBlurEffect(isEnable));
     }
     
     IEnumerator<float> StartBlurEffect(bool enable)
     {
+        int version = ++blurVersion;
         if (enable)
         {
             blurOptimized.enabled = enable;
@@ -39,6 +42,7 @@ public class CameraBlurEventReceiver : MonoBehaviour
                 // step can pass 0.9, so it is set to exactly 0.9 afterwards.
                 blurOptimized.blurSize += Time.deltaTime * 2;
                 yield return Timing.WaitForOneFrame;
+                if (version != blurVersion) yield break;
             }
             blurOptimized.blurSize = 0.9f;
         }
@@ -48,6 +52,7 @@ public class CameraBlurEventReceiver : MonoBehaviour
             {
                 blurOptimized.blurSize -= Time.deltaTime * 2;
                 yield return Timing.WaitForOneFrame;
+                if (version != blurVersion) yield break;
             }
             blurOptimized.blurSize = 0;
             // The effect is switched off only after the blur has faded out, so the blur does not
