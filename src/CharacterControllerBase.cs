@@ -296,6 +296,7 @@ public class CharacterControllerBase : MonoBehaviour
     private void UpdateWeaponElementBuff()
     {
         battleWeaponElementBuff = 0;
+        battleWeaponElementDoubleAtkBuff = 0;
 
         element = SeniaElement.none;
         // Slot 0 is the main weapon, and it alone decides the hero's element.
