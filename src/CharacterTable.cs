@@ -56,7 +56,7 @@ public class CharacterTable : TableBase
 			data.matk = int.Parse(value[FIELD_MATK]);
 			data.cri = int.Parse(value[FIELD_CRI]);
 			data.crid = int.Parse(value[FIELD_CRID]);
-			data.aspd = float.Parse(value[FIELD_ASPD]);
+			data.aspd = float.Parse(value[FIELD_ASPD], System.Globalization.CultureInfo.InvariantCulture);
 			data.CastSpd = int.Parse(value[FIELD_CASTSPD]);
 			data.mpreg = int.Parse(value[FIELD_MPREG]);
 			data.mp = int.Parse(value[FIELD_MP]);
