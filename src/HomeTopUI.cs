@@ -84,15 +84,18 @@ public class HomeTopUI : MonoBehaviour
 
     #region MonoBehaviour functions
 
-    private void Start()
+    private void OnEnable()
     {
-        Debug.Log("!! HomeTopUI Start ======================");
-
         // register event
         EventManager.instance.RegisterEvent(EventManager.EventID.HomeTopChangeSetting, this.OnChangeSettingEvent);
         EventManager.instance.RegisterEvent(EventManager.EventID.HomeTopRevertSetting, this.OnRevertSettingEvent);
         EventManager.instance.RegisterEvent(EventManager.EventID.HomeTopUpdateBp, this.OnStartUpdateBp);
         EventManager.instance.RegisterEvent(EventManager.EventID.TutorialEvent, this.OnStartCheckTutorialEvent);
+    }
+
+    private void Start()
+    {
+        Debug.Log("!! HomeTopUI Start ======================");
 
         this.dialogtBg = this.dialogAnimator.GetComponent<RectTransform>();
     }
