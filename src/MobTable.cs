@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -72,15 +73,15 @@ public class MobTable : TableBase
 				data.dropGroupIdFirst[i] = int.Parse(dropGroupIdArr[i]);
 			}
 
-			// float.Parse uses the current culture, so in locales that use a comma decimal
-			// separator "1.5" parses differently or throws.
-			data.hpMod = float.Parse(info[FIELD_HP_MOD]);
-			data.atkMod = float.Parse(info[FIELD_ATK_MOD]);
-			data.defMod = float.Parse(info[FIELD_DEF_MOD]);
-			data.sdefMod = float.Parse(info[FIELD_SDEF_MOD]);
-			data.spMod = float.Parse(info[FIELD_SP_MOD]);
+			// Multipliers are parsed with the invariant culture, so "1.5" reads the same in
+			// every locale.
+			data.hpMod = float.Parse(info[FIELD_HP_MOD], CultureInfo.InvariantCulture);
+			data.atkMod = float.Parse(info[FIELD_ATK_MOD], CultureInfo.InvariantCulture);
+			data.defMod = float.Parse(info[FIELD_DEF_MOD], CultureInfo.InvariantCulture);
+			data.sdefMod = float.Parse(info[FIELD_SDEF_MOD], CultureInfo.InvariantCulture);
+			data.spMod = float.Parse(info[FIELD_SP_MOD], CultureInfo.InvariantCulture);
 			data.spNumMod = int.Parse(info[FIELD_SPNUM_MOD]);
-			data.aspd = float.Parse(info[FIELD_ASPD]);
+			data.aspd = float.Parse(info[FIELD_ASPD], CultureInfo.InvariantCulture);
 			// The element and hpbar columns must name or number members of their enums.
 			data.element = (SeniaElement)Enum.Parse(typeof(SeniaElement), info[FIELD_ELEMENT]);
 			data.hpbar = (MobHpBarType)Enum.Parse(typeof(MobHpBarType), info[FIELD_HPBAR]);
