@@ -77,6 +77,7 @@ public class PartnerItemUI : MonoBehaviour
 		{
 			PartnerData partnerData = partnerTable[ data.cardid ];
 			SetHighlightFrame( false );
+			imageTip_green.SetActive( false );
 
 			// Pass false when the existing icon can stay and only the counters need refreshing.
 			if ( needReloadObj )
@@ -99,6 +100,10 @@ public class PartnerItemUI : MonoBehaviour
 				// The red tip means summoning is affordable. The green tip means a rank-up is
 				// affordable.
 				imageTip_red.SetActive( true );
+			}
+			else
+			{
+				imageTip_red.SetActive( false );
 			}
 		}
 		else
@@ -123,6 +128,10 @@ public class PartnerItemUI : MonoBehaviour
             textCardCount.text = string.Empty;
 
 			tmpSeniaPartnerData = null;
+			tmpPartnerData = null;
+			imageTip_red.SetActive( false );
+			imageTip_green.SetActive( false );
+			imageCurrentPartner.SetActive( false );
 			return;
 		}
 		tmpSeniaPartnerData = data;
@@ -137,6 +146,7 @@ public class PartnerItemUI : MonoBehaviour
 		int cardid = tmpSeniaPartnerData.id;
 		tmpPartnerData = partnerTable[ cardid ];
 		SetHighlightFrame( false );
+		imageTip_red.SetActive( false );
 
 		if ( needReloadObj == true )
 		{
@@ -157,6 +167,7 @@ public class PartnerItemUI : MonoBehaviour
 		{
 			textCardCount.text = "Max Rank";
 			slider.value = 1;
+			imageTip_green.SetActive( false );
 		}
 		else
 		{
@@ -167,6 +178,10 @@ public class PartnerItemUI : MonoBehaviour
 			if (currentCardCount >= needCardCount)
 			{
 				imageTip_green.SetActive( true );
+			}
+			else
+			{
+				imageTip_green.SetActive( false );
 			}
 		}
 	}
@@ -207,8 +222,8 @@ public class PartnerItemUI : MonoBehaviour
 
 	private void OnSetCurrentPartner( params object[] args )
 	{
-		// Throws if the event arrives before Setup has set tmpPartnerData.
-		if ( tmpPartnerData.cardid == SeniaPlayerData.instance.CurrentPartnerID )
+		// An entry without partner data shows no marker.
+		if ( tmpPartnerData != null && tmpPartnerData.cardid == SeniaPlayerData.instance.CurrentPartnerID )
 		{
 			imageCurrentPartner.SetActive( true );
 			// Drawn last so the marker sits above the icon added earlier.
