@@ -26,6 +26,11 @@ public class PermanentUI : MonoBehaviour
         EventManager.instance.UnRegisterEvent(EventManager.EventID.UpdateVioletAmount, OnUpdateVioletAmount);
     }
 
+    void OnDestroy()
+    {
+        Destroy();
+    }
+
     void OnUpdateVioletAmount(params object[] args)
     {
         long totalVioleta = (long)args[0];
