@@ -37,6 +37,7 @@ public class RealmUI : ZalvanoUIBase {
 
     public Sprite[] auras = new Sprite[5];
     private GameObject bossPrefab;
+    private int m_bossLoadId;
 
     public Animator animator;
 
@@ -126,7 +127,13 @@ public class RealmUI : ZalvanoUIBase {
             realmItemIcons[i].ClearImageObj();
         }
 
+        int loadId = ++m_bossLoadId;
         ResourceManager.instance.Load(UI_BATTLE + currentRealmData.bossPrefab, (Object obj) => {
+            // Only the most recently requested boss is shown.
+            if (loadId != m_bossLoadId) {
+                return;
+            }
+
             // Extra offset from the boss component, zero if it has none; the component is removed
             // so battle logic does not run on this display copy.
             var p = new Vector3(0f, 0f, 0f);
