@@ -5,6 +5,7 @@ using Firebase.Database;
 using Firebase.Unity.Editor;
 using Google;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,6 +44,7 @@ public class SeniaLoginManager : MonoBehaviour
     private CoroutineHandle coroutineStartWaitTimeout_2;
     private Action<bool, string, ReturnCode> onLoginResultCallback;
     private Action<bool, string> onSaveResultCallback;
+    private TaskScheduler mainThreadScheduler;
 
     #region Google Play Games
     const string WEB_CLIENT_ID = "YOUR_WEB_CLIENT_ID";
@@ -113,6 +115,7 @@ public class SeniaLoginManager : MonoBehaviour
     #region Collback	
     void Awake()
     {
+        mainThreadScheduler = TaskScheduler.FromCurrentSynchronizationContext();
         // A second copy destroys its whole GameObject, so keep no other components on it that must
         // survive.
         if (m_instance != null && m_instance != this)
@@ -162,7 +165,7 @@ public class SeniaLoginManager : MonoBehaviour
         coroutineStartWaitTimeout_1 = Timing.RunCoroutine(StartWaitTimeout_1());
 
         InitGoogleSignIn();
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnGoogleAuthenticationFinished);
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnGoogleAuthenticationFinished, mainThreadScheduler);
     }
 
     public void CheckGoogleIsLogin()
@@ -177,7 +180,7 @@ public class SeniaLoginManager : MonoBehaviour
             onLoginResultCallback = null;
 
             InitGoogleSignIn();
-            GoogleSignIn.DefaultInstance.SignInSilently().ContinueWith(OnGoogleAuthenticationFinished);
+            GoogleSignIn.DefaultInstance.SignInSilently().ContinueWith(OnGoogleAuthenticationFinished, mainThreadScheduler);
         }
     }
     private IEnumerator<float> StartWaitTimeout_1()
@@ -316,10 +319,9 @@ public class SeniaLoginManager : MonoBehaviour
             {
                 try
                 {
-                    // The response is treated as a Block if its raw text contains "block"
-                    // anywhere, so any ranking payload containing that substring is parsed as a
-                    // Block too.
-                    if (www.downloadHandler.text.Contains("block"))
+                    // The response is treated as a Block if its top-level object has a "block"
+                    // property.
+                    if (JObject.Parse(www.downloadHandler.text).Property("block") != null)
                     {
                         var result = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
                         callback(true, null, result);
@@ -350,7 +352,7 @@ public class SeniaLoginManager : MonoBehaviour
         userDatabaseRef.SetRawJsonValueAsync(jsonData)
             .ContinueWith(task =>
             {
-                if (task.IsCompleted)
+                if (!task.IsFaulted && !task.IsCanceled)
                 {
                     // The saved value is UTC ticks, e.g. 637000000000000000 for a date in 2019,
                     // and the same string is passed to the callback.
@@ -362,7 +364,7 @@ public class SeniaLoginManager : MonoBehaviour
                 {
                     OnSaveResult(false, null);
                 }
-            });
+            }, mainThreadScheduler);
     }
 
     public void SaveLastLoadTime(long tick, Action<bool> result)
@@ -370,9 +372,8 @@ public class SeniaLoginManager : MonoBehaviour
         lastLoadTimeDatabaseRef.SetValueAsync(tick)
             .ContinueWith(task =>
             {
-                // IsCompleted is true whether the write succeeded, faulted or was canceled, so
-                // this reports true for any finished task.
-                if (task.IsCompleted)
+                // Only a write that neither faulted nor was canceled reports true.
+                if (!task.IsFaulted && !task.IsCanceled)
                 {
                     result(true);
                 }
@@ -380,16 +381,15 @@ public class SeniaLoginManager : MonoBehaviour
                 {
                     result(false);
                 }
-            });
+            }, mainThreadScheduler);
     }
 
     public void LoadData(Action<bool, string> result)
     {
         userDatabaseRef.GetValueAsync().ContinueWith(task =>
         {
-            // A faulted task also has IsCompleted set, and reading task.Result then throws inside
-            // the continuation instead of reaching the else branch.
-            if (task.IsCompleted)
+            // A faulted or canceled task goes to the else branch without reading task.Result.
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 DataSnapshot snapshot = task.Result;
                 if (snapshot.Exists)
@@ -406,7 +406,7 @@ public class SeniaLoginManager : MonoBehaviour
                 // On failure the message is the task's ToString, not its exception text.
                 result(false, task.ToString());
             }
-        });
+        }, mainThreadScheduler);
     }
 
     /// <summary>
@@ -525,7 +525,7 @@ public class SeniaLoginManager : MonoBehaviour
         {
             FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
             {
-                if (task.IsCompleted)
+                if (!task.IsFaulted && !task.IsCanceled)
                 {
                     dependencyStatus = FirebaseApp.CheckDependencies();
                     if (dependencyStatus == DependencyStatus.Available)
@@ -543,7 +543,7 @@ public class SeniaLoginManager : MonoBehaviour
                     OnLoginResult(false, string.Format("FixDependenciesAsync failed: IsCanceled={0}, IsFaulted={1}, Exception={2}", task.IsCanceled, task.IsFaulted, task.Exception), ReturnCode.Firebase_Error);
                 }
 
-            });
+            }, mainThreadScheduler);
         }
         else
         {
@@ -674,7 +674,7 @@ public class SeniaLoginManager : MonoBehaviour
             // The key is written only after a successful Firebase sign-in, and CheckGoogleIsLogin
             // tries a silent sign-in only when it exists; Logout deletes it.
             PlayerPrefs.SetInt(KEY_AUTO_LOGIN, 1);
-        });
+        }, mainThreadScheduler);
     }
     #endregion
     #endregion

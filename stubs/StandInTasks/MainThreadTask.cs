@@ -31,6 +31,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Unity's main-thread synchronization context: posted work runs at the next frame.</summary>
+    internal sealed class NextFrameContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) { NextFrame.Run(() => d(state)); }
+    }
+
     /// <summary>Runs queued work at the next Host.FrameUpdate; a run's queue is dropped when a fresh host starts.</summary>
     internal sealed class NextFrame : TaskScheduler
     {

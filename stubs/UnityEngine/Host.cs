@@ -69,6 +69,7 @@ namespace UnityEngine
             PlayerPrefs.Load();
             Resources.Reset();
             Input.Reset();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new NextFrameContext());
             if (Resetting != null) Resetting();
         }
 
