@@ -120,6 +120,7 @@ public class ShopUI : ZalvanoUIBase
             ShopVioletTable violetTable = TableManager.instance.GetLoadedTable<ShopVioletTable>("shop_violet");
             Dictionary<string, ShopVioletData> defineDic = violetTable.dicTableData;
 
+            yield return Timing.WaitUntilDone(Timing.RunCoroutine(StartWaitIAPManagerInit()));
             List<Product> ownProductList = IAPManager.instance.GetProductList();
             Debug.Log("!! ===================" + ownProductList.Count);
 
