@@ -123,8 +123,9 @@ public class SkillUnlockUI : ZalvanoUIBase {
             }
             else {
                 Debug.LogError("Can't load icon from:" + iconPath + p_iconName);
-                // On a failed load the popup closes without leaving the queue, so popups queued
-                // after it keep waiting.
+                // On a failed load the popup leaves the queue and closes, so popups queued
+                // after it can still show.
+                UIManager.instance.unlockUiList.Remove(this);
                 OnClickCloseBtn();
             }
         });
