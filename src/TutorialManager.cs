@@ -633,6 +633,9 @@ public partial class TutorialManager : UnityEngine.MonoBehaviour {
 							break;
 						}
 					}
+					if (!doOnlyOnce) {
+						yield return Timing.WaitForOneFrame;
+					}
 				}
 
 				this.OnCloseTutorialUI();
