@@ -364,7 +364,7 @@ public class UIManager : MonoBehaviour
             {
                 ZalvanoUIBase ui = m_uiDataList[m_uiDataList.Count - 1];
                 if (ui.CanReturnBtnClose)
-                    CloseCurrentUI();
+                    CloseCurrentUI(null, ui.transferEffect);
                 else
                     Debug.LogWarning("不能使用返回鍵關閉: uiBase=" + ui);
             }
