@@ -57,7 +57,7 @@ public class WeaponTable : TableBase {
 	/// <summary>
 	/// Every row must contain every field listed above. A missing column throws
 	/// KeyNotFoundException, and a malformed number or enum name throws from Parse, which aborts
-	/// the whole setup. float.Parse follows the current culture's decimal separator.
+	/// the whole setup. Decimals are read with the invariant culture.
 	/// </summary>
 	public override void Setup( Dictionary<string, Dictionary<string, string>> dicTableObj ) {
 		foreach (KeyValuePair<string, Dictionary<string, string>> pairData in dicTableObj) {
@@ -80,8 +80,8 @@ public class WeaponTable : TableBase {
 			weaponData.category = (WeaponCategory)System.Enum.Parse (typeof(WeaponCategory), data [FIELD_CATEGORY]);
 			weaponData.element = (SeniaElement)System.Enum.Parse (typeof(SeniaElement), data [FIELD_ELEMENT]);
 
-			weaponData.atkMod = float.Parse (data [FIELD_ATKMOD]);
-			weaponData.spMod = float.Parse (data [FIELD_SPMOD]);
+			weaponData.atkMod = float.Parse (data [FIELD_ATKMOD], System.Globalization.CultureInfo.InvariantCulture);
+			weaponData.spMod = float.Parse (data [FIELD_SPMOD], System.Globalization.CultureInfo.InvariantCulture);
 
 			// A skill name of "-1" marks an empty skill slot, so name and description are left
 			// empty instead of being localized. Icon, type and value are still parsed, so they
@@ -96,7 +96,7 @@ public class WeaponTable : TableBase {
 
 			weaponData.skill1icon = data [FIELD_SKILL1ICON];
 			weaponData.skill1type = (WeaponSkillType)System.Enum.Parse (typeof(WeaponSkillType), data [FIELD_SKILL1TYPE]);
-			weaponData.skill1value = float.Parse (data [FIELD_SKILL1VALUE]);
+			weaponData.skill1value = float.Parse (data [FIELD_SKILL1VALUE], System.Globalization.CultureInfo.InvariantCulture);
 
 			if (data [FIELD_SKILL2NAME] == "-1") {
 				weaponData.skill2name = string.Empty;
@@ -108,7 +108,7 @@ public class WeaponTable : TableBase {
 			
 			weaponData.skill2icon = data [FIELD_SKILL2ICON];
 			weaponData.skill2type = (WeaponSkillType)System.Enum.Parse (typeof(WeaponSkillType), data [FIELD_SKILL2TYPE]);
-			weaponData.skill2value = float.Parse (data [FIELD_SKILL2VALUE]);
+			weaponData.skill2value = float.Parse (data [FIELD_SKILL2VALUE], System.Globalization.CultureInfo.InvariantCulture);
 
 			weaponData.icon = data [FIELD_ICON];
 			weaponData.limitWeaponId = int.Parse (data [FIELD_LIMITWEAPONID]);
