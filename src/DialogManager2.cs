@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
@@ -460,7 +461,7 @@ public class DialogManager2 : MonoBehaviour
                 {
                     // value2 is the move duration in seconds; the next step waits the same time so
                     // the move completes before the script continues.
-                    float timeVlaue = float.Parse(currentDialogData.value2);
+                    float timeVlaue = float.Parse(currentDialogData.value2, CultureInfo.InvariantCulture);
                     MoveSpritePos(currentDialogData.value0, currentDialogData.value1, timeVlaue);
                     Timing.RunCoroutine(WaitSecAndGotoNextState(timeVlaue));
                 }
@@ -596,7 +597,7 @@ public class DialogManager2 : MonoBehaviour
                         dynaBg.transform.SetAsLastSibling();
                         // value1 is the fade time in seconds; 0 or less shows it at once with no
                         // tween.
-                        fadeTime = float.Parse(currentDialogData.value1);
+                        fadeTime = float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture);
                         if (fadeTime > 0)
                         {
                             foreach (RectTransform rectTF in dynaBg.GetComponentsInChildren<RectTransform>())
@@ -631,7 +632,7 @@ public class DialogManager2 : MonoBehaviour
                             // added.
                             SetBackgroundZAxis(sprite_bg);
 
-                            fadeTime = float.Parse(currentDialogData.value1);
+                            fadeTime = float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture);
                             if (fadeTime > 0)
                             {
                                 foreach (RectTransform rectTF in comp.GetComponentsInChildren<RectTransform>())
@@ -656,7 +657,7 @@ public class DialogManager2 : MonoBehaviour
             #region FIELD_FADEOUT_BG
             case FIELD_FADEOUT_BG:
                 {
-                    fadeTime = float.Parse(currentDialogData.value0);
+                    fadeTime = float.Parse(currentDialogData.value0, CultureInfo.InvariantCulture);
                     if (fadeTime > 0)
                     {
                         foreach (Image bg in sprite_bg.GetComponentsInChildren<Image>())
@@ -682,7 +683,7 @@ public class DialogManager2 : MonoBehaviour
             #region FIELD_MOVE_DIALOG_UI
             case FIELD_MOVE_DIALOG_UI:
                 {
-                    float timeValue = float.Parse(currentDialogData.value1);
+                    float timeValue = float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture);
                     // MovePos also receives the -1 or -2 as a LeanTween duration when one of these
                     // flags is used.
                     MovePos(currentDialogData.value0, timeValue, image_messagebox.gameObject);
@@ -725,7 +726,7 @@ public class DialogManager2 : MonoBehaviour
             #region FIELD_WAIT_SECOND
             case FIELD_WAIT_SECOND:
                 {
-                    Timing.RunCoroutine(WaitSecAndGotoNextState(float.Parse(currentDialogData.value0)));
+                    Timing.RunCoroutine(WaitSecAndGotoNextState(float.Parse(currentDialogData.value0, CultureInfo.InvariantCulture)));
                 }
                 break;
             #endregion
@@ -752,7 +753,7 @@ public class DialogManager2 : MonoBehaviour
                     {
                         tmpBgmName = SoundManager.instance.CurrentPlayingBGM;
                     }
-                    SoundManager.instance.PlayBgm(currentDialogData.value0, float.Parse(currentDialogData.value1), true);
+                    SoundManager.instance.PlayBgm(currentDialogData.value0, float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture), true);
                     State_Next();
                 }
                 break;
@@ -762,7 +763,7 @@ public class DialogManager2 : MonoBehaviour
             case FIELD_REVERT_BGM:
                 {
                     //播放對白BGM
-                    SoundManager.instance.PlayBgm(tmpBgmName, float.Parse(currentDialogData.value0), true);
+                    SoundManager.instance.PlayBgm(tmpBgmName, float.Parse(currentDialogData.value0, CultureInfo.InvariantCulture), true);
                     tmpBgmName = null;
                     State_Next();
                 }
@@ -772,10 +773,10 @@ public class DialogManager2 : MonoBehaviour
             #region FIELD_SHAKE_CAMERA
             case FIELD_SHAKE_CAMERA:
                 {
-                    Timing.RunCoroutine(StartShakeCamera(float.Parse(currentDialogData.value0), float.Parse(currentDialogData.value1)));
+                    Timing.RunCoroutine(StartShakeCamera(float.Parse(currentDialogData.value0, CultureInfo.InvariantCulture), float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)));
                     // The wait uses the same duration (value1) as the shake, so the next row
                     // starts when the shake has stopped.
-                    Timing.RunCoroutine(WaitSecAndGotoNextState(float.Parse(currentDialogData.value1)));
+                    Timing.RunCoroutine(WaitSecAndGotoNextState(float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)));
                 }
                 break;
             #endregion
@@ -803,7 +804,7 @@ public class DialogManager2 : MonoBehaviour
                         string[] posValues = currentDialogData.value1.Split(',');
                         // value1 is "x,y,z", the local position under cameraTachieEffect; fewer
                         // than three values throws.
-                        trans.localPosition = new Vector3(float.Parse(posValues[0]), float.Parse(posValues[1]), float.Parse(posValues[2]));
+                        trans.localPosition = new Vector3(float.Parse(posValues[0], CultureInfo.InvariantCulture), float.Parse(posValues[1], CultureInfo.InvariantCulture), float.Parse(posValues[2], CultureInfo.InvariantCulture));
                         State_Next();
                     });
                 }
@@ -922,13 +923,13 @@ public class DialogManager2 : MonoBehaviour
                         blockerCenter.color = new Color(0, 0, 0, 0);
 
                         // The next row is only started from the tween completion callback.
-                        LeanTween.alpha(blockerCenter.rectTransform, 1, float.Parse(currentDialogData.value1)).setOnComplete(OnCompleteAlpha_0);
+                        LeanTween.alpha(blockerCenter.rectTransform, 1, float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)).setOnComplete(OnCompleteAlpha_0);
                     }
                     else
                     {
                         blockerCenter.color = new Color(0, 0, 0, 1);
 
-                        LeanTween.alpha(blockerCenter.rectTransform, 0, float.Parse(currentDialogData.value1)).setOnComplete(OnCompleteAlpha_1);
+                        LeanTween.alpha(blockerCenter.rectTransform, 0, float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)).setOnComplete(OnCompleteAlpha_1);
                     }
                 }
                 break;
@@ -943,13 +944,13 @@ public class DialogManager2 : MonoBehaviour
                     {
                         blockerCenter.color = new Color(1, 1, 1, 0);
 
-                        LeanTween.alpha(blockerCenter.rectTransform, 1, float.Parse(currentDialogData.value1)).setOnComplete(OnCompleteAlpha_0);
+                        LeanTween.alpha(blockerCenter.rectTransform, 1, float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)).setOnComplete(OnCompleteAlpha_0);
                     }
                     else
                     {
                         blockerCenter.color = new Color(1, 1, 1, 1);
 
-                        LeanTween.alpha(blockerCenter.rectTransform, 0, float.Parse(currentDialogData.value1)).setOnComplete(OnCompleteAlpha_1);
+                        LeanTween.alpha(blockerCenter.rectTransform, 0, float.Parse(currentDialogData.value1, CultureInfo.InvariantCulture)).setOnComplete(OnCompleteAlpha_1);
                     }
                 }
                 break;
@@ -966,7 +967,7 @@ public class DialogManager2 : MonoBehaviour
 
                     // Fades out the whole dialog canvas over value0 seconds and then continues
                     // with the next row, which is usually expected to be the end of the list.
-                    LeanTween.alphaCanvas(GetComponent<CanvasGroup>(), 0, float.Parse(currentDialogData.value0)).setOnComplete(OnCompleteFadeoutDialog);
+                    LeanTween.alphaCanvas(GetComponent<CanvasGroup>(), 0, float.Parse(currentDialogData.value0, CultureInfo.InvariantCulture)).setOnComplete(OnCompleteFadeoutDialog);
                 }
                 break;
             #endregion
@@ -1237,10 +1238,10 @@ public class DialogManager2 : MonoBehaviour
         {
             // colorValue is "r,g,b,a" with each part from 0 to 1; fewer than four parts throws.
             string[] strParams = colorValue.Split(',');
-            float r = float.Parse(strParams[0]);
-            float g = float.Parse(strParams[1]);
-            float b = float.Parse(strParams[2]);
-            float a = float.Parse(strParams[3]);
+            float r = float.Parse(strParams[0], CultureInfo.InvariantCulture);
+            float g = float.Parse(strParams[1], CultureInfo.InvariantCulture);
+            float b = float.Parse(strParams[2], CultureInfo.InvariantCulture);
+            float a = float.Parse(strParams[3], CultureInfo.InvariantCulture);
             Color color = new Color(r, g, b, a);
 
             SpriteRenderer[] sprList = pos.GetComponentsInChildren<SpriteRenderer>();
@@ -1282,8 +1283,8 @@ public class DialogManager2 : MonoBehaviour
         {
             // posValue is "x,y"; z is always set to 0.
             string[] strParams = posValue.Split(',');
-            float x = float.Parse(strParams[0]);
-            float y = float.Parse(strParams[1]);
+            float x = float.Parse(strParams[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(strParams[1], CultureInfo.InvariantCulture);
             pos.transform.localPosition = new Vector3(x, y, 0);
         }
     }
@@ -1332,8 +1333,8 @@ public class DialogManager2 : MonoBehaviour
         if (posValue != FIELD_NONE)
         {
             string[] strParams = posValue.Split(',');
-            float x = float.Parse(strParams[0]);
-            float y = float.Parse(strParams[1]);
+            float x = float.Parse(strParams[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(strParams[1], CultureInfo.InvariantCulture);
             LeanTween.moveLocal(pos, new Vector3(x, y, 0), timeValue);
         }
     }
@@ -1347,7 +1348,7 @@ public class DialogManager2 : MonoBehaviour
     {
         if (posValue != FIELD_NONE)
         {
-            float time = float.Parse(posValue);
+            float time = float.Parse(posValue, CultureInfo.InvariantCulture);
 
             //座標點的子物件也要淡出
             if (fadeChildAlpha)
@@ -1384,7 +1385,7 @@ public class DialogManager2 : MonoBehaviour
     {
         if (posValue != FIELD_NONE)
         {
-            float time = float.Parse(posValue);
+            float time = float.Parse(posValue, CultureInfo.InvariantCulture);
 
             var rect = pos.GetComponent<RectTransform>();
             LeanTween.cancel(pos, true);
@@ -1412,7 +1413,7 @@ public class DialogManager2 : MonoBehaviour
                 SetAnim(parameters[1], parameters[2], pos);
             }
 
-            float time = float.Parse(parameters[0]);
+            float time = float.Parse(parameters[0], CultureInfo.InvariantCulture);
 
             //座標點的子物件也要淡入
             if (fadeChildAlpha)
@@ -1444,7 +1445,7 @@ public class DialogManager2 : MonoBehaviour
     {
         if (posValue != FIELD_NONE)
         {
-            float time = float.Parse(posValue);
+            float time = float.Parse(posValue, CultureInfo.InvariantCulture);
 
             var rect = pos.GetComponent<RectTransform>();
             LeanTween.cancel(pos, true);
@@ -1467,7 +1468,7 @@ public class DialogManager2 : MonoBehaviour
             CharacterTachieController tachie = pos.GetComponentInChildren<CharacterTachieController>();
             if (tachie != null)
             {
-                tachie.SetGrey(float.Parse(posValue), tweenColor);
+                tachie.SetGrey(float.Parse(posValue, CultureInfo.InvariantCulture), tweenColor);
             }
         }
     }

@@ -42,7 +42,7 @@ public class RealmTable : TableBase
 			data.realmName = LocalizationManager.instance.GetString(info[FIELD_REALM_NAME]);
 			data.star = int.Parse(info[FIELD_STAR]);
 			data.starWeight = int.Parse(info[FIELD_STAR_WEIGHT]);
-			data.time = double.Parse(info[FIELD_TIME]);
+			data.time = double.Parse(info[FIELD_TIME], System.Globalization.CultureInfo.InvariantCulture);
 			data.areaId = int.Parse(info[FIELD_AREA_ID]);
 			data.bossName = LocalizationManager.instance.GetString(info[FIELD_BOSS_NAME]);
 			data.bossPrefab = info[FIELD_BOSS_PREFAB];

@@ -50,9 +50,9 @@ public class SkillTable : TableBase
 			data.skill_icon = value[FIELD_SKILL_ICON];
 			data.unlocklv = int.Parse(value[FIELD_UNLOCKLV]);
 			data.cost = int.Parse(value[FIELD_COST]);
-			data.cd = float.Parse(value[FIELD_CD]);
-			data.power = float.Parse(value[FIELD_POWER]);
-			data.effectTime = float.Parse(value[FIELD_EFFECT_TIME]);
+			data.cd = float.Parse(value[FIELD_CD], System.Globalization.CultureInfo.InvariantCulture);
+			data.power = float.Parse(value[FIELD_POWER], System.Globalization.CultureInfo.InvariantCulture);
+			data.effectTime = float.Parse(value[FIELD_EFFECT_TIME], System.Globalization.CultureInfo.InvariantCulture);
 			data.anim = value[FIELD_ANIM];
 			data.rune_type = (RuneType)Enum.Parse(typeof(RuneType), value[FIELD_RUNE_TYPE]);
 			// A row without a rune has "0" as rune name and description.
@@ -64,7 +64,7 @@ public class SkillTable : TableBase
 				data.rune_des = LocalizationManager.instance.GetString(value[FIELD_RUNE_DES], true);
 			}
 			data.rune_effect_type = (RuneEffectType)Enum.Parse(typeof(RuneEffectType), value[FIELD_RUNE_EFFECT_TYPE]);
-			data.rune_value = float.Parse(value[FIELD_RUNE_VALUE]);
+			data.rune_value = float.Parse(value[FIELD_RUNE_VALUE], System.Globalization.CultureInfo.InvariantCulture);
 			data.RevertSkillData();
 			dicTableData[data.id] = data;
 			listTableData.Add(data);

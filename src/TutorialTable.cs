@@ -51,6 +51,6 @@ public class TutorialTable : TableBase
 	private Vector2 ParsePosition(string value)
 	{
 		string[] arr = value.Split(';');
-		return new Vector2(float.Parse(arr[0]), float.Parse(arr[1]));
+		return new Vector2(float.Parse(arr[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arr[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 }
