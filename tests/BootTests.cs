@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,24 @@ public class BootTests
         bool preloaded = false;
         ResourceManager.instance.Load("BattleEffect/CFXM3_ResurrectionLight_Circle", obj => preloaded = obj != null);
         Assert.True(preloaded);
+    }
+
+    [Fact]
+    public void Boot_OnADeviceThatWritesADecimalComma_ReadsTheTablesDecimalsAsWritten()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Game.Start();
+            Assert.True(Game.RunUntil(() => Host.ActiveScene == "Battle"));
+            Assert.Equal(1.5f, TableManager.instance.GetLoadedTable<MobTable>("mob").dicTableData[1].aspd);
+            Assert.Equal(0.5f, TableManager.instance.GetLoadedTable<SkillTable>("skill").GetSkillData(2).rune_value);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
