@@ -164,10 +164,11 @@ public class RankingTests
     {
         var data = StartLevel40("Senia", 300, 500);
         data.AlreadyOpenTodayTreasure = true;
-        // The time service last looked yesterday, and the ranking stand-in holds yesterday's entries.
+        // The time service last looked yesterday, and the ranking stand-in holds yesterday's entries
+        // (a name holding "block" is still a ranking, not a block).
         PlayerPrefs.SetString("ggmanager_last_day", Day(-1));
         string uid = SeniaPlayerData.GetRankingUniqueID();
-        var day = new JObject { { "p1", new JObject { { "userId", "p1" }, { "score", 5000 } } },
+        var day = new JObject { { "p1", new JObject { { "userId", "p1" }, { "name", "Iceblock" }, { "score", 5000 } } },
             { uid, new JObject { { "userId", uid }, { "score", 800 } } }, { "p3", new JObject { { "userId", "p3" }, { "score", 20 } } } };
         File.WriteAllText(Path.Combine(Game.DataPath, "functions_server.json"), new JObject { { Day(-1), day } }.ToString());
         long violet = data.Violet;
