@@ -68,6 +68,9 @@ public class BattleTests
     {
         StartBattle(10);
         Assert.IsType<BattleBoss_02>(Mob);
+        var hpBar = Object.FindObjectOfType<BattleBossHpSlider>();
+        Assert.Equal(1f, hpBar.slider_0.value);
+        Assert.Equal("x2", hpBar.textBossHpBarNum.text);
         Mob.currentHp = 1;
         TapUntilDead();
         Assert.True(Game.RunUntil(() => Object.FindObjectOfType<MoviePlayerUI>() != null, 20f));
