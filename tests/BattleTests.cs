@@ -254,6 +254,16 @@ public class BattleTests
         Assert.True(Mob.currentHp < hp);
         Assert.False(BattleField<bool>("isPartnerAttackMob"));
         Assert.False(Object.FindObjectOfType<BtnPartnerSkill>().button.interactable);
+
+        // A kill by the partner's skill plays the mob's death once the attack ends.
+        Assert.True(Game.RunUntil(() => Object.FindObjectOfType<BtnPartnerSkill>().button.interactable, 60f));
+        var mob = Mob;
+        mob.currentHp = 1;
+        Assert.True(HostInput.Tap("BtnPartnerSkill"));
+        partner.OnAnimAtk();
+        Game.RunUntil(() => false, 0.1f);
+        partner.OnAnimAtkEnd();
+        Assert.True(Game.RunUntil(() => mob.animator.CurrentStateName == "die", 1f));
     }
 
     [Fact]
