@@ -131,6 +131,31 @@ public class BattleTests
     }
 
     [Fact]
+    public void SkillChain_Skill0ChainedDuringSkill1_LandsAllItsHits()
+    {
+        StartBattle(5, pd =>
+        {
+            // Skill 0 carries its chain rune (id 3), skill 1 its plain form (id 6); both count as opened.
+            var character = pd.GetCurrentCharacterData();
+            character.Level = 12;
+            character.CurrentSkillRuneList[0] = 3;
+            character.CurrentSkillRuneList[1] = 6;
+            character.CurrentSkillRuneUnlockList[0] = character.CurrentSkillRuneUnlockList[1] = 5;
+        });
+        Mob.currentHp = 1000000;
+        Hero.battleTP = Hero.MaxTp;
+        TapOnce();
+        Assert.True(HostInput.Tap("BattleSkillButton1/button"));
+        // Skill 1's own hits are over by 1.11 s; it ends at 1.3 s.
+        Game.RunUntil(() => false, 1.2f);
+        int hits = 0;
+        EventManager.instance.RegisterEvent(EventManager.EventID.BattleMobHit, args => hits++);
+        Assert.True(HostInput.Tap("BattleSkillButton0/button"));
+        Game.RunUntil(() => false, 2f);
+        Assert.Equal(7, hits);
+    }
+
+    [Fact]
     public void BossShield_TakesNoDamageUntilItsHitsAreSpent()
     {
         StartBattle(15);
