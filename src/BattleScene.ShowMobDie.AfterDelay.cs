@@ -237,7 +237,7 @@ public partial class BattleScene : MonoBehaviour
                         UIManager.instance.StopUseBackBtn = true;
                         // The back button is held off while the movie plays; the callback given
                         // here decides what comes next.
-                        UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", new UIManager.OpenComplete<MoviePlayerUI>(this.aaa), UIManager.TransferEffect.NONE, false);
+                        UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", new UIManager.OpenComplete<MoviePlayerUI>(this.SetupOpeningMovie), UIManager.TransferEffect.NONE, false);
                     }
                     break;
                 case AreaCategory.boss_home:

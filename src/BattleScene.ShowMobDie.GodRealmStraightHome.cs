@@ -221,7 +221,7 @@ public partial class BattleScene : MonoBehaviour
                         SeniaPlayerData.instance.SaveClearMap(areaDicTable[currentAreaID].mapid);
                         UpdateHometopSetting(currentAreaID, false);
                         UIManager.instance.StopUseBackBtn = true;
-                        UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", aaa);
+                        UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", SetupOpeningMovie);
                     }
                     break;
 

@@ -220,7 +220,7 @@ public class BattleScene : MonoBehaviour
                     SeniaPlayerData.instance.SaveClearMap(areaDicTable[currentAreaID].mapid);
                     UpdateHometopSetting(this.currentAreaID);
                     UIManager.instance.StopUseBackBtn = true;
-                    UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", aaa, UIManager.TransferEffect.NONE, false);
+                    UIManager.instance.OpenUI<MoviePlayerUI>("UI/ui_movieplayer", SetupOpeningMovie, UIManager.TransferEffect.NONE, false);
                 }
                 break;
             }

@@ -174,7 +174,7 @@ public partial class BattleScene : MonoBehaviour {
                         SeniaPlayerData.instance.SaveClearMap(this.areaDicTable[this.currentAreaID].mapid);
                         this.UpdateHometopSetting(this.currentAreaID, false);
                         UIManager.instance.StopUseBackBtn = true;
-                        UIManager.instance.OpenUI("UI/ui_movieplayer", new UIManager.OpenComplete<MoviePlayerUI>(this.aaa), UIManager.TransferEffect.NONE, false);
+                        UIManager.instance.OpenUI("UI/ui_movieplayer", new UIManager.OpenComplete<MoviePlayerUI>(this.SetupOpeningMovie), UIManager.TransferEffect.NONE, false);
                     }
                     break;
                 case AreaCategory.boss_home:
