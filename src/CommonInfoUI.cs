@@ -98,7 +98,7 @@ public class CommonInfoUI : ZalvanoUIBase
         }, UIManager.TransferEffect.FADE);
     }
 
-    void apu()
+    void InvokeYesBtnCb()
     {
         if (YesBtnCb != null)
             YesBtnCb();
