@@ -55,7 +55,7 @@ public class BattleBossHpSlider : BattleMobHpSlider
 			// Integer division. E.g. max_hp 1000 over 3 bars gives BarLife 333; hp 700 gives
 			// nowBarNum 2 and fill 34/333. If max_hp is less than maxBarNum, BarLife is 0 and the
 			// next line divides by zero.
-			int BarLife = (int)((max_hp)/maxBarNum);
+			int BarLife = max_hp/maxBarNum;
 			nowBarNum = (hp > 0) ? Mathf.Min((hp - 1)/BarLife, maxBarNum - 1) : 0;		
 			ConfirmFillImg();
 

@@ -119,7 +119,7 @@ public class BattleSkillButton : MonoBehaviour {
     /// the countdown on the next frame.
     /// </summary>
     public void SubCooldownTime(float sec) {
-        this.waitTime -= (float)sec;
+        this.waitTime -= sec;
     }
 
     IEnumerator<float> StartColddown() {

@@ -460,7 +460,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
         // the list are not added again.
         if (e.purchasedProduct.definition.type == ProductType.NonConsumable)
         {
-            var shopid = (string)item.definition.id;
+            var shopid = item.definition.id;
             if (SeniaPlayerData.instance.ListRestoration.Find(x => x == shopid) == null)
             {
                 Debug.LogWarning("add ListRestoration: shopid=" + shopid);

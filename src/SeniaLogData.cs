@@ -117,7 +117,7 @@ public class SeniaLogData {
         webRequest.SetRequestHeader("Content-Type", "application/json");
         //送信ログ変換。
         byte[] log_byte = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(serverLogData));
-        webRequest.uploadHandler = (UploadHandler)new UploadHandlerRaw(log_byte);
+        webRequest.uploadHandler = new UploadHandlerRaw(log_byte);
         //成功失敗というかレスポンスが来ないなら待機。
         yield return Timing.WaitUntilDone(webRequest.SendWebRequest());
         // A failed send is logged and dropped, never retried.

@@ -754,7 +754,7 @@ public class SeniaPlayerData
                 // Reward is linear in minutes away, e.g. 90 minutes at getSpMin 4 gives 360, then
                 // the total is clamped to getSpCap.
                 int sp = (int)(pastTs.TotalMinutes * offlineData.getSpMin);
-                TotalOfflineRewardSP += (int)(sp);
+                TotalOfflineRewardSP += sp;
 
                 TotalOfflineRewardSP = TotalOfflineRewardSP <= offlineData.getSpCap ? TotalOfflineRewardSP : offlineData.getSpCap;
 

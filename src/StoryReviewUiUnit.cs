@@ -226,7 +226,7 @@ public class StoryReviewUiUnit : MonoBehaviour
     /// </summary>
     void SaveLockState(int p_lockIdx)
     {
-        long state = (long)1;
+        long state = 1;
         state <<= p_lockIdx;
         
         lockState |= state;
