@@ -21,9 +21,9 @@ public class RankingRuleUI : ZalvanoUIBase {
 
         foreach (KeyValuePair<int, RankRewardData> kv in dicRankRewardData) {
             string strRank;
-            // Key 0 is shown as the "10 ~ 50" band, and keys 1 to 4 as their own place. The loop
-            // stops at the first key of 5 or more, so later entries in enumeration order are not
-            // shown.
+            // Key 0 is the "10 ~ 50" band, and keys 1 to 4 their own place; each row is named by
+            // its key's trophy. The loop stops at the first key of 5 or more, so later entries in
+            // enumeration order are not shown.
             if (kv.Key == 0) {
                 strRank = "10 ~ 50";
             } else if (kv.Key < 5) {
@@ -37,7 +37,7 @@ public class RankingRuleUI : ZalvanoUIBase {
 
             temp.gameObject.SetActive(true);
             temp.transform.SetParent(unitParent, false);
-            temp.Setup(strRank, kv.Value);
+            temp.Setup(strTrophyArray[kv.Key], kv.Value);
 
             yield return Timing.WaitForOneFrame;
         }

@@ -218,6 +218,7 @@ public class RankingTests
         OpenRanking();
         Step("btnRule");
         Assert.Equal(5, Top<RankingRuleUI>().unitParent.childCount);
+        Assert.Equal("Platnum Trophy", Top<RankingRuleUI>().unitParent.Find("unit01").GetComponent<RankingRuleUnit>().textTrophyName.text);
         Step("btnClose");
         Step("btnTrialRule");
         Assert.Equal(5, Top<RankingTrialRuleUI>().unitParent.childCount);
