@@ -32,29 +32,31 @@ public class SettingsSaveUI : ZalvanoUIBase
     }
 
     /// <summary>
-    /// The result popup opens no matter the outcome, and the connecting overlay is closed. On
-    /// failure the whole settings screen closes, since save and load both need a signed-in player.
+    /// The connecting overlay is closed. On failure the result popup opens and the whole settings
+    /// screen closes, since save and load both need a signed-in player.
     /// </summary>
     void OnLoginResult(bool isSuccess, string msg, SeniaLoginManager.ReturnCode returnCode)
     {
-        UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
+        if (!isSuccess) {
+            UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
 
-            Debug.LogError(msg);
+                Debug.LogError(msg);
 
-            var hintMsg = "";
+                var hintMsg = "";
 
-            if (returnCode == SeniaLoginManager.ReturnCode.User_Cancel) {
-                hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL");
-            }
-            else {
-                hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", formatted: true);
-            }
+                if (returnCode == SeniaLoginManager.ReturnCode.User_Cancel) {
+                    hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL");
+                }
+                else {
+                    hintMsg = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", formatted: true);
+                }
 
-            // The return code is formatted into the hint, so a localized string may contain a {0}
-            // placeholder for it.
-            ui.Setup(string.Format(hintMsg, (int)returnCode));
+                // The return code is formatted into the hint, so a localized string may contain a {0}
+                // placeholder for it.
+                ui.Setup(string.Format(hintMsg, (int)returnCode));
 
-        }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
+            }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
+        }
 
         if (interConectUI != null) {
             interConectUI.OnClickCloseBtn();
@@ -331,6 +333,17 @@ public class SettingsSaveUI : ZalvanoUIBase
             // The pending restore is dropped when the timestamp write fails, so local data stays
             // untouched.
             loadResultMsg = null;
+
+            UIManager.instance.OpenUI<CommonInfoUI>(uiPrefabName: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui) {
+
+                ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_LOAD_FAILED"));
+
+            }, effect: UIManager.TransferEffect.FADE, isEnableBlocker: false);
+
+            if (interConectUI != null) {
+                interConectUI.OnClickCloseBtn();
+                interConectUI = null;
+            }
         }
     }
 

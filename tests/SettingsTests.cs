@@ -53,13 +53,15 @@ public class SettingsTests
         try
         {
             Boot();
-            bool signedIn = false;
-            SeniaLoginManager.instance.LoginFirebaseWithGoogle((ok, msg, code) => signedIn = ok);
-            Assert.True(Game.RunUntil(() => signedIn));
-
             SeniaPlayerData.instance.CurrentAreaID = 7;
             SeniaPlayerData.instance.LastLoadTime = DateTime.UtcNow.AddHours(-23).Ticks;
             Open<SettingsSaveUI>("UI/ui_settings_save");
+            Tap("YesBtn");
+            Assert.True(Game.RunUntil(() => SeniaLoginManager.instance.IsLogined));
+            Host.RunFor(1f);
+            Assert.DoesNotContain("ui_commonInfo", HostInput.Screen());
+            Assert.Contains("ui_settings_save", HostInput.Screen());
+
             Tap("btnSave");
             Tap("YesBtn");
             Assert.Contains("\"Saved.\"", HostInput.Screen());
