@@ -80,15 +80,18 @@ public class ShopChestUI : ZalvanoUIBase
         isTutorial = p_isTutorial;
         btnSkip.gameObject.SetActive(!isTutorial);
 
-        // Setup still continues after closing, so the draw coroutine below runs even when the
-        // player cannot afford it; the cost check is not repeated inside the draw.
-        if (!isTutorial && SeniaPlayerData.instance.Violet < SeniaDefineScriptableObject.instance.gachaCost)
-        {
-            OnClickCloseBtn();
-        }
-
         groupId = p_groupId;
         closeCb = p_cb;
+
+        // A player who cannot afford the draw gets the screen closed instead; the cost check is
+        // not repeated inside the draw. canTouch is forced on because the close handler ignores
+        // the call otherwise.
+        if (!isTutorial && SeniaPlayerData.instance.Violet < SeniaDefineScriptableObject.instance.gachaCost)
+        {
+            canTouch = true;
+            OnClickCloseBtn();
+            return;
+        }
         Timing.RunCoroutine(OnStartSetupChestData());
     }
 
@@ -420,6 +423,7 @@ public class ShopChestUI : ZalvanoUIBase
         {
             canTouch = true;
             OnClickCloseBtn();
+            return;
         }
         chest_layout2.gameObject.SetActive(false);
         Timing.RunCoroutine(OnStartSetupChestData());
